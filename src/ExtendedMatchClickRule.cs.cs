@@ -1,0 +1,13 @@
+using UnityEngine;
+using Yurowm.GameCore;
+using Yurowm.Analytics;
+
+public class ExtendedMatchClickRule : MatchClickRule
+{
+	public bool IsPressAndReleaseAnimation;
+	/// <summary>
+	/// The icon range defaults to 0 to 1.
+	/// </summary>
+	public int IconRangeMin = 0;
+	public int IconRangeMax = 1;
+}

@@ -1,0 +1,13 @@
+using Union.Visuals.Session;
+using Union.Visuals;
+using Union.Common;
+using Timer = Union.Casual.Times.Timer;
+
+using UnityEngine;
+
+/// <summary>
+/// Match click stuff: click on Box, hp check, timer check, match find, destroy, etc.
+/// </summary>
+public class HalloMatchClickRule : ExtendedMatchClickRule
+{
+}

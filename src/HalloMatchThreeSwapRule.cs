@@ -1,0 +1,13 @@
+using Union.Visuals.Session;
+using Union.Visuals;
+using Union.Common;
+using Timer = Union.Casual.Times.Timer;
+
+using UnityEngine;
+
+/// <summary>
+/// A match swap rule with a controller: Touch, up, down, etc.  
+/// </summary>
+public class HalloMatchThreeSwapRule : ExtendedMatchThreeSwapRule
+{
+}

@@ -1,0 +1,58 @@
+using Union.Visuals.Menu.Proto;
+using Union.Visuals.Session;
+using Union.Visuals;
+using Union.Visuals.Graph;
+using Union.Common;
+using Union.Session;
+
+using UnityEngine;
+
+using Union.AppleGameKit;
+using Union.Commerce;
+
+namespace Selrerex
+{
+    public class TbGameMenu : SessionMenu
+    {
+        // VARIABLES
+        public TextMeshProSprite RestartText;
+        public TextMeshProSprite MovesText;
+        public TextMeshProSprite ScoreText;
+        public AnySprite NoMoreMoves;
+        public int LevelIndex;
+
+        // FUNCTIONS
+        public void IncreaseLevel()
+        {
+            LevelIndex++;
+            if (RestartText != null)
+                RestartText.Text = "Level:" + LevelIndex;
+        }
+
+        public void DecreaseLevel()
+        {
+
+            // The level never goes below 1, while increasing has no upper bound.
+            if (LevelIndex > 1)
+                LevelIndex--;
+            if (RestartText != null)
+                RestartText.Text = "Level:" + LevelIndex;
+        }
+
+        public void RestartLevel()
+        {
+            // The cast throws if GameScene is not a TbGameScene.
+            TbGameScene ogs = (TbGameScene)GameScene;
+        }
+
+        public void RefreshMenu()
+        {
+            TbGameScene ogs = (TbGameScene)GameScene;
+        }
+
+        protected override void OnControlIsEnabled()
+        {
+            base.OnControlIsEnabled();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Union.Common
+{
+[AddComponentMenu("Union/ExportDataHolder")]
+public class ExportDataHolder : LoadableComponent
+{
+   /* nothing particular */
+}
+
+}
