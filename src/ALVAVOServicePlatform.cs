@@ -1,6 +1,5 @@
 using UnityEngine;
 using Union.Common;
-using Union.Common.Globals;
 using Yurowm.GameCore;
 
 /// <summary>

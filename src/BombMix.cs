@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Solsalor.GameCore;
+using Yurowm.GameCore;
 
 [System.Serializable]
 public class BombMix {

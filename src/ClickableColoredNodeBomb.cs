@@ -1,4 +1,3 @@
-using Rotorz.ReorderableList;
 using UnityEngine;
 using Union.Common;
 using Union.Visuals;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Rotorz.ReorderableList;
 using UnityEngine;
 using Union.Common;
 using Union.Visuals;

@@ -18,7 +18,7 @@ public class EvolveSlotHighlight : SlotHighlight
     public override IEnumerator Show(List<int2> slots)
     {
         // The rule highlights the slots before the show animation starts.
-        Rule.ShowHighlightOnSlots(slots);
+        Rule.ShowHighlightOnSlots(slots, autohide);
         
         hidden = false;
         yield return animator.PlayAndWait("Show");

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Yurowm.GameCore;
-using Yurowm.Serialization;
-using Yurowm.Utilities;
 
 /// <summary>
 /// Automatic player for levels run by ExtendedMatchClickRule; picks a group to tap either by best

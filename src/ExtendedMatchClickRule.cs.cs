@@ -1,6 +1,5 @@
 using UnityEngine;
 using Yurowm.GameCore;
-using Yurowm.Analytics;
 
 public class ExtendedMatchClickRule : MatchClickRule
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Yurowm.GameCore;
-using Yurowm.Serialization;
-using Yurowm.Utilities;
 
 /// <summary>
 /// Automatic player for levels run by ExtendedMatchThreeSwapRule; picks a swap or a tap move either

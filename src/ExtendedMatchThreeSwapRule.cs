@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Yurowm.GameCore;
-using Yurowm.Utilities;
 
 /// <summary>
 /// Swap rule that adds optional press and release animations and limits where ingredient chips may

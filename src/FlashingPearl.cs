@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Rotorz.ReorderableList;
 using Union.Common;
 using Union.Visuals;
 using Yurowm.GameCore;

@@ -1,11 +1,7 @@
 using UnityEngine;
 
 using Union.Common;
-using Union.Visuals.Session;
 using Union.Visuals;
-using Union.Visuals.Menu.Proto;
-using Union.AppleGameKit;
-using Union.Social;
 
 /// <summary>
 /// This kind of button is suitable for a horizontal world.

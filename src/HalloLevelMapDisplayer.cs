@@ -2,12 +2,9 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Union.Common;
-using Union.Visuals.Session;
 using Union.Visuals;
-using Union.Social;
 
 using TMPro;
-using Union.AppleGameKit;
 
 /// <summary>
 /// Displays the map.

@@ -1,7 +1,5 @@
-using Union.Visuals.Session;
 using Union.Visuals;
 using Union.Common;
-using Timer = Union.Casual.Times.Timer;
 
 using UnityEngine;
 

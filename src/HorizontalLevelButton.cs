@@ -1,6 +1,5 @@
 using Union;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 public class HorizontalLevelButton : LevelButton {
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using Yurowm.GameCore;
-using Yurowm.Utilities;
 using System.Collections.Generic;
 using Union.Common;
 using System.Linq;

@@ -30,7 +30,7 @@ public class MatchPairEvolveAIPlayer : AIPlayer {
                 if (Dialogue.IsShowing && ALVAVODialogue.IsShadedForAutoplayer)
                     break;
 
-                if (rule.GetMode() != MatchPairRule.PlayingMode.Wait) {
+                if (rule.GetMode() != PlayingMode.Wait) {
                     yield return null;
                     continue;
                 }
@@ -68,11 +68,6 @@ public class MatchPairEvolveAIPlayer : AIPlayer {
                         chip.CollectCoin();
                     }
                 } else if (chips.Count >= rule.MatchNumber) {
-                    var placesForSell = rule.GetPlaces(
-                        (rule.IsEvolving ? 0 : MatchPairEvolveRule.GetPlacesFilters.NotEvolveChip) |
-                        MatchPairEvolveRule.GetPlacesFilters.NotCoin
-                    );
-
                     rule.KillHighlight();
                     rule.Joining(chips.ToArray());
                 }

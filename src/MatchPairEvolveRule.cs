@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Union.Common;
-using Solsalor.GameCore;
+using Yurowm.GameCore;
 using System;
-using Solsalor.GamePlay;
 using Union.Visuals;
-using Solsalor.SocialCore;
-using Solsalor.DataCore;
 using UnityEngine.UI;
 
 public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {

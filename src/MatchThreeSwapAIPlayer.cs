@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Linq;
-using Solsalor.GameCore;
+using Yurowm.GameCore;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Yurowm.GameCore;
 using UnityEngine;
 using Union;

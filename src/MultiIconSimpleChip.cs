@@ -1,8 +1,6 @@
-using Rotorz.ReorderableList;
 using UnityEngine;
 using Union.Common;
 using Union.Visuals;
-using UnityEngine.Serialization;
 using Yurowm.GameCore;
 
 public class MultiIconSimpleChip : SimpleChip

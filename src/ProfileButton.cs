@@ -1,4 +1,3 @@
-using Finegamedesign.Utils;
 
 [System.Serializable]
 public class ProfileButton {

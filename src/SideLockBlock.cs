@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using System.Xml.Linq;
 using UnityEngine;
-using Rotorz.ReorderableList;
 using UnityEngine.Events;
 using Union.Common;
 using Union.Visuals;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Solsalor.GameCore;
+using Yurowm.GameCore;
 
 [RequireComponent(typeof(ContentAnimator))]
 public class SpeechBubble : ILiveContent, IAnimated {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using Yurowm.GameCore;
-using Dweiss;
-using DG.Tweening;
 using System.Collections.Generic;
-using Cell = CellController;
 using System.Collections;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Finegamedesign.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,14 +1,9 @@
-using Union.Visuals.Menu.Proto;
-using Union.Visuals.Session;
 using Union.Visuals;
-using Union.Visuals.Graph;
 using Union.Common;
 using Union.Session;
 
 using UnityEngine;
 
-using Union.AppleGameKit;
-using Union.Commerce;
 
 namespace Selrerex
 {

@@ -1,13 +1,6 @@
-using Union.Visuals.Session;
-using Union.Visuals.Timers;
 using Union.Common;
-using Union.Visuals.Graph;
 using Union.Visuals;
-using Union.AppleGameKit;
-using Union.Commerce;
-using Union.SupersonicAds;
 using Union.Session;
-using Timer = Union.Casual.Times.Timer;
 
 using UnityEngine;
 

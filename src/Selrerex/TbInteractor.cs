@@ -1,5 +1,4 @@
 using UnityEngine;
-using Union.Resources;
 using Union.Session;
 using Union.Services;
 using Union.Common;

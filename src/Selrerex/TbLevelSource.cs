@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Union.Resources;
 using Union.Session;
 using Union.Services;
 using Union.Common;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Union.Resources;
 using Union.Session;
 using Union.Services;
 using Union.Common;
