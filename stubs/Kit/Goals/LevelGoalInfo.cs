@@ -1,0 +1,40 @@
+// Stand-in for the match-three kit's LevelGoalInfo: a goal of a level design (its type and parameters).
+using System.Collections.Generic;
+
+/// <summary>A design goal: the goal class name and its parameters (made on first use).</summary>
+public class LevelGoalInfo {
+    /// <summary>Name of the ILevelGoal class.</summary>
+    public string type;
+    internal Dictionary<string, KitParameter> parameters = new Dictionary<string, KitParameter>();
+
+    public LevelGoalInfo(string type) {
+        this.type = type;
+    }
+
+    public KitParameter this[string key] {
+        get {
+            KitParameter p;
+            if (!parameters.TryGetValue(key, out p)) {
+                p = new KitParameter();
+                parameters[key] = p;
+            }
+            return p;
+        }
+    }
+
+    /// <summary>A new goal of this type with this info, for the session.</summary>
+    internal ILevelGoal StartGoal(SessionInfo session) {
+        ILevelGoal goal = CreateGoal();
+        goal.info = this;
+        goal.SetInfo(this, session);
+        return goal;
+    }
+
+    /// <summary>A new goal of this type (not yet given its info).</summary>
+    internal ILevelGoal CreateGoal() {
+        System.Type t = typeof(ILevelGoal).Assembly.GetType(type);
+        if (t == null || !typeof(ILevelGoal).IsAssignableFrom(t))
+            throw new System.InvalidOperationException("No level goal type named " + type);
+        return (ILevelGoal)System.Activator.CreateInstance(t);
+    }
+}

@@ -1,0 +1,134 @@
+// Stand-in for the Unity engine: GameObjects, their components, activation, tags and layers.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    public sealed class GameObject : Object {
+        [NonSerialized] internal readonly List<Component> m_Components = new List<Component>();
+        [NonSerialized] internal Transform m_Transform;
+        internal bool m_ActiveSelf = true;
+        internal string m_Tag = "Untagged";
+        internal int m_Layer;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, true) { }
+        public GameObject(string name, params Type[] components) : this(name, true) {
+            foreach (Type t in components) AddComponent(t);
+        }
+        internal GameObject(string name, bool withTransform) {
+            this.name = name;
+            if (withTransform) World.Attach(this, new Transform());
+        }
+
+        public Transform transform { get { return m_Transform; } }
+        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get { return m_ActiveSelf; } }
+        public bool activeInHierarchy {
+            get {
+                for (Transform t = m_Transform; t != null; t = t.m_Parent)
+                    if (!t.m_GameObject.m_ActiveSelf) return false;
+                return true;
+            }
+        }
+        public string tag { get { return m_Tag; } set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
+        public int layer {
+            get { return m_Layer; }
+            set { if (value < 0 || value > 31) throw new ArgumentException("A game object can only be in one layer. The layer needs to be in the range [0...31]"); m_Layer = value; }
+        }
+        public bool CompareTag(string tag) { return m_Tag == tag; }
+
+        /// <summary>Activates or deactivates the object; OnEnable/OnDisable run through the hierarchy.</summary>
+        public void SetActive(bool value) {
+            if (m_ActiveSelf == value) return;
+            bool before = activeInHierarchy;
+            m_ActiveSelf = value;
+            if (before != activeInHierarchy) World.RefreshHierarchy(this);
+        }
+
+        public Component AddComponent(Type componentType) { return World.AddComponent(this, componentType); }
+        public T AddComponent<T>() where T : Component { return (T)World.AddComponent(this, typeof(T)); }
+
+        public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
+        public Component GetComponent(Type type) {
+            foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public Component GetComponent(string type) {
+            foreach (Component c in m_Components) if (!c.m_Destroyed && c.GetType().Name == type) return c;
+            return null;
+        }
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
+        public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
+        public void GetComponents<T>(List<T> results) {
+            results.Clear();
+            foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) results.Add(t);
+        }
+        public Component[] GetComponents(Type type) {
+            var l = new List<Component>();
+            foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) l.Add(c);
+            return l.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+        public Component GetComponentInChildren(Type type, bool includeInactive) {
+            foreach (Component c in World.InChildren(this, type, includeInactive)) return c;
+            return null;
+        }
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) {
+            var l = new List<T>();
+            foreach (Component c in World.InChildren(this, typeof(T), includeInactive)) l.Add((T)(object)c);
+            return l.ToArray();
+        }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) {
+            result.Clear();
+            foreach (Component c in World.InChildren(this, typeof(T), includeInactive)) result.Add((T)(object)c);
+        }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
+            return new List<Component>(World.InChildren(this, type, includeInactive)).ToArray();
+        }
+
+        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
+        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
+        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+        public Component GetComponentInParent(Type type, bool includeInactive) {
+            foreach (Component c in World.InParent(this, type, includeInactive)) return c;
+            return null;
+        }
+        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) {
+            var l = new List<T>();
+            foreach (Component c in World.InParent(this, typeof(T), includeInactive)) l.Add((T)(object)c);
+            return l.ToArray();
+        }
+
+        /// <summary>The first active GameObject with the tag, or null.</summary>
+        public static GameObject FindGameObjectWithTag(string tag) {
+            foreach (GameObject go in World.AllGameObjects(false)) if (go.m_Tag == tag) return go;
+            return null;
+        }
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+        public static GameObject[] FindGameObjectsWithTag(string tag) {
+            var l = new List<GameObject>();
+            foreach (GameObject go in World.AllGameObjects(false)) if (go.m_Tag == tag) l.Add(go);
+            return l.ToArray();
+        }
+        /// <summary>An active GameObject by name, or by path "a/b/c" from a root.</summary>
+        public static GameObject Find(string name) {
+            if (name.Contains("/")) {
+                string[] parts = name.Trim('/').Split('/');
+                foreach (Transform root in World.s_Roots) {
+                    if (root.m_Destroyed || root.name != parts[0]) continue;
+                    Transform t = root;
+                    for (int i = 1; i < parts.Length && t != null; i++) t = t.Find(parts[i]);
+                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                }
+                return null;
+            }
+            foreach (GameObject go in World.AllGameObjects(false)) if (go.name == name) return go;
+            return null;
+        }
+    }
+}

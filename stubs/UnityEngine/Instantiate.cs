@@ -1,0 +1,105 @@
+// Stand-in for the Unity engine: Instantiate's copy of objects and whole hierarchies.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine {
+    /// <summary>Copies a hierarchy field by field; references into the copied hierarchy are remapped to the copies.</summary>
+    static class Cloner {
+        static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
+        static readonly object Skip = new object();
+
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, bool keepWorld,
+                                     bool place = false, Vector3 position = default, Quaternion rotation = default) {
+            if (ReferenceEquals(original, null) || original.m_Destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
+            GameObject srcRoot = original as GameObject ?? (original as Component)?.m_GameObject;
+            if (srcRoot == null) {
+                var copy = (Object)Create(original.GetType());
+                CopyFields(original, copy, new Dictionary<Object, Object>());
+                copy.name = original.name + "(Clone)";
+                return copy;
+            }
+            var map = new Dictionary<Object, Object>();
+            GameObject dstRoot = CopyStructure(srcRoot, map);
+            foreach (var pair in map) if (pair.Key is Component) CopyFields(pair.Key, pair.Value, map);
+            dstRoot.name = srcRoot.name + "(Clone)";
+
+            Transform src = srcRoot.m_Transform, dst = dstRoot.m_Transform;
+            dst.Link(parent);
+            if (place) { dst.position = position; dst.rotation = rotation; }
+            else if (keepWorld || worldPositionStays) {
+                dst.rotation = src.rotation;
+                dst.position = src.position;
+                if (parent != null) dst.localScale = Vector3.Scale(src.lossyScale, new Vector3(1f / NonZero(parent.lossyScale.x), 1f / NonZero(parent.lossyScale.y), 1f / NonZero(parent.lossyScale.z)));
+            }
+            if (dstRoot.activeInHierarchy) World.RefreshHierarchy(dstRoot);
+            return map[original];
+        }
+
+        static float NonZero(float f) { return f == 0f ? 1f : f; }
+
+        static GameObject CopyStructure(GameObject src, Dictionary<Object, Object> map) {
+            var dst = new GameObject(src.name, false) { m_ActiveSelf = src.m_ActiveSelf, m_Tag = src.m_Tag, m_Layer = src.m_Layer };
+            map[src] = dst;
+            foreach (Component c in src.m_Components) {
+                if (c.m_Destroyed) continue;
+                var copy = (Component)Create(c.GetType());
+                map[c] = copy;
+                World.Attach(dst, copy);
+            }
+            foreach (Transform child in src.m_Transform.m_Children) {
+                if (child.m_Destroyed) continue;
+                GameObject childCopy = CopyStructure(child.m_GameObject, map);
+                childCopy.m_Transform.Link(dst.m_Transform);
+            }
+            return dst;
+        }
+
+        static object Create(Type type) {
+            try { return Activator.CreateInstance(type, true); } catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(type); }
+        }
+
+        static FieldInfo[] Fields(Type type) {
+            if (s_Fields.TryGetValue(type, out FieldInfo[] fields)) return fields;
+            var list = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsLiteral) list.Add(f);
+            return s_Fields[type] = list.ToArray();
+        }
+
+        static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth = 0) {
+            foreach (FieldInfo f in Fields(src.GetType())) {
+                object v = CopyValue(f.GetValue(src), map, depth);
+                if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
+            }
+        }
+
+        /// <summary>Unity objects remapped, lists/arrays and [Serializable] classes copied, anything else not serialized is skipped.</summary>
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth) {
+            if (v == null) return null;
+            if (v is Object o) return map.TryGetValue(o, out Object copy) ? copy : o;
+            Type type = v.GetType();
+            if (type.IsValueType || v is string) return v;
+            if (depth > 10) return Skip;
+            if (v is Array arr) {
+                Array a = Array.CreateInstance(type.GetElementType(), arr.Length);
+                for (int i = 0; i < arr.Length; i++) { object e = CopyValue(arr.GetValue(i), map, depth + 1); if (!ReferenceEquals(e, Skip)) a.SetValue(e, i); }
+                return a;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (object item in (IList)v) { object e = CopyValue(item, map, depth + 1); list.Add(ReferenceEquals(e, Skip) ? null : e); }
+                return list;
+            }
+            if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && !(type.Namespace ?? "").StartsWith("System")) {
+                object copy = Create(type);
+                CopyFields(v, copy, map, depth + 1);
+                return copy;
+            }
+            return Skip;
+        }
+    }
+}

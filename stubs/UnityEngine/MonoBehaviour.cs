@@ -1,0 +1,59 @@
+// Stand-in for the Unity engine: MonoBehaviour, its coroutine API and message lookup by name.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine {
+    public class MonoBehaviour : Behaviour {
+        [NonSerialized] internal bool m_Awoken, m_On, m_Started, m_StartQueued;
+
+        public Coroutine StartCoroutine(IEnumerator routine) {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (m_Destroyed || !m_GameObject.activeInHierarchy) {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                return null;
+            }
+            return Coroutines.Start(this, routine);
+        }
+        public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
+        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
+        public void StopAllCoroutines() { Coroutines.StopAll(this); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+
+    /// <summary>Finds Unity's messages (Awake, Update, ...) by name on a type and its bases, at any access level.</summary>
+    static class Messages {
+        static readonly Dictionary<(Type, string), MethodInfo> s_Cache = new Dictionary<(Type, string), MethodInfo>();
+        const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        static MethodInfo Find(Type type, string name) {
+            if (s_Cache.TryGetValue((type, name), out MethodInfo found)) return found;
+            for (Type t = type; t != null && t != typeof(Object); t = t.BaseType) {
+                foreach (MethodInfo m in t.GetMethods(Flags)) {
+                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (ps.Length == 0 || (ps.Length == 1 && ps[0].ParameterType == typeof(bool))) { found = m; break; }
+                }
+                if (found != null) break;
+            }
+            s_Cache[(type, name)] = found;
+            return found;
+        }
+
+        internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
+
+        /// <summary>Calls the message if the behaviour has it; exceptions are logged, as Unity does.</summary>
+        internal static object Send(MonoBehaviour mb, string name, bool arg = false) {
+            MethodInfo m = Find(mb.GetType(), name);
+            if (m == null) return null;
+            try {
+                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { arg });
+            } catch (TargetInvocationException e) {
+                Debug.LogException(e.InnerException ?? e);
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,157 @@
+// Stand-in for the Unity engine: 2D colliders and Physics2D queries (point/ray casts, polygon overlap).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    public class Collider2D : Behaviour {
+        internal static readonly List<Collider2D> s_All = new List<Collider2D>();
+        public bool isTrigger { get; set; }
+
+        internal override void OnAttached() { s_All.Add(this); }
+        internal override void OnDetached() { s_All.Remove(this); }
+
+        /// <summary>The outline in world space (x, y); empty when the collider has no shape.</summary>
+        internal virtual Vector2[] WorldShape() { return new Vector2[0]; }
+        internal bool InSimulation { get { return !m_Destroyed && enabled && m_GameObject.activeInHierarchy; } }
+    }
+
+    public sealed class PolygonCollider2D : Collider2D {
+        Vector2[] m_Points = new Vector2[0];
+        /// <summary>The outline in local space.</summary>
+        public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
+        internal override Vector2[] WorldShape() {
+            var w = new Vector2[m_Points.Length];
+            Transform t = transform;
+            for (int i = 0; i < w.Length; i++) w[i] = t.TransformPoint(m_Points[i]);
+            return w;
+        }
+    }
+
+    public struct RaycastHit2D {
+        Collider2D m_Collider;
+        internal RaycastHit2D(Collider2D collider, Vector2 point, float distance) { m_Collider = collider; this.point = point; this.distance = distance; }
+        public Collider2D collider { get { return m_Collider; } }
+        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
+        public Vector2 point { get; set; }
+        public float distance { get; set; }
+        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
+    }
+
+    public struct ContactFilter2D {
+        public bool useTriggers;
+        public bool useLayerMask;
+        public bool useDepth;
+        public LayerMask layerMask;
+        public float minDepth;
+        public float maxDepth;
+        public void SetLayerMask(LayerMask layerMask) { this.layerMask = layerMask; useLayerMask = true; }
+        public void SetDepth(float minDepth, float maxDepth) { this.minDepth = minDepth; this.maxDepth = maxDepth; useDepth = true; }
+    }
+
+    public static class Physics2D {
+        public const int DefaultRaycastLayers = -5;
+        public static bool queriesHitTriggers { get; set; } = true;
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) {
+            return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers, float.NegativeInfinity, float.PositiveInfinity);
+        }
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth) {
+            return Raycast(origin, direction, distance, layerMask, minDepth, float.PositiveInfinity);
+        }
+
+        /// <summary>A zero direction is a point query answered by the front-most (lowest z) collider; otherwise the nearest along the ray.</summary>
+        static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth) {
+            bool point = direction.sqrMagnitude == 0f;
+            Vector2 dir = direction.normalized;
+            RaycastHit2D best = default;
+            float bestZ = float.PositiveInfinity;
+            foreach (Collider2D c in Candidates()) {
+                if ((layerMask & (1 << c.m_GameObject.m_Layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                float z = c.transform.position.z;
+                if (z < minDepth || z > maxDepth) continue;
+                Vector2[] poly = c.WorldShape();
+                float d;
+                if (Geometry.Contains(poly, origin)) d = 0f;
+                else if (point || !Geometry.RayDistance(poly, origin, dir, out d) || d > distance) continue;
+                if (best.collider == null || d < best.distance || (d == best.distance && z < bestZ)) {
+                    best = new RaycastHit2D(c, origin + dir * d, d);
+                    bestZ = z;
+                }
+            }
+            return best;
+        }
+
+        /// <summary>Colliders overlapping the collider's polygon that pass the filter (triggers, layer mask, depth); returns how many were written.</summary>
+        public static int OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Collider2D[] results) {
+            if (collider == null || !collider.InSimulation) return 0;
+            Vector2[] shape = collider.WorldShape();
+            int n = 0;
+            foreach (Collider2D c in Candidates()) {
+                if (n >= results.Length) break;
+                if (c == collider) continue;
+                if (!contactFilter.useTriggers && c.isTrigger) continue;
+                if (contactFilter.useLayerMask && (contactFilter.layerMask & (1 << c.m_GameObject.m_Layer)) == 0) continue;
+                if (contactFilter.useDepth) {
+                    float z = c.transform.position.z;
+                    if (z < contactFilter.minDepth || z > contactFilter.maxDepth) continue;
+                }
+                if (Geometry.Overlap(shape, c.WorldShape())) results[n++] = c;
+            }
+            return n;
+        }
+
+        static List<Collider2D> Candidates() { return Collider2D.s_All.FindAll(c => c.InSimulation); }
+    }
+
+    /// <summary>Polygon tests used by the 2D queries; edges and corners count as inside.</summary>
+    static class Geometry {
+        internal static bool Contains(Vector2[] poly, Vector2 p) {
+            int n = poly.Length;
+            if (n < 3) return false;
+            bool inside = false;
+            for (int i = 0, j = n - 1; i < n; j = i++) {
+                Vector2 a = poly[i], b = poly[j];
+                if (OnSegment(a, b, p)) return true;
+                if ((a.y > p.y) != (b.y > p.y) && p.x < (b.x - a.x) * (p.y - a.y) / (b.y - a.y) + a.x) inside = !inside;
+            }
+            return inside;
+        }
+
+        static float Cross(Vector2 o, Vector2 a, Vector2 b) { return (a.x - o.x) * (b.y - o.y) - (a.y - o.y) * (b.x - o.x); }
+        const float Eps = 1e-6f;
+
+        static bool OnSegment(Vector2 a, Vector2 b, Vector2 p) {
+            return Math.Abs(Cross(a, b, p)) <= Eps * Math.Max(1f, (b - a).magnitude)
+                && p.x >= Math.Min(a.x, b.x) - Eps && p.x <= Math.Max(a.x, b.x) + Eps && p.y >= Math.Min(a.y, b.y) - Eps && p.y <= Math.Max(a.y, b.y) + Eps;
+        }
+
+        static bool SegmentsIntersect(Vector2 a, Vector2 b, Vector2 c, Vector2 d) {
+            float d1 = Cross(c, d, a), d2 = Cross(c, d, b), d3 = Cross(a, b, c), d4 = Cross(a, b, d);
+            if (((d1 > 0 && d2 < 0) || (d1 < 0 && d2 > 0)) && ((d3 > 0 && d4 < 0) || (d3 < 0 && d4 > 0))) return true;
+            return OnSegment(c, d, a) || OnSegment(c, d, b) || OnSegment(a, b, c) || OnSegment(a, b, d);
+        }
+
+        internal static bool Overlap(Vector2[] p, Vector2[] q) {
+            if (p.Length < 3 || q.Length < 3) return false;
+            for (int i = 0; i < p.Length; i++)
+                for (int j = 0; j < q.Length; j++)
+                    if (SegmentsIntersect(p[i], p[(i + 1) % p.Length], q[j], q[(j + 1) % q.Length])) return true;
+            return Contains(q, p[0]) || Contains(p, q[0]);
+        }
+
+        /// <summary>Distance along the ray to the nearest edge.</summary>
+        internal static bool RayDistance(Vector2[] poly, Vector2 o, Vector2 dir, out float distance) {
+            distance = float.PositiveInfinity;
+            if (poly.Length < 3) return false;
+            for (int i = 0; i < poly.Length; i++) {
+                Vector2 a = poly[i], e = poly[(i + 1) % poly.Length] - a;
+                float den = dir.x * e.y - dir.y * e.x;
+                if (Math.Abs(den) < 1e-12f) continue;
+                Vector2 ao = a - o;
+                float t = (ao.x * e.y - ao.y * e.x) / den, u = (ao.x * dir.y - ao.y * dir.x) / den;
+                if (t >= 0f && u >= 0f && u <= 1f && t < distance) distance = t;
+            }
+            return !float.IsPositiveInfinity(distance);
+        }
+    }
+}

@@ -1,0 +1,254 @@
+// Stand-in for the Unity engine: the frame loop (the host's hook), Time and the world of GameObjects.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+    public static class Time {
+        static float s_TimeScale = 1f;
+        public static float deltaTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float time { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float realtimeSinceStartup { get { return unscaledTime; } }
+        public static float timeSinceLevelLoad { get { return time; } }
+        public static int frameCount { get; internal set; }
+        public static float timeScale {
+            get { return s_TimeScale; }
+            set { if (value < 0f) throw new ArgumentException("Time.timeScale can't be negative"); s_TimeScale = value; }
+        }
+        internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0f; frameCount = 0; s_TimeScale = 1f; }
+    }
+
+    /// <summary>The host's hook: runs frames and restarts the program.</summary>
+    public static class PlayerLoop {
+        /// <summary>One frame: Start for new behaviours, Update, coroutines, LateUpdate, end-of-frame coroutines, pending destroys.</summary>
+        public static void Frame(float deltaTime) {
+            if (deltaTime < 0f) throw new ArgumentException("deltaTime can't be negative");
+            bool first = Time.frameCount == 0;
+            Time.frameCount++;
+            Time.unscaledDeltaTime = deltaTime;
+            Time.deltaTime = deltaTime * Time.timeScale;
+            Time.unscaledTime += deltaTime;
+            Time.time += Time.deltaTime;
+            Input.BeginFrame();
+            if (first) World.SendToAll("OnApplicationFocus", true);
+            World.RunStarts();
+            World.SendToStarted("Update");
+            Coroutines.Run(false);
+            World.SendToStarted("LateUpdate");
+            Coroutines.Run(true);
+            World.RunDestroys();
+            Input.EndFrame();
+        }
+
+        /// <summary>A fresh program start: every object gone at once (no callbacks), engine statics cleared, PlayerPrefs reloaded from its file.</summary>
+        public static void Reset() {
+            World.Clear();
+            Coroutines.Clear();
+            Time.Reset();
+            Input.Reset();
+            Screen.Reset();
+            Application.Reset();
+            Physics2D.queriesHitTriggers = true;
+            Random.InitState(Environment.TickCount);
+            PlayerPrefs.Load();
+        }
+    }
+
+    /// <summary>The one world: root transforms, behaviours in creation order, lifecycle and destruction.</summary>
+    static class World {
+        internal static readonly List<Transform> s_Roots = new List<Transform>();
+        static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
+        static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
+        static readonly List<KeyValuePair<Object, float>> s_Pending = new List<KeyValuePair<Object, float>>();
+
+        internal static void Attach(GameObject go, Component c) {
+            c.m_GameObject = go;
+            if (c is Transform t) {
+                go.m_Transform = t;
+                go.m_Components.Insert(0, t);
+                s_Roots.Add(t);
+            } else go.m_Components.Add(c);
+            if (c is MonoBehaviour mb) s_Behaviours.Add(mb);
+            c.OnAttached();
+        }
+
+        internal static Component AddComponent(GameObject go, Type type) {
+            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
+                Debug.LogError("AddComponent asking for invalid type " + type);
+                return null;
+            }
+            if (typeof(Transform).IsAssignableFrom(type)) {
+                if (type == typeof(RectTransform) && !(go.m_Transform is RectTransform)) go.m_Transform.ReplaceWith(new RectTransform());
+                return go.m_Transform;
+            }
+            if (Attribute.IsDefined(type, typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null) {
+                Debug.LogWarning("Can't add component '" + type.Name + "' to " + go.name + " because such a component is already added to the game object!");
+                return null;
+            }
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                    if (req != null && (go.GetComponent(req) == null || (req == typeof(RectTransform) && !(go.m_Transform is RectTransform))))
+                        AddComponent(go, req);
+            var c = (Component)Activator.CreateInstance(type, true);
+            Attach(go, c);
+            if (c is MonoBehaviour mb && go.activeInHierarchy) Refresh(mb);
+            return c;
+        }
+
+        /// <summary>Brings a behaviour's Awake/OnEnable/OnDisable state in line with its object.</summary>
+        internal static void Refresh(MonoBehaviour mb) {
+            if (mb.m_Destroyed || mb.m_Dying) return;
+            GameObject go = mb.m_GameObject;
+            if (!mb.m_Awoken && go.activeInHierarchy) {
+                mb.m_Awoken = true;
+                Messages.Send(mb, "Awake");
+                if (mb.m_Destroyed || mb.m_Dying) return;
+            }
+            bool on = mb.m_Awoken && mb.enabled && go.activeInHierarchy && !go.m_Dying;
+            if (on == mb.m_On) return;
+            mb.m_On = on;
+            if (on) {
+                if (!mb.m_Started && !mb.m_StartQueued) { mb.m_StartQueued = true; s_StartQueue.Add(mb); }
+                Messages.Send(mb, "OnEnable");
+            } else {
+                if (!go.activeInHierarchy) Coroutines.StopAll(mb);
+                Messages.Send(mb, "OnDisable");
+            }
+        }
+
+        /// <summary>Refreshes every behaviour under the object whose active state in the hierarchy has changed.</summary>
+        internal static void RefreshHierarchy(GameObject root) {
+            var list = new List<MonoBehaviour>();
+            Collect(root.m_Transform, list, true);
+            foreach (MonoBehaviour mb in list) Refresh(mb);
+        }
+
+        static void Collect(Transform t, List<MonoBehaviour> list, bool isRoot) {
+            if (!isRoot && !t.m_GameObject.m_ActiveSelf) return;
+            foreach (Component c in t.m_GameObject.m_Components) if (c is MonoBehaviour mb) list.Add(mb);
+            foreach (Transform child in t.m_Children.ToArray()) Collect(child, list, false);
+        }
+
+        internal static void SendToAll(string message, bool arg) {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray()) if (mb.m_On && !mb.m_Destroyed) Messages.Send(mb, message, arg);
+        }
+
+        internal static void RunStarts() {
+            while (s_StartQueue.Count > 0) {
+                MonoBehaviour[] batch = s_StartQueue.ToArray();
+                s_StartQueue.Clear();
+                foreach (MonoBehaviour mb in batch) {
+                    mb.m_StartQueued = false;
+                    if (mb.m_Destroyed || mb.m_Started || !mb.m_On) continue;
+                    mb.m_Started = true;
+                    if (Messages.Send(mb, "Start") is System.Collections.IEnumerator routine && mb.isActiveAndEnabled) mb.StartCoroutine(routine);
+                }
+            }
+        }
+
+        internal static void SendToStarted(string message) {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                if (mb.m_On && mb.m_Started && !mb.m_Destroyed && Messages.Has(mb, message)) Messages.Send(mb, message);
+        }
+
+        internal static void ScheduleDestroy(Object obj, float delay) {
+            if (ReferenceEquals(obj, null) || obj.m_Destroyed) return;
+            if (obj is Transform) {
+                Debug.LogError("Destroying the Transform component of '" + obj.name + "' is not permitted. Destroy the GameObject instead.");
+                return;
+            }
+            foreach (var p in s_Pending) if (ReferenceEquals(p.Key, obj)) return;
+            s_Pending.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, delay)));
+        }
+
+        internal static void RunDestroys() {
+            for (int guard = 0; guard < 100; guard++) {
+                var due = s_Pending.FindAll(p => p.Value <= Time.time);
+                if (due.Count == 0) return;
+                s_Pending.RemoveAll(p => p.Value <= Time.time);
+                foreach (var p in due) DestroyNow(p.Key);
+            }
+        }
+
+        /// <summary>Destroys at once: OnDisable, then OnDestroy for awoken behaviours, then the objects become null.</summary>
+        internal static void DestroyNow(Object obj) {
+            if (ReferenceEquals(obj, null) || obj.m_Destroyed || obj.m_Dying) return;
+            if (obj is Transform) { ScheduleDestroy(obj, 0f); return; }
+            if (obj is GameObject go) {
+                var gos = new List<GameObject>();
+                foreach (Transform t in go.m_Transform.SelfAndDescendants()) { gos.Add(t.m_GameObject); t.m_GameObject.m_Dying = true; }
+                var mbs = new List<MonoBehaviour>();
+                foreach (GameObject g in gos) foreach (Component c in g.m_Components) if (c is MonoBehaviour mb) mbs.Add(mb);
+                foreach (MonoBehaviour mb in mbs) TurnOff(mb);
+                foreach (MonoBehaviour mb in mbs) if (mb.m_Awoken) Messages.Send(mb, "OnDestroy");
+                go.m_Transform.Unlink();
+                foreach (GameObject g in gos) {
+                    g.m_Destroyed = true;
+                    foreach (Component c in g.m_Components) Remove(c);
+                }
+            } else if (obj is Component comp) {
+                comp.m_Dying = true;
+                if (comp is MonoBehaviour mb) {
+                    TurnOff(mb);
+                    if (mb.m_Awoken) Messages.Send(mb, "OnDestroy");
+                }
+                comp.m_GameObject.m_Components.Remove(comp);
+                Remove(comp);
+            } else obj.m_Destroyed = true;
+        }
+
+        static void TurnOff(MonoBehaviour mb) {
+            mb.m_Dying = true;
+            Coroutines.StopAll(mb);
+            if (!mb.m_On) return;
+            mb.m_On = false;
+            Messages.Send(mb, "OnDisable");
+        }
+
+        static void Remove(Component c) {
+            c.m_Destroyed = true;
+            c.OnDetached();
+            if (c is MonoBehaviour mb) { s_Behaviours.Remove(mb); Coroutines.StopAll(mb); }
+        }
+
+        /// <summary>Game objects in hierarchy order; inactive subtrees skipped unless includeInactive.</summary>
+        internal static IEnumerable<GameObject> AllGameObjects(bool includeInactive) {
+            foreach (Transform root in s_Roots.ToArray())
+                foreach (Transform t in root.SelfAndDescendants(includeInactive))
+                    if (!t.m_Destroyed) yield return t.m_GameObject;
+        }
+
+        internal static IEnumerable<Object> Enumerate(Type type, bool includeInactive) {
+            foreach (GameObject go in AllGameObjects(includeInactive)) {
+                if (type.IsInstanceOfType(go)) yield return go;
+                foreach (Component c in go.m_Components.ToArray()) if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
+            }
+        }
+
+        internal static IEnumerable<Component> InChildren(GameObject go, Type type, bool includeInactive) {
+            if (!includeInactive && !go.activeInHierarchy) yield break;
+            foreach (Transform t in go.m_Transform.SelfAndDescendants(includeInactive))
+                foreach (Component c in t.m_GameObject.m_Components.ToArray()) if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
+        }
+
+        internal static IEnumerable<Component> InParent(GameObject go, Type type, bool includeInactive) {
+            for (Transform t = go.m_Transform; t != null; t = t.m_Parent) {
+                if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
+                foreach (Component c in t.m_GameObject.m_Components.ToArray()) if (!c.m_Destroyed && type.IsInstanceOfType(c)) yield return c;
+            }
+        }
+
+        /// <summary>Everything gone at once, without callbacks.</summary>
+        internal static void Clear() {
+            foreach (GameObject go in AllGameObjects(true)) {
+                go.m_Destroyed = true;
+                foreach (Component c in go.m_Components) { c.m_Destroyed = true; c.OnDetached(); }
+            }
+            s_Roots.Clear();
+            s_Behaviours.Clear();
+            s_StartQueue.Clear();
+            s_Pending.Clear();
+        }
+    }
+}

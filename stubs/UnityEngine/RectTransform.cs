@@ -1,0 +1,63 @@
+// Stand-in for the Unity engine: RectTransform (anchors, size, pivot) for UI layout.
+using System;
+
+namespace UnityEngine {
+    /// <summary>The local position follows the anchors in the parent's rect; rect is sized by the anchors and sizeDelta.</summary>
+    public sealed class RectTransform : Transform {
+        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+        Vector2 m_AnchoredPosition;
+        Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+        internal RectTransform() { }
+
+        Rect ParentRect { get { return m_Parent is RectTransform p ? p.rect : new Rect(0f, 0f, 0f, 0f); } }
+        Vector2 AnchorReference {
+            get {
+                Rect pr = ParentRect;
+                Vector2 min = pr.min + Vector2.Scale(pr.size, m_AnchorMin), max = pr.min + Vector2.Scale(pr.size, m_AnchorMax);
+                return min + Vector2.Scale(max - min, m_Pivot);
+            }
+        }
+
+        internal override Vector3 GetLocalPosition() { Vector2 p = AnchorReference + m_AnchoredPosition; return new Vector3(p.x, p.y, m_LocalPosition.z); }
+        internal override void SetLocalPosition(Vector3 value) { m_AnchoredPosition = (Vector2)value - AnchorReference; m_LocalPosition = new Vector3(0f, 0f, value.z); }
+
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+
+        /// <summary>The rect in local space: the anchored part of the parent's rect plus sizeDelta, placed by the pivot.</summary>
+        public Rect rect {
+            get {
+                Vector2 size = Vector2.Scale(ParentRect.size, m_AnchorMax - m_AnchorMin) + m_SizeDelta;
+                return new Rect(-Vector2.Scale(m_Pivot, size), size);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size) {
+            int i = (int)axis;
+            Vector2 sd = m_SizeDelta;
+            sd[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
+            m_SizeDelta = sd;
+        }
+        public enum Axis { Horizontal, Vertical }
+
+        /// <summary>World corners: bottom-left, top-left, top-right, bottom-right.</summary>
+        public void GetWorldCorners(Vector3[] fourCornersArray) {
+            if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements."); return; }
+            GetLocalCorners(fourCornersArray);
+            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
+        }
+        public void GetLocalCorners(Vector3[] fourCornersArray) {
+            Rect r = rect;
+            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
+            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
+            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
+            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
+        }
+    }
+}

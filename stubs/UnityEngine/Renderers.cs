@@ -1,0 +1,128 @@
+// Stand-in for the Unity engine: renderers, sprites, textures, meshes, particles and audio as plain holders.
+using System;
+
+namespace UnityEngine {
+    public class Renderer : Component {
+        public bool enabled { get; set; } = true;
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingOrder { get; set; }
+        public bool isVisible { get { return enabled && m_GameObject.activeInHierarchy; } }
+    }
+
+    public sealed class SpriteRenderer : Renderer {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+    }
+
+    public class Texture : Object {
+        public virtual int width { get; set; }
+        public virtual int height { get; set; }
+    }
+
+    public sealed class Texture2D : Texture {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+    }
+
+    /// <summary>A sprite: a rect of a texture with a pivot; bounds are in units (pixels / pixelsPerUnit).</summary>
+    public sealed class Sprite : Object {
+        Texture2D m_Texture;
+        Rect m_Rect;
+        Vector2 m_Pivot;
+        float m_PixelsPerUnit;
+        Sprite() { }
+
+        /// <summary>pivot is relative to the rect (0..1).</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) {
+            if (texture == null) throw new ArgumentNullException(nameof(texture));
+            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit };
+        }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+
+        public Texture2D texture { get { return m_Texture; } }
+        public Rect rect { get { return m_Rect; } }
+        public Rect textureRect { get { return m_Rect; } }
+        /// <summary>The pivot in pixels from the rect's bottom-left.</summary>
+        public Vector2 pivot { get { return m_Pivot; } }
+        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
+        public Bounds bounds {
+            get {
+                Vector2 size = m_Rect.size / m_PixelsPerUnit, center = (m_Rect.size / 2f - m_Pivot) / m_PixelsPerUnit;
+                return new Bounds(center, new Vector3(size.x, size.y, 0.2f));
+            }
+        }
+    }
+
+    public sealed class Mesh : Object {
+        Vector3[] m_Vertices = new Vector3[0];
+        public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
+        public int vertexCount { get { return m_Vertices.Length; } }
+    }
+
+    /// <summary>Particles are not simulated; Play/Stop and the duration/lifetime settings give honest isPlaying/isEmitting.</summary>
+    public sealed class ParticleSystem : Component {
+        float m_Duration = 5f, m_StartLifetime = 5f, m_RateOverTime = 10f;
+        bool m_Loop = true;
+        [NonSerialized] bool m_Playing;
+        [NonSerialized] float m_PlayTime, m_StopTime = float.PositiveInfinity;
+
+        public uint randomSeed { get; set; }
+        public MainModule main { get { return new MainModule(this); } }
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+
+        float EmitEnd { get { return Math.Min(m_StopTime, m_Loop ? float.PositiveInfinity : m_PlayTime + m_Duration); } }
+        public bool isEmitting { get { return m_Playing && Time.time < EmitEnd; } }
+        public bool isPlaying { get { return m_Playing && Time.time < EmitEnd + m_StartLifetime; } }
+        public bool isStopped { get { return !isPlaying; } }
+
+        public void Play() {
+            if (isEmitting) return;
+            m_Playing = true;
+            m_PlayTime = Time.time;
+            m_StopTime = float.PositiveInfinity;
+        }
+        public void Stop() { if (isEmitting) m_StopTime = Time.time; }
+
+        public struct MainModule {
+            readonly ParticleSystem m_PS;
+            internal MainModule(ParticleSystem ps) { m_PS = ps; }
+            public float duration { get { return m_PS.m_Duration; } set { m_PS.m_Duration = value; } }
+            public bool loop { get { return m_PS.m_Loop; } set { m_PS.m_Loop = value; } }
+            public float startLifetimeMultiplier { get { return m_PS.m_StartLifetime; } set { m_PS.m_StartLifetime = value; } }
+        }
+
+        public struct EmissionModule {
+            readonly ParticleSystem m_PS;
+            internal EmissionModule(ParticleSystem ps) { m_PS = ps; }
+            public MinMaxCurve rateOverTime { get { return new MinMaxCurve(m_PS.m_RateOverTime); } set { m_PS.m_RateOverTime = value.constant; } }
+        }
+
+        public struct MinMaxCurve {
+            public MinMaxCurve(float constant) { this.constant = constant; }
+            public float constant { get; set; }
+            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
+        }
+    }
+
+    public sealed class AudioClip : Object {
+        float m_Length;
+        /// <summary>A silent clip of the given length (lengthSamples / frequency seconds).</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
+            return new AudioClip { name = name, m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        }
+        public float length { get { return m_Length; } }
+    }
+
+    /// <summary>Nothing is heard; isPlaying follows the clip's length in real time.</summary>
+    public sealed class AudioSource : Behaviour {
+        [NonSerialized] float m_Start = float.NegativeInfinity;
+        [NonSerialized] bool m_Playing;
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool isPlaying { get { return m_Playing && clip != null && (loop || Time.unscaledTime < m_Start + clip.length); } }
+        public void Play() { m_Playing = true; m_Start = Time.unscaledTime; }
+        public void Stop() { m_Playing = false; }
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for the Unity engine: UI behaviours and graphics (Graphic, Image, Text, CanvasScaler) as plain holders.
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems {
+    /// <summary>Base of the UI components; its messages are virtual, as in Unity.</summary>
+    public abstract class UIBehaviour : MonoBehaviour {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+}
+
+namespace UnityEngine.UI {
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : EventSystems.UIBehaviour {
+        [SerializeField] Color m_Color = Color.white;
+        public virtual Color color { get { return m_Color; } set { m_Color = value; } }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+    }
+
+    public abstract class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+        [SerializeField] float m_FillAmount = 1f;
+    }
+
+    public class Text : MaskableGraphic {
+        [SerializeField] string m_Text = "";
+        public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class CanvasScaler : EventSystems.UIBehaviour {
+        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+    }
+}
