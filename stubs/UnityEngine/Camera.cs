@@ -5,10 +5,10 @@ namespace UnityEngine {
     /// <summary>An orthographic camera: screen pixels map to the view of height 2*orthographicSize around its position.</summary>
     public sealed class Camera : Behaviour {
         static readonly List<Camera> s_All = new List<Camera>();
-        public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; } = true;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public float depth { get; set; }
+        [field: SerializeField] public float orthographicSize { get; set; } = 5f;
+        [field: SerializeField] public bool orthographic { get; set; } = true;
+        [field: SerializeField] public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
+        [field: SerializeField] public float depth { get; set; }
 
         internal override void OnAttached() { s_All.Add(this); }
         internal override void OnDetached() { s_All.Remove(this); }

@@ -6,10 +6,9 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine {
-    /// <summary>Copies a hierarchy field by field; references into the copied hierarchy are remapped to the copies.</summary>
+    /// <summary>Copies a hierarchy: each component gets what Unity serializes (public and [SerializeField] fields); references into the copied hierarchy are remapped to the copies.</summary>
     static class Cloner {
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
-        static readonly object Skip = new object();
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays, bool keepWorld,
                                      bool place = false, Vector3 position = default, Quaternion rotation = default) {
@@ -66,40 +65,43 @@ namespace UnityEngine {
             var list = new List<FieldInfo>();
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsLiteral) list.Add(f);
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && Serializable(f.FieldType)) list.Add(f);
             return s_Fields[type] = list.ToArray();
         }
 
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth = 0) {
-            foreach (FieldInfo f in Fields(src.GetType())) {
-                object v = CopyValue(f.GetValue(src), map, depth);
-                if (!ReferenceEquals(v, Skip)) f.SetValue(dst, v);
-            }
+            foreach (FieldInfo f in Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), map, depth));
         }
 
-        /// <summary>Unity objects remapped, lists/arrays and [Serializable] classes copied, anything else not serialized is skipped.</summary>
+        /// <summary>What Unity can serialize: values, strings, Unity objects, [Serializable] classes, and arrays/lists of them.</summary>
+        static bool Serializable(Type t) {
+            if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System");
+        }
+
+        /// <summary>Unity objects remapped into the copy; lists, arrays and [Serializable] classes copied anew.</summary>
         static object CopyValue(object v, Dictionary<Object, Object> map, int depth) {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out Object copy) ? copy : o;
             Type type = v.GetType();
             if (type.IsValueType || v is string) return v;
-            if (depth > 10) return Skip;
+            if (depth > 10) return null;
             if (v is Array arr) {
                 Array a = Array.CreateInstance(type.GetElementType(), arr.Length);
-                for (int i = 0; i < arr.Length; i++) { object e = CopyValue(arr.GetValue(i), map, depth + 1); if (!ReferenceEquals(e, Skip)) a.SetValue(e, i); }
+                for (int i = 0; i < arr.Length; i++) a.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return a;
             }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
-                var list = (IList)Activator.CreateInstance(type);
-                foreach (object item in (IList)v) { object e = CopyValue(item, map, depth + 1); list.Add(ReferenceEquals(e, Skip) ? null : e); }
-                return list;
+            if (v is IList list) {
+                var l = (IList)Activator.CreateInstance(type);
+                foreach (object item in list) l.Add(CopyValue(item, map, depth + 1));
+                return l;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && !(type.Namespace ?? "").StartsWith("System")) {
-                object copy = Create(type);
-                CopyFields(v, copy, map, depth + 1);
-                return copy;
-            }
-            return Skip;
+            object c = Create(type);
+            CopyFields(v, c, map, depth + 1);
+            return c;
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
     public class Collider2D : Behaviour {
         internal static readonly List<Collider2D> s_All = new List<Collider2D>();
-        public bool isTrigger { get; set; }
+        [field: SerializeField] public bool isTrigger { get; set; }
 
         internal override void OnAttached() { s_All.Add(this); }
         internal override void OnDetached() { s_All.Remove(this); }
@@ -16,7 +16,7 @@ namespace UnityEngine {
     }
 
     public sealed class PolygonCollider2D : Collider2D {
-        Vector2[] m_Points = new Vector2[0];
+        [SerializeField] Vector2[] m_Points = new Vector2[0];
         /// <summary>The outline in local space.</summary>
         public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
         internal override Vector2[] WorldShape() {

@@ -4,11 +4,11 @@ using System;
 namespace UnityEngine {
     /// <summary>The local position follows the anchors in the parent's rect; rect is sized by the anchors and sizeDelta.</summary>
     public sealed class RectTransform : Transform {
-        Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        Vector2 m_AnchoredPosition;
-        Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_AnchoredPosition;
+        [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
         internal RectTransform() { }
 

@@ -3,17 +3,17 @@ using System;
 
 namespace UnityEngine {
     public class Renderer : Component {
-        public bool enabled { get; set; } = true;
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingOrder { get; set; }
+        [field: SerializeField] public bool enabled { get; set; } = true;
+        [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
+        [field: SerializeField] public int sortingOrder { get; set; }
         public bool isVisible { get { return enabled && m_GameObject.activeInHierarchy; } }
     }
 
     public sealed class SpriteRenderer : Renderer {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
+        [field: SerializeField] public Sprite sprite { get; set; }
+        [field: SerializeField] public Color color { get; set; } = Color.white;
+        [field: SerializeField] public bool flipX { get; set; }
+        [field: SerializeField] public bool flipY { get; set; }
     }
 
     public class Texture : Object {
@@ -62,12 +62,12 @@ namespace UnityEngine {
 
     /// <summary>Particles are not simulated; Play/Stop and the duration/lifetime settings give honest isPlaying/isEmitting.</summary>
     public sealed class ParticleSystem : Component {
-        float m_Duration = 5f, m_StartLifetime = 5f, m_RateOverTime = 10f;
-        bool m_Loop = true;
+        [SerializeField] float m_Duration = 5f, m_StartLifetime = 5f, m_RateOverTime = 10f;
+        [SerializeField] bool m_Loop = true;
         [NonSerialized] bool m_Playing;
         [NonSerialized] float m_PlayTime, m_StopTime = float.PositiveInfinity;
 
-        public uint randomSeed { get; set; }
+        [field: SerializeField] public uint randomSeed { get; set; }
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
@@ -118,9 +118,9 @@ namespace UnityEngine {
     public sealed class AudioSource : Behaviour {
         [NonSerialized] float m_Start = float.NegativeInfinity;
         [NonSerialized] bool m_Playing;
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
+        [field: SerializeField] public AudioClip clip { get; set; }
+        [field: SerializeField] public float volume { get; set; } = 1f;
+        [field: SerializeField] public bool loop { get; set; }
         public bool isPlaying { get { return m_Playing && clip != null && (loop || Time.unscaledTime < m_Start + clip.length); } }
         public void Play() { m_Playing = true; m_Start = Time.unscaledTime; }
         public void Stop() { m_Playing = false; }

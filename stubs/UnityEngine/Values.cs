@@ -119,7 +119,7 @@ namespace UnityEngine {
     /// <summary>Keyframed curve: cubic Hermite between keys, clamped outside them.</summary>
     [Serializable]
     public class AnimationCurve {
-        Keyframe[] m_Keys;
+        [SerializeField] Keyframe[] m_Keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public AnimationCurve() : this(new Keyframe[0]) { }
 

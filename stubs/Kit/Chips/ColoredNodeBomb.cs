@@ -7,6 +7,7 @@ using Yurowm.GameCore;
 
 /// <summary>A coloured bomb: when destroyed it hits every chip of its colour.</summary>
 public class ColoredNodeBomb : IChip, IColored, IBomb, IDestroyable, INeedToBeSetup {
+    [UnityEngine.SerializeField]
     ItemColor _color;
     public int score = 10;
 

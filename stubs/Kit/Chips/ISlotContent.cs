@@ -32,18 +32,32 @@ public abstract class ISlotContent : ILiveContent {
     }
 
     public void Hit(HitContext context) {
+        Hit(context, false);
+    }
+
+    /// <summary>The hit; with score, the reward (destroyReward or destroyLayerReward, else 1) goes to the running session.</summary>
+    internal void Hit(HitContext context, bool score) {
         if (destroying) return;
         ILayered layered = this as ILayered;
         if (layered != null && layered.layer > 1) {
             layered.OnChangeLayer(layered.layer - 1);
+            if (score) Score(layered.destroyLayerReward);
             return;
         }
         destroying = true;
         this.context = context;
         OnStartDestroying();
         Project.onSlotContentPrepareToDestroy.Invoke(this);
+        IDestroyable destroyable = this as IDestroyable;
+        if (score) Score(destroyable != null ? destroyable.destroyReward : 1);
         if (SessionInfo.current != null) SessionInfo.current.CheckTargets(this);
         StartCoroutine(DestroyingRoutine());
+    }
+
+    void Score(int reward) {
+        if (SessionInfo.current == null || !SessionInfo.current.isPlaying) return;
+        SessionInfo.current.AddScorePoint(reward);
+        ScoreEffect.ShowScore(transform.position, reward, colored != null ? colored.color : ItemColor.Unknown, 1, null);
     }
 
     /// <summary>Called when the content starts being destroyed.</summary>

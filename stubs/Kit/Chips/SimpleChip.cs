@@ -4,6 +4,7 @@ using Yurowm.GameCore;
 
 /// <summary>An ordinary chip of one colour (the prefab's, or the design's color attribute).</summary>
 public class SimpleChip : IChip, IColored, INeedToBeSetup {
+    [UnityEngine.SerializeField]
     ItemColor _color;
 
     public ItemColor color {

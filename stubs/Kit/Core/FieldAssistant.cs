@@ -34,10 +34,7 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
     /// <summary>Makes the field of the session: the rule's OnFieldIsPrepared, slots and neighbours, the design's (or saved) contents, random chips in empty slots, OnFieldIsCreated.</summary>
     internal void CreateField(SessionInfo session) {
         this.session = session;
-        if (!sceneFolder) {
-            sceneFolder = new GameObject("Field").transform;
-            sceneFolder.SetParent(transform, false);
-        }
+        MakeFolder();
         LevelDesign design = session.design;
         physic = IChipPhysic.Create(design.physic);
         settings = design.slots.ToDictionary(s => s.position);
@@ -93,6 +90,13 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
 
         if (GameCamera.main) GameCamera.main.OnScreenResize();
         session.rule.OnFieldIsCreated();
+    }
+
+    /// <summary>Makes sceneFolder (a child) when it is missing.</summary>
+    internal void MakeFolder() {
+        if (sceneFolder) return;
+        sceneFolder = new GameObject("Field").transform;
+        sceneFolder.SetParent(transform, false);
     }
 
     /// <summary>Kills every content of the field and the session's rule, and removes everything under sceneFolder.</summary>
@@ -235,10 +239,8 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
                 chips[i] = chips[j];
                 chips[j] = t;
             }
-            for (int i = 0; i < slots.Count; i++) {
-                slots[i].chip = chips[i];
+            for (int i = 0; i < slots.Count; i++)
                 slots[i].Place(chips[i]);
-            }
             if (session.rule.IsThereAnyMoves() && !session.rule.IsThereAnySolutions()) break;
         }
         yield return Settle();

@@ -33,7 +33,7 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         LevelDesign design = session.design;
         session.rule = Content.Emit(design.type);
         if (!session.rule) throw new System.InvalidOperationException("Level " + design.number + ": no rule prefab " + design.ruleName);
-        if (!FieldAssistant.main.sceneFolder) FieldAssistant.main.sceneFolder = new GameObject("Field").transform;
+        FieldAssistant.main.MakeFolder();
         session.rule.transform.SetParent(FieldAssistant.main.sceneFolder, false);
 
         bool resumed = session.goals != null;
@@ -75,7 +75,9 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         bool down = Input.GetMouseButtonDown(0);
         bool press = Input.GetMouseButton(0);
         if (!touching && !(down && session.rule.GetMode() == PlayingMode.Wait)) return;
-        Vector2 point = GameCamera.camera.ScreenToWorldPoint(Input.mousePosition);
+        Camera camera = GameCamera.camera;
+        if (!camera) return;
+        Vector2 point = camera.ScreenToWorldPoint(Input.mousePosition);
         if (down && !touching) {
             if (Slot.interactive != null) {
                 Slot slot = FieldAssistant.main.SlotAt(point);

@@ -68,15 +68,7 @@ public class Slot : MonoBehaviour {
     /// <summary>Hits the top content and adds its reward to the score (a layer reward for a layer lost).</summary>
     public void HitAndScore(HitContext context = null) {
         ISlotContent content = GetCurrentContent();
-        if (!content || content.destroying) return;
-        ILayered layered = content as ILayered;
-        IDestroyable destroyable = content as IDestroyable;
-        int reward = layered != null && layered.layer > 1 ? layered.destroyLayerReward
-            : destroyable != null ? destroyable.destroyReward : 1;
-        content.Hit(context);
-        if (SessionInfo.current == null || !SessionInfo.current.isPlaying) return;
-        SessionInfo.current.AddScorePoint(reward);
-        ScoreEffect.ShowScore(transform.position, reward, content.colored != null ? content.colored.color : ItemColor.Unknown, 1, null);
+        if (content) content.Hit(context, true);
     }
 
     /// <summary>Plays the chip's "Press" clip.</summary>

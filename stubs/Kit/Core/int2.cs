@@ -1,5 +1,6 @@
 // Stand-in for the match-three kit's int2: an integer grid position with value equality.
 /// <summary>Integer grid position (x to the right, y up). Equal by value; ToString gives "(x, y)", which Parse reads back.</summary>
+[System.Serializable]
 public class int2 {
     public int x;
     public int y;

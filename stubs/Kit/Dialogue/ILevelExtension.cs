@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// An extension of a level design, emitted from its prefab. In a level file each extension is an
-/// element naming its Content prefab and holding the extension's own data; a dialogue holds its actions, each
-/// element named by the action's class:
+/// element naming its Content prefab and holding the extension's own data; a dialogue holds its
+/// actions, each element named by the action's class:
 /// <code>
 /// &lt;extension prefab="TutorialDialogue"&gt;
 ///   &lt;ActionLimitInteraction slots="2,3;3,3"/&gt;

@@ -21,9 +21,7 @@ public abstract class ILevelGoal {
     }
 
     /// <summary>Counters that show this goal outside the field (level preview, end pages).</summary>
-    public virtual List<TargetCounter> GetPreviewCounters(ILevelGoal goal, LevelDesign design, LevelGoalInfo info, PreviewType type) {
-        throw new System.NotImplementedException();
-    }
+    public abstract List<TargetCounter> GetPreviewCounters(ILevelGoal goal, LevelDesign design, LevelGoalInfo info, PreviewType type);
 
     public virtual void SetInfo(LevelGoalInfo info, SessionInfo session) {
     }

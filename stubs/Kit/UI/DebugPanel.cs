@@ -48,7 +48,6 @@ public class DebugPanel : MonoBehaviour {
             AIPlayer player = (AIPlayer) Activator.CreateInstance(type);
             if (!player.IsSuitableFor(session))
                 continue;
-            Debug.Log("AI: " + type.Name);
             session.rule.StartCoroutine(player.Work(session));
             return true;
         }

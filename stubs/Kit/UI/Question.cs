@@ -61,7 +61,6 @@ public class Question : MonoBehaviour {
             if (wired.Add(button))
                 button.onClick.AddListener(() => OnAnswer(button));
         }
-        Debug.Log("Question: " + title + ": " + question + " [" + string.Join(" | ", answers) + "]");
     }
 
     void OnAnswer(Button button) {

@@ -28,7 +28,6 @@ public class UIAssistant : MonoBehaviourAssistant<UIAssistant> {
                 panel.SetVisible(false);
         page.SetVisible(true);
         currentPage = page;
-        Debug.Log("Page: " + name);
     }
 
     /// <summary>The page shown last; before any ShowPage, the first active page.</summary>

@@ -18,14 +18,14 @@ namespace UnityEngine.UI {
     public abstract class Graphic : EventSystems.UIBehaviour {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get; set; } = true;
+        [field: SerializeField] public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic {
-        public Sprite sprite { get; set; }
+        [field: SerializeField] public Sprite sprite { get; set; }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
         [SerializeField] float m_FillAmount = 1f;
     }
@@ -37,6 +37,6 @@ namespace UnityEngine.UI {
 
     [RequireComponent(typeof(RectTransform))]
     public class CanvasScaler : EventSystems.UIBehaviour {
-        public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
+        [field: SerializeField] public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
     }
 }
