@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Selrerex;
 using Union.Common;
-using Union.Menu;
 using Union.Menu.Proto;
 using Union.Session;
 using Union.Visuals;
@@ -33,7 +32,7 @@ namespace Example
 
             var globals = Root("Globals", Vector3.zero);
             globals.AddComponent<TbGlobals>().TimesToNextFreeCoin = new double[] { 300, 600, 1200 };
-            globals.AddComponent<TbPlatformGlobals>().OptimalFontSize = 36f;
+            globals.AddComponent<TbPlatformGlobals>();
             globals.AddComponent<TbPersistenceGlobals>().TbPurchaserProducts = new[]
             {
                 new TbPersistencePurchaserProduct { ID = "Coins10", Type = TbPersistencePurchaserProduct.ItemTypes.Coins, Number = 10 },
@@ -124,7 +123,7 @@ namespace Example
             gameObject.AddComponent<TbInteractor>().Function = function;
         }
 
-        [Command("debug", "debug text: enters a line of debug input (as in the debug console)")]
+        [Command("debug", "debug text: enters a line in the debug input field")]
         static void DebugCommand(string[] args)
         {
             DebugInputField.LastText = string.Join(" ", args);
@@ -132,7 +131,7 @@ namespace Example
             Console.WriteLine(DebugInputField.LastText == null ? "Debug: taken" : "Debug: " + DebugInputField.LastText);
         }
 
-        [Command("menu", "menu name: the game scene goes to the menu of that name (GameMenu, RulesMenu)")]
+        [Command("menu", "menu name: the game scene goes to that menu (GameMenu, RulesMenu)")]
         static void MenuCommand(string[] args)
         {
             var scene = UnityEngine.Object.FindObjectOfType<SessionScene>();
@@ -143,7 +142,7 @@ namespace Example
             Host.Frame();
         }
 
-        [Command("press", "press name: clicks the UI button of that name (LevelUp, LanguageNext, FullScreenButton, ...)")]
+        [Command("press", "press name: clicks the UI button of that name (LevelUp, LanguageNext, WindowedButton, ...)")]
         static void PressCommand(string[] args)
         {
             var found = GameObject.Find(args[0]);
@@ -166,7 +165,7 @@ namespace Example
             Show(ref shownMenu, "Menu: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Union.Menu.Menu>().Select(m => m.name)));
             var fader = UnityEngine.Object.FindObjectOfType<FaderSprite>();
             if (fader != null)
-                Show(ref shownFader, fader.IsFadedIn ? "Fader: in (screen hidden)" : fader.IsFadedOut ? "Fader: out (scene shown)" : "Fader: fading");
+                Show(ref shownFader, fader.IsFadedIn ? "Fader: in (scene hidden)" : "Fader: out");
             var menu = UnityEngine.Object.FindObjectOfType<TbGameMenu>();
             if (menu != null && menu.RestartText != null)
                 Show(ref shownLevel, menu.RestartText.Text);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: the frame loop (the host's hook), Time and the world of GameObjects.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine {
     public static class Time {
@@ -52,6 +53,54 @@ namespace UnityEngine {
             Physics2D.queriesHitTriggers = true;
             Random.InitState(Environment.TickCount);
             PlayerPrefs.Load();
+            RuntimeInitializers.Run();
+        }
+    }
+
+    /// <summary>The [RuntimeInitializeOnLoadMethod] methods of the assemblies that use the engine, in Unity's load order.</summary>
+    static class RuntimeInitializers {
+        static readonly Dictionary<Assembly, MethodInfo[]> s_Methods = new Dictionary<Assembly, MethodInfo[]>();
+        static readonly RuntimeInitializeLoadType[] s_Order = {
+            RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
+            RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad, RuntimeInitializeLoadType.AfterSceneLoad };
+
+        static bool UsesEngine(Assembly a) {
+            foreach (AssemblyName r in a.GetReferencedAssemblies()) if (r.Name == "UnityEngine") return true;
+            return false;
+        }
+
+        /// <summary>Loaded assemblies and the ones they reference (loaded here, so a game not yet touched counts).</summary>
+        static void Scan() {
+            var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+            var seen = new HashSet<string>();
+            while (queue.Count > 0) {
+                Assembly a = queue.Dequeue();
+                if (a.IsDynamic || !seen.Add(a.FullName)) continue;
+                string n = a.GetName().Name;
+                if (n.StartsWith("System") || n.StartsWith("Microsoft") || n == "netstandard" || n == "mscorlib") continue;
+                if (!s_Methods.ContainsKey(a)) {
+                    var list = new List<MethodInfo>();
+                    if (UsesEngine(a))
+                        foreach (Type t in a.GetTypes())
+                            foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                                if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) && m.GetParameters().Length == 0 && !m.ContainsGenericParameters) list.Add(m);
+                    s_Methods[a] = list.ToArray();
+                }
+                foreach (AssemblyName r in a.GetReferencedAssemblies()) {
+                    if (r.Name.StartsWith("System") || r.Name.StartsWith("Microsoft") || seen.Contains(r.FullName)) continue;
+                    try { queue.Enqueue(Assembly.Load(r)); } catch (Exception) { }
+                }
+            }
+        }
+
+        internal static void Run() {
+            Scan();
+            foreach (RuntimeInitializeLoadType type in s_Order)
+                foreach (MethodInfo[] methods in s_Methods.Values)
+                    foreach (MethodInfo m in methods) {
+                        if (m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>().loadType != type) continue;
+                        try { m.Invoke(null, null); } catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                    }
         }
     }
 

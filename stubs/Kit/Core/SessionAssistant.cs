@@ -4,9 +4,9 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Runs the session: builds it, hands the mouse to the rule in Wait, runs Matching and Gravity,
-/// spends a move per player action (MatchThreeSwapRule.matchDate), shuffles when no move is left,
-/// and ends it with a win (every goal complete) or a loss (no moves left). Calls the
+/// Runs the session: builds it, shows the "Field" page, hands the mouse to the rule in Wait, runs
+/// Matching and Gravity, spends a move per player action (MatchThreeSwapRule.matchDate), shuffles
+/// when no move is left, and ends it with a win (every goal complete) or a loss (no moves left). Calls the
 /// ALVAVOService benefit hooks when a service exists.
 /// </summary>
 public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
@@ -46,6 +46,7 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         FieldAssistant.main.CreateField(session);
         ILevelExtension.EmitForSession(session);
         session.isPlaying = true;
+        if (UIAssistant.main) UIAssistant.main.ShowPage("Field");
         StartCoroutine(Playing(session));
     }
 
