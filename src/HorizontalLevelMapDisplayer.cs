@@ -129,7 +129,7 @@ public class HorizontalLevelMapDisplayer : LevelMapDisplayer, IAutoplayerButton
 			{
 				// The last step sets the exact target so the move ends without leftover error from
 				// easing.
-				Move(Vector2.left * (posx1 - mapCamera.transform.position.x), false);
+				Move(Vector2.left * (posx1 - mapCamera.transform.position.x), true);
 				break;
 			}
 			float posx = (posx1 - posx0) * ratio + posx0;
@@ -403,7 +403,7 @@ public class HorizontalLevelMapDisplayer : LevelMapDisplayer, IAutoplayerButton
 			// 如果等级小于下一级未被引导，则引导的未打开的那一级
 			int levelToCheck = GetNextLevelIndexWithUnlockedButMapDialogueNotPresented();
 			if (levelToCheck >= 0)
-				if (levelIndex <= 0 || (levelToCheck >= levelIndex - 1 && levelToCheck <= levelIndex))
+				if (levelIndex <= 0 || (levelToCheck >= levelIndex - 1 && levelToCheck <= levelIndex + 1))
 					levelIndex = levelToCheck;	// 4级进5级的玩家将来到5级位置的地图上
 
 			int maxLevel = MonoBehaviourAssistant<LevelAssistant>.main.designs.Max(d => d.number);

@@ -742,7 +742,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
             if (slot.chip == null && slot.block == null)
                 continue;
 
-            Vector2 worldPos = slot.transform.localPosition;
+            Vector2 worldPos = slot.transform.position;
             if (slot.block == null)
                 availablePositions.Add(worldPos);
 
@@ -834,6 +834,9 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
 
         place.Chip = chip;
         chip.OnPlaced(place);
+        // The icon goes along at once: ValidatePlaces may remove the old place with what hangs under it.
+        if (chip.IconContainer != null)
+            chip.IconContainer.transform.SetParent(place.transform, true);
 
         for (int i = 0; i < place.Children.Length; i++) {
             EvolveChipPlace child = place.Children[i];
@@ -879,7 +882,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
     }
 
     public void ValidatePlaces() {
-        EvolveChipPlace[] chipPlaces = base.GetComponentsInChildren<EvolveChipPlace>(placesContainer);
+        EvolveChipPlace[] chipPlaces = placesContainer.GetComponentsInChildren<EvolveChipPlace>(true);
         // Removing an empty child can empty its parent in turn, so passes repeat until one pass
         // removes nothing. The count is capped at 100 passes.
         for (int i = 0; i < 100; i++) {
@@ -1317,7 +1320,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
         // Coins may only go under the older half of the dealt places, counted by order. Each coin
         // sits half an order step below its host and half a ZStep behind it, so it is covered
         // until pieces are cleared.
-        int coinsOrderMax = (order - orderG) / 2;
+        int coinsOrderMax = orderG + (order - orderG) / 2;
 
         List<EvolveChipPlace> coinsChipPlaces = new List<EvolveChipPlace>();
         foreach (EvolveChipPlace chipPlace in chipPlaces)

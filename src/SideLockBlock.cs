@@ -89,7 +89,7 @@ public class SideLockBlock : IBlock, ILayered, ISounded, IDestroyable, INeedToBe
 
 	public void OnChangeLayer(int layer)
 	{
-		sound.Play("LayerDown");
+		sound.Play("StackChanged");
 		animator.Play("LayerDown");
 		this.layer = layer;
 	}

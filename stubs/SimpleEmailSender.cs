@@ -1,13 +1,13 @@
-// Replaces the third-party e-mail plugin SimpleEmailSender: sends through System.Net.Mail; SIMPLE_EMAIL_SMTP (host:port) replaces the server the code names.
+// Replaces the third-party e-mail plugin SimpleEmailSender: sends through System.Net.Mail, only to the server SIMPLE_EMAIL_SMTP (host:port) names.
 using System;
 using System.ComponentModel;
-using System.Net;
 using System.Net.Mail;
 
 /// <summary>
-/// Sends an e-mail with one attachment through SMTP, in the background; the callback gets the
-/// outcome. When the environment variable SIMPLE_EMAIL_SMTP is set (host:port), that server is
-/// used instead of the one in emailSettings, without login or TLS (a server on this machine).
+/// Sends an e-mail with one attachment through SMTP and calls the callback with the outcome. The
+/// server is the one the environment variable SIMPLE_EMAIL_SMTP names (host:port, a server on this
+/// machine, without login or TLS); the server in emailSettings is never contacted, so without the
+/// variable the callback gets an error at once.
 /// </summary>
 public class SimpleEmailSender {
 
@@ -20,28 +20,25 @@ public class SimpleEmailSender {
 
     public static EmailSettings emailSettings = new EmailSettings();
 
+    /// <summary>Sends at once (10 s at most), then calls the callback on the caller's thread.</summary>
     public static void Send(string to, string subject, string body, string attachmentPath, AsyncCompletedEventHandler callback) {
-        SmtpClient client;
-        string server = Environment.GetEnvironmentVariable("SIMPLE_EMAIL_SMTP");
-        if (!string.IsNullOrEmpty(server)) {
+        Exception error = null;
+        try {
+            string server = Environment.GetEnvironmentVariable("SIMPLE_EMAIL_SMTP");
+            if (string.IsNullOrEmpty(server))
+                throw new InvalidOperationException("SIMPLE_EMAIL_SMTP is not set: no mail server on this machine to send to");
             int colon = server.LastIndexOf(':');
-            client = new SmtpClient(server.Substring(0, colon), int.Parse(server.Substring(colon + 1)));
-        } else {
-            client = new SmtpClient(emailSettings.STMPClient, emailSettings.SMTPPort);
-            client.EnableSsl = true;
-            client.Credentials = new NetworkCredential(emailSettings.UserName, emailSettings.UserPass);
+            using (SmtpClient client = new SmtpClient(server.Substring(0, colon), int.Parse(server.Substring(colon + 1))))
+            using (MailMessage message = new MailMessage(emailSettings.UserName, to, subject, body)) {
+                client.Timeout = 10000;
+                if (!string.IsNullOrEmpty(attachmentPath))
+                    message.Attachments.Add(new Attachment(attachmentPath));
+                client.Send(message);
+            }
+        } catch (Exception e) {
+            error = e;
         }
-
-        MailMessage message = new MailMessage(emailSettings.UserName, to, subject, body);
-        if (!string.IsNullOrEmpty(attachmentPath))
-            message.Attachments.Add(new Attachment(attachmentPath));
-
-        client.SendCompleted += (sender, e) => {
-            message.Dispose();
-            client.Dispose();
-            if (callback != null)
-                callback(sender, e);
-        };
-        client.SendAsync(message, null);
+        if (callback != null)
+            callback(null, new AsyncCompletedEventArgs(error, false, null));
     }
 }

@@ -84,6 +84,7 @@ namespace Example
             service.DefaultLevelRuleHelper = Make("LevelRuleHelper", Prefabs).AddComponent<LevelRuleHelper>();
             service.DefaultLevelRuleHelper.IconSetIndices = new[] { 0, 1, 2 };
             service.CreatedLevelRuleHelpers = Make("LevelRuleHelpers", serviceObject.transform).transform;
+            ServiceScene.Configure(service);
             serviceObject.SetActive(true);
         }
 

@@ -16,10 +16,8 @@ namespace UnityEngine {
 
         public static int targetFrameRate { get; set; } = -1;
         public static bool isMobilePlatform { get { return false; } }
-        public static bool isEditor { get { return false; } }
         public static string productName { get { return Assembly.GetEntryAssembly()?.GetName().Name ?? "Game"; } }
         public static string version { get { return Assembly.GetEntryAssembly()?.GetName().Version?.ToString(3) ?? "1.0.0"; } }
-        public static string persistentDataPath { get { string d = Environment.GetEnvironmentVariable("PLAYERPREFS_DIR"); return string.IsNullOrEmpty(d) ? Directory.GetCurrentDirectory() : d; } }
 
         /// <summary>Asks the host to end; PlayerPrefs are written, as Unity does on quitting.</summary>
         public static void Quit() { PlayerPrefs.Save(); quitRequested = true; }
@@ -37,15 +35,9 @@ namespace UnityEngine {
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }
         static string Trace() { return Environment.StackTrace; }
         public static void Log(object message) { Application.Log(Text(message), Trace(), LogType.Log); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Application.Log(Text(message), Trace(), LogType.Warning); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Application.Log(Text(message), Trace(), LogType.Error); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception exception) { Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
     }
 
     public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }

@@ -36,23 +36,10 @@ namespace UnityEngine {
         public override void Reset() { m_WaitUntil = -1f; }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     /// <summary>A running coroutine; yield it to wait until it has finished.</summary>
     public sealed class Coroutine : YieldInstruction {
         internal enum Wait { Frame, Seconds, EndOfFrame, Coroutine }
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal bool m_Done;
         internal Wait m_Wait;
@@ -67,7 +54,7 @@ namespace UnityEngine {
         static readonly List<Coroutine> s_Running = new List<Coroutine>();
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
-            var co = new Coroutine { m_Owner = owner, m_Routine = routine };
+            var co = new Coroutine { m_Owner = owner };
             co.m_Stack.Push(routine);
             s_Running.Add(co);
             Step(co);
@@ -122,9 +109,6 @@ namespace UnityEngine {
         }
 
         internal static void Stop(Coroutine co) { co.m_Done = true; s_Running.Remove(co); }
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine) {
-            foreach (Coroutine co in s_Running.ToArray()) if (co.m_Owner == (object)owner && co.m_Routine == routine) Stop(co);
-        }
         internal static void StopAll(MonoBehaviour owner) {
             foreach (Coroutine co in s_Running.ToArray()) if (co.m_Owner == (object)owner) Stop(co);
         }

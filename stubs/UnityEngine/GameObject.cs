@@ -12,6 +12,7 @@ namespace UnityEngine {
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
+        /// <summary>With typeof(RectTransform) among the components the transform is a RectTransform.</summary>
         public GameObject(string name, params Type[] components) : this(name, true) {
             foreach (Type t in components) AddComponent(t);
         }
@@ -35,7 +36,6 @@ namespace UnityEngine {
             get { return m_Layer; }
             set { if (value < 0 || value > 31) throw new ArgumentException("A game object can only be in one layer. The layer needs to be in the range [0...31]"); m_Layer = value; }
         }
-        public bool CompareTag(string tag) { return m_Tag == tag; }
 
         /// <summary>Activates or deactivates the object; OnEnable/OnDisable run through the hierarchy.</summary>
         public void SetActive(bool value) {
@@ -45,6 +45,7 @@ namespace UnityEngine {
             if (before != activeInHierarchy) World.RefreshHierarchy(this);
         }
 
+        /// <summary>Awake, then OnEnable, when the object is active in the hierarchy; [RequireComponent] types are added first.</summary>
         public Component AddComponent(Type componentType) { return World.AddComponent(this, componentType); }
         public T AddComponent<T>() where T : Component { return (T)World.AddComponent(this, typeof(T)); }
 
@@ -53,26 +54,16 @@ namespace UnityEngine {
             foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) {
-            foreach (Component c in m_Components) if (!c.m_Destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public T[] GetComponents<T>() { var l = new List<T>(); GetComponents(l); return l.ToArray(); }
-        public void GetComponents<T>(List<T> results) {
-            results.Clear();
-            foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) results.Add(t);
-        }
-        public Component[] GetComponents(Type type) {
-            var l = new List<Component>();
-            foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) l.Add(c);
+        public T[] GetComponents<T>() {
+            var l = new List<T>();
+            foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) l.Add(t);
             return l.ToArray();
         }
 
+        /// <summary>Depth first from this object; inactive objects only with includeInactive.</summary>
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return (T)(object)GetComponentInChildren(typeof(T), includeInactive); }
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-        public Component GetComponentInChildren(Type type, bool includeInactive) {
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) {
             foreach (Component c in World.InChildren(this, type, includeInactive)) return c;
             return null;
         }
@@ -82,18 +73,11 @@ namespace UnityEngine {
             foreach (Component c in World.InChildren(this, typeof(T), includeInactive)) l.Add((T)(object)c);
             return l.ToArray();
         }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) {
-            result.Clear();
-            foreach (Component c in World.InChildren(this, typeof(T), includeInactive)) result.Add((T)(object)c);
-        }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) {
-            return new List<Component>(World.InChildren(this, type, includeInactive)).ToArray();
-        }
 
+        /// <summary>From this object up the parents; inactive objects only with includeInactive.</summary>
         public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-        public Component GetComponentInParent(Type type, bool includeInactive) {
+        public Component GetComponentInParent(Type type, bool includeInactive = false) {
             foreach (Component c in World.InParent(this, type, includeInactive)) return c;
             return null;
         }
@@ -109,25 +93,16 @@ namespace UnityEngine {
             foreach (GameObject go in World.AllGameObjects(false)) if (go.m_Tag == tag) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) {
-            var l = new List<GameObject>();
-            foreach (GameObject go in World.AllGameObjects(false)) if (go.m_Tag == tag) l.Add(go);
-            return l.ToArray();
-        }
         /// <summary>An active GameObject by name, or by path "a/b/c" from a root.</summary>
         public static GameObject Find(string name) {
-            if (name.Contains("/")) {
-                string[] parts = name.Trim('/').Split('/');
-                foreach (Transform root in World.s_Roots) {
-                    if (root.m_Destroyed || root.name != parts[0]) continue;
-                    Transform t = root;
-                    for (int i = 1; i < parts.Length && t != null; i++) t = t.Find(parts[i]);
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
+            string[] parts = name.Trim('/').Split('/');
+            foreach (GameObject go in World.AllGameObjects(false)) {
+                if (go.name != parts[parts.Length - 1]) continue;
+                Transform t = go.m_Transform;
+                int i = parts.Length - 1;
+                while (i > 0 && t.m_Parent != null && t.m_Parent.name == parts[i - 1]) { t = t.m_Parent; i--; }
+                if (i == 0 && (parts.Length == 1 || !name.StartsWith("/") || t.m_Parent == null)) return go;
             }
-            foreach (GameObject go in World.AllGameObjects(false)) if (go.name == name) return go;
             return null;
         }
     }

@@ -26,8 +26,6 @@ namespace UnityEngine {
         public static bool GetKey(KeyCode key) { return s_Held.Contains((int)key) || s_Down.Contains((int)key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains((int)key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains((int)key); }
-        public static bool anyKey { get { return s_Held.Count > 0 || s_Down.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
 
         internal static void BeginFrame() {
             s_Down.Clear(); s_Up.Clear();

@@ -10,8 +10,7 @@ namespace UnityEngine {
     static class Cloner {
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, bool keepWorld,
-                                     bool place = false, Vector3 position = default, Quaternion rotation = default) {
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays) {
             if (ReferenceEquals(original, null) || original.m_Destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject srcRoot = original as GameObject ?? (original as Component)?.m_GameObject;
             if (srcRoot == null) {
@@ -27,8 +26,7 @@ namespace UnityEngine {
 
             Transform src = srcRoot.m_Transform, dst = dstRoot.m_Transform;
             dst.Link(parent);
-            if (place) { dst.position = position; dst.rotation = rotation; }
-            else if (keepWorld || worldPositionStays) {
+            if (worldPositionStays) {
                 dst.rotation = src.rotation;
                 dst.position = src.position;
                 if (parent != null) dst.localScale = Vector3.Scale(src.lossyScale, new Vector3(1f / NonZero(parent.lossyScale.x), 1f / NonZero(parent.lossyScale.y), 1f / NonZero(parent.lossyScale.z)));

@@ -17,10 +17,7 @@ namespace UnityEngine {
             return Coroutines.Start(this, routine);
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     /// <summary>Finds Unity's messages (Awake, Update, ...) by name on a type and its bases, at any access level.</summary>

@@ -17,6 +17,15 @@ namespace UnityEngine {
 
     public sealed class PolygonCollider2D : Collider2D {
         [SerializeField] Vector2[] m_Points = new Vector2[0];
+
+        /// <summary>Added to an object showing a sprite, the shape is the sprite's outline (its bounds), as Unity generates it.</summary>
+        internal override void OnAttached() {
+            base.OnAttached();
+            Sprite sprite = m_GameObject.GetComponent<SpriteRenderer>()?.sprite;
+            if (sprite == null) return;
+            Bounds b = sprite.bounds;
+            m_Points = new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.min.x, b.max.y), new Vector2(b.max.x, b.max.y), new Vector2(b.max.x, b.min.y) };
+        }
         /// <summary>The outline in local space.</summary>
         public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
         internal override Vector2[] WorldShape() {
@@ -50,7 +59,6 @@ namespace UnityEngine {
 
     public static class Physics2D {
         public const int DefaultRaycastLayers = -5;
-        public static bool queriesHitTriggers { get; set; } = true;
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) {
             return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers, float.NegativeInfinity, float.PositiveInfinity);
@@ -66,7 +74,7 @@ namespace UnityEngine {
             RaycastHit2D best = default;
             float bestZ = float.PositiveInfinity;
             foreach (Collider2D c in Candidates()) {
-                if ((layerMask & (1 << c.m_GameObject.m_Layer)) == 0 || (c.isTrigger && !queriesHitTriggers)) continue;
+                if ((layerMask & (1 << c.m_GameObject.m_Layer)) == 0) continue;
                 float z = c.transform.position.z;
                 if (z < minDepth || z > maxDepth) continue;
                 Vector2[] poly = c.WorldShape();

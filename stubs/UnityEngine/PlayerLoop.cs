@@ -10,8 +10,6 @@ namespace UnityEngine {
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static int frameCount { get; internal set; }
         public static float timeScale {
             get { return s_TimeScale; }
@@ -22,9 +20,11 @@ namespace UnityEngine {
 
     /// <summary>The host's hook: runs frames and restarts the program.</summary>
     public static class PlayerLoop {
-        /// <summary>One frame: Start for new behaviours, Update, coroutines, LateUpdate, end-of-frame coroutines, pending destroys.</summary>
+        /// <summary>One frame: Start for new behaviours, Update, coroutines, LateUpdate, UI layout, end-of-frame coroutines, pending destroys.
+        /// Destroys the host asked for between frames complete first, as if asked in the frame before.</summary>
         public static void Frame(float deltaTime) {
             if (deltaTime < 0f) throw new ArgumentException("deltaTime can't be negative");
+            World.RunDestroys();
             bool first = Time.frameCount == 0;
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
@@ -37,6 +37,7 @@ namespace UnityEngine {
             World.SendToStarted("Update");
             Coroutines.Run(false);
             World.SendToStarted("LateUpdate");
+            UI.LayoutRebuilder.RebuildAll();
             Coroutines.Run(true);
             World.RunDestroys();
             Input.EndFrame();
@@ -50,7 +51,6 @@ namespace UnityEngine {
             Input.Reset();
             Screen.Reset();
             Application.Reset();
-            Physics2D.queriesHitTriggers = true;
             Random.InitState(Environment.TickCount);
             PlayerPrefs.Load();
             RuntimeInitializers.Run();
@@ -69,6 +69,10 @@ namespace UnityEngine {
             return false;
         }
 
+        static Type[] Types(Assembly a) {
+            try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
+        }
+
         /// <summary>Loaded assemblies and the ones they reference (loaded here, so a game not yet touched counts).</summary>
         static void Scan() {
             var queue = new Queue<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
@@ -81,7 +85,7 @@ namespace UnityEngine {
                 if (!s_Methods.ContainsKey(a)) {
                     var list = new List<MethodInfo>();
                     if (UsesEngine(a))
-                        foreach (Type t in a.GetTypes())
+                        foreach (Type t in Types(a))
                             foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                                 if (m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) && m.GetParameters().Length == 0 && !m.ContainsGenericParameters) list.Add(m);
                     s_Methods[a] = list.ToArray();
@@ -109,7 +113,7 @@ namespace UnityEngine {
         internal static readonly List<Transform> s_Roots = new List<Transform>();
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
-        static readonly List<KeyValuePair<Object, float>> s_Pending = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_Pending = new List<Object>();
 
         internal static void Attach(GameObject go, Component c) {
             c.m_GameObject = go;
@@ -131,14 +135,9 @@ namespace UnityEngine {
                 if (type == typeof(RectTransform) && !(go.m_Transform is RectTransform)) go.m_Transform.ReplaceWith(new RectTransform());
                 return go.m_Transform;
             }
-            if (Attribute.IsDefined(type, typeof(DisallowMultipleComponent), true) && go.GetComponent(type) != null) {
-                Debug.LogWarning("Can't add component '" + type.Name + "' to " + go.name + " because such a component is already added to the game object!");
-                return null;
-            }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && (go.GetComponent(req) == null || (req == typeof(RectTransform) && !(go.m_Transform is RectTransform))))
-                        AddComponent(go, req);
+                if (go.GetComponent(rc.m_Type0) == null || (rc.m_Type0 == typeof(RectTransform) && !(go.m_Transform is RectTransform)))
+                    AddComponent(go, rc.m_Type0);
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(go, c);
             if (c is MonoBehaviour mb && go.activeInHierarchy) Refresh(mb);
@@ -201,29 +200,27 @@ namespace UnityEngine {
                 if (mb.m_On && mb.m_Started && !mb.m_Destroyed && Messages.Has(mb, message)) Messages.Send(mb, message);
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay) {
+        internal static void ScheduleDestroy(Object obj) {
             if (ReferenceEquals(obj, null) || obj.m_Destroyed) return;
             if (obj is Transform) {
                 Debug.LogError("Destroying the Transform component of '" + obj.name + "' is not permitted. Destroy the GameObject instead.");
                 return;
             }
-            foreach (var p in s_Pending) if (ReferenceEquals(p.Key, obj)) return;
-            s_Pending.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, delay)));
+            if (!s_Pending.Contains(obj)) s_Pending.Add(obj);
         }
 
         internal static void RunDestroys() {
-            for (int guard = 0; guard < 100; guard++) {
-                var due = s_Pending.FindAll(p => p.Value <= Time.time);
-                if (due.Count == 0) return;
-                s_Pending.RemoveAll(p => p.Value <= Time.time);
-                foreach (var p in due) DestroyNow(p.Key);
+            while (s_Pending.Count > 0) {
+                Object[] due = s_Pending.ToArray();
+                s_Pending.Clear();
+                foreach (Object o in due) DestroyNow(o);
             }
         }
 
         /// <summary>Destroys at once: OnDisable, then OnDestroy for awoken behaviours, then the objects become null.</summary>
         internal static void DestroyNow(Object obj) {
             if (ReferenceEquals(obj, null) || obj.m_Destroyed || obj.m_Dying) return;
-            if (obj is Transform) { ScheduleDestroy(obj, 0f); return; }
+            if (obj is Transform) return;
             if (obj is GameObject go) {
                 var gos = new List<GameObject>();
                 foreach (Transform t in go.m_Transform.SelfAndDescendants()) { gos.Add(t.m_GameObject); t.m_GameObject.m_Dying = true; }

@@ -8,7 +8,7 @@ namespace UnityEngine {
         [SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         [SerializeField] Vector2 m_AnchoredPosition;
         [SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+        [SerializeField] Vector2 m_Pivot = new Vector2(0.5f, 0.5f); // Unity's default; nothing here changes it
 
         internal RectTransform() { }
 
@@ -28,7 +28,6 @@ namespace UnityEngine {
         public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
         public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         /// <summary>The rect in local space: the anchored part of the parent's rect plus sizeDelta, placed by the pivot.</summary>
         public Rect rect {
@@ -38,26 +37,14 @@ namespace UnityEngine {
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size) {
-            int i = (int)axis;
-            Vector2 sd = m_SizeDelta;
-            sd[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-            m_SizeDelta = sd;
-        }
-        public enum Axis { Horizontal, Vertical }
-
         /// <summary>World corners: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetWorldCorners(Vector3[] fourCornersArray) {
             if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements."); return; }
-            GetLocalCorners(fourCornersArray);
-            for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-        }
-        public void GetLocalCorners(Vector3[] fourCornersArray) {
             Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
+            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
+            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
+            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
+            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
         }
     }
 }

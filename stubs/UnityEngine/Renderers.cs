@@ -6,14 +6,11 @@ namespace UnityEngine {
         [field: SerializeField] public bool enabled { get; set; } = true;
         [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
         [field: SerializeField] public int sortingOrder { get; set; }
-        public bool isVisible { get { return enabled && m_GameObject.activeInHierarchy; } }
     }
 
     public sealed class SpriteRenderer : Renderer {
         [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public Color color { get; set; } = Color.white;
-        [field: SerializeField] public bool flipX { get; set; }
-        [field: SerializeField] public bool flipY { get; set; }
     }
 
     public class Texture : Object {
@@ -27,7 +24,6 @@ namespace UnityEngine {
 
     /// <summary>A sprite: a rect of a texture with a pivot; bounds are in units (pixels / pixelsPerUnit).</summary>
     public sealed class Sprite : Object {
-        Texture2D m_Texture;
         Rect m_Rect;
         Vector2 m_Pivot;
         float m_PixelsPerUnit;
@@ -36,16 +32,11 @@ namespace UnityEngine {
         /// <summary>pivot is relative to the rect (0..1).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) {
             if (texture == null) throw new ArgumentNullException(nameof(texture));
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit };
+            return new Sprite { m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit };
         }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 
-        public Texture2D texture { get { return m_Texture; } }
         public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
-        /// <summary>The pivot in pixels from the rect's bottom-left.</summary>
-        public Vector2 pivot { get { return m_Pivot; } }
-        public float pixelsPerUnit { get { return m_PixelsPerUnit; } }
         public Bounds bounds {
             get {
                 Vector2 size = m_Rect.size / m_PixelsPerUnit, center = (m_Rect.size / 2f - m_Pivot) / m_PixelsPerUnit;
@@ -57,38 +48,28 @@ namespace UnityEngine {
     public sealed class Mesh : Object {
         Vector3[] m_Vertices = new Vector3[0];
         public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone(); } }
-        public int vertexCount { get { return m_Vertices.Length; } }
     }
 
-    /// <summary>Particles are not simulated; Play/Stop and the duration/lifetime settings give honest isPlaying/isEmitting.</summary>
+    /// <summary>Particles are not simulated: Play/Stop and the start lifetime give honest isPlaying/isEmitting.</summary>
     public sealed class ParticleSystem : Component {
         [SerializeField] float m_Duration = 5f, m_StartLifetime = 5f, m_RateOverTime = 10f;
-        [SerializeField] bool m_Loop = true;
         [NonSerialized] bool m_Playing;
-        [NonSerialized] float m_PlayTime, m_StopTime = float.PositiveInfinity;
+        [NonSerialized] float m_StopTime = float.PositiveInfinity;
 
         [field: SerializeField] public uint randomSeed { get; set; }
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
-        float EmitEnd { get { return Math.Min(m_StopTime, m_Loop ? float.PositiveInfinity : m_PlayTime + m_Duration); } }
-        public bool isEmitting { get { return m_Playing && Time.time < EmitEnd; } }
-        public bool isPlaying { get { return m_Playing && Time.time < EmitEnd + m_StartLifetime; } }
-        public bool isStopped { get { return !isPlaying; } }
-
-        public void Play() {
-            if (isEmitting) return;
-            m_Playing = true;
-            m_PlayTime = Time.time;
-            m_StopTime = float.PositiveInfinity;
-        }
+        /// <summary>Emitting from Play until Stop (looping, Unity's default); playing until the last particles' lifetime after Stop.</summary>
+        public bool isEmitting { get { return m_Playing && Time.time < m_StopTime; } }
+        public bool isPlaying { get { return m_Playing && Time.time < m_StopTime + m_StartLifetime; } }
+        public void Play() { m_Playing = true; m_StopTime = float.PositiveInfinity; }
         public void Stop() { if (isEmitting) m_StopTime = Time.time; }
 
         public struct MainModule {
             readonly ParticleSystem m_PS;
             internal MainModule(ParticleSystem ps) { m_PS = ps; }
             public float duration { get { return m_PS.m_Duration; } set { m_PS.m_Duration = value; } }
-            public bool loop { get { return m_PS.m_Loop; } set { m_PS.m_Loop = value; } }
             public float startLifetimeMultiplier { get { return m_PS.m_StartLifetime; } set { m_PS.m_StartLifetime = value; } }
         }
 
@@ -101,7 +82,6 @@ namespace UnityEngine {
         public struct MinMaxCurve {
             public MinMaxCurve(float constant) { this.constant = constant; }
             public float constant { get; set; }
-            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
         }
     }
 
@@ -119,9 +99,7 @@ namespace UnityEngine {
         [NonSerialized] float m_Start = float.NegativeInfinity;
         [NonSerialized] bool m_Playing;
         [field: SerializeField] public AudioClip clip { get; set; }
-        [field: SerializeField] public float volume { get; set; } = 1f;
-        [field: SerializeField] public bool loop { get; set; }
-        public bool isPlaying { get { return m_Playing && clip != null && (loop || Time.unscaledTime < m_Start + clip.length); } }
+        public bool isPlaying { get { return m_Playing && clip != null && Time.unscaledTime < m_Start + clip.length; } }
         public void Play() { m_Playing = true; m_Start = Time.unscaledTime; }
         public void Stop() { m_Playing = false; }
     }

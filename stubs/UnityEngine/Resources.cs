@@ -9,7 +9,6 @@ namespace UnityEngine {
         public TextAsset() : this("") { }
         public TextAsset(string text) { m_Text = text ?? ""; }
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
         public override string ToString() { return m_Text; }
     }
 

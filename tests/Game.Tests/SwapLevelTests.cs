@@ -163,11 +163,12 @@ namespace Game.Tests
 
             Run("level 1");
             Run("autoplayer on");
+            float start = Time.time;
             Run("ai");
             var moves = PlayOut(120f);
             Assert.False(Question.main.Wait());
             Assert.True(moves.Count >= 2);
-            Assert.True(moves[0] >= 3f);
+            Assert.True(moves[0] - start >= 3f);
             Assert.All(moves.Skip(1).Zip(moves, (next, last) => next - last), gap => Assert.True(gap >= 0.99f));
         }
 
@@ -224,7 +225,7 @@ namespace Game.Tests
         {
             Start("game");
             Run("level 1"); // stars 20, 40, 60; the bar is 400 wide
-            var notches = UnityEngine.Object.FindObjectsOfType<ScoreBarNotchRect>().OrderBy(n => n.star).ToArray();
+            var notches = UnityEngine.Object.FindObjectsOfType<ScoreBarNotchRect>(false).OrderBy(n => n.star).ToArray();
             Assert.Equal(3, notches.Length);
             for (int i = 0; i < 3; i++)
                 Assert.Equal(-200f + 400f * 0.95f * (i + 1) / 3f, ((RectTransform) notches[i].transform).anchoredPosition.x, 3);

@@ -10,6 +10,8 @@ public class ColoredNodeBomb : IChip, IColored, IBomb, IDestroyable, INeedToBeSe
     [UnityEngine.SerializeField]
     ItemColor _color;
     public int score = 10;
+    /// <summary>Effect prefab launched at each slot the blast hits (none: no effect).</summary>
+    public IEffect blastEffect;
 
     public ItemColor color {
         get { return _color; }
@@ -47,8 +49,15 @@ public class ColoredNodeBomb : IChip, IColored, IBomb, IDestroyable, INeedToBeSe
         if (sound) sound.Play("Destroying");
         List<Slot> group = GetExplodingSlots().Select(p => Slot.allActive[p]).ToList();
         HitContext hit = new HitContext(group, HitReason.BombExplosion);
-        foreach (Slot s in group)
-            if (s != slot) s.HitAndScore(hit);
+        foreach (Slot s in group) {
+            if (s == slot) continue;
+            s.HitAndScore(hit);
+            if (!blastEffect) continue;
+            IEffect effect = Content.Emit(blastEffect);
+            effect.transform.SetParent(FieldAssistant.main.sceneFolder, false);
+            effect.transform.position = s.transform.position;
+            effect.Launch();
+        }
         if (animator) yield return animator.PlayAndWait("Destroying");
     }
 

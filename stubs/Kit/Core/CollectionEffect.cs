@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// Shown where a goal target was collected, with the target's look; gone after a second. The
-/// first CollectionEffect prefab registered in Content is used.
+/// registered prefab whose class name, less "CollectionEffect", begins the content's class name
+/// the longest way is used (EvolveChipCollectionEffect for an EvolveChip), else the first one.
 /// </summary>
 public class CollectionEffect : MonoBehaviour {
     public SpriteRenderer icon;
@@ -19,7 +20,11 @@ public class CollectionEffect : MonoBehaviour {
 
     /// <summary>Emits the effect for a collected content, if the scene has one.</summary>
     internal static void Show(ISlotContent content, ItemColor color) {
-        CollectionEffect prefab = Content.GetPrefabs<CollectionEffect>().FirstOrDefault();
+        string type = content.GetType().Name;
+        CollectionEffect prefab = Content.GetPrefabs<CollectionEffect>().OrderByDescending(e => {
+            string kind = e.GetType().Name.Replace("CollectionEffect", "");
+            return kind.Length > 0 && type.StartsWith(kind) ? kind.Length : 0;
+        }).FirstOrDefault();
         if (!prefab) return;
         CollectionEffect effect = Content.Emit(prefab);
         effect.transform.position = content.transform.position;

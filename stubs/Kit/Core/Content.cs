@@ -11,6 +11,12 @@ using UnityEngine;
 public static class Content {
     static Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
+    /// <summary>A program start (PlayerLoop.Reset): the scene registers its prefabs afresh.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        prefabs.Clear();
+    }
+
     /// <summary>Registers a prefab under its name (a later one with the same name replaces it).</summary>
     public static void Register(GameObject prefab) {
         prefabs[prefab.name] = prefab;

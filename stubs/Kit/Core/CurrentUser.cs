@@ -9,11 +9,19 @@ using System.Xml.Linq;
 /// </summary>
 public class CurrentUser : User {
     static CurrentUser _main;
+
+    /// <summary>A program start (PlayerLoop.Reset): the profile is read again.</summary>
+    [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        _main = null;
+    }
     public static CurrentUser main {
         get {
             if (_main == null) _main = UserUtils.ReadProfileFromDevice();
             return _main;
         }
+        /// <summary>Another profile becomes the running one (ProfilePage).</summary>
+        internal set { _main = value; }
     }
 
     /// <summary>The next level to play (1 for a new profile).</summary>

@@ -31,7 +31,7 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
         if (chip is INeedToBeSetup) ((INeedToBeSetup)chip).OnSetup(slot);
     }
 
-    /// <summary>Makes the field of the session: the rule's OnFieldIsPrepared, slots and neighbours, the design's (or saved) contents, random chips in empty slots, OnFieldIsCreated.</summary>
+    /// <summary>Makes the field of the session: the rule's OnFieldIsPrepared, slots and neighbours, the design's (or saved) contents, random chips in empty slots (not in ingredient holders), OnFieldIsCreated.</summary>
     internal void CreateField(SessionInfo session) {
         this.session = session;
         MakeFolder();
@@ -51,10 +51,8 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
         }
         Side[] sides = (Side[])System.Enum.GetValues(typeof(Side));
         foreach (Slot slot in Slot.all.Values) {
-            foreach (Side side in sides) {
-                Slot near = Slot.all.Get(slot.position + Step(side));
-                if (near) slot.nearSlot[side] = near;
-            }
+            foreach (Side side in sides)
+                slot.nearSlot[side] = Slot.all.Get(slot.position + Step(side));
             foreach (Side side in new[] { Side.BOTTOM, Side.BOTTOMLEFT, Side.BOTTOMRIGHT })
                 if (slot[side]) slot.falling[side] = slot[side];
             slot.generator = design.refill && !slot[Side.TOP];
@@ -80,7 +78,8 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
         foreach (LevelRule.GenerationType type in new[] { LevelRule.GenerationType.EvenSlots, LevelRule.GenerationType.OddSlots })
             foreach (Slot slot in Slot.all.Values.OrderBy(s => s.position.y).ThenBy(s => s.position.x)) {
                 bool even = (slot.position.x + slot.position.y) % 2 == 0;
-                if (even != (type == LevelRule.GenerationType.EvenSlots) || slot.chip || (slot.block && !slot.block.CanItContainChip()))
+                if (even != (type == LevelRule.GenerationType.EvenSlots) || slot.chip || (slot.block && !slot.block.CanItContainChip())
+                    || slot.CheckModifier(m => m is IngredientHolder))
                     continue;
                 created.Add(NewChip(slot, type, false));
             }
@@ -168,27 +167,31 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
         return null;
     }
 
-    /// <summary>Some chip would fall now or a top slot waits for a new chip.</summary>
+    /// <summary>Some chip would fall now, a top slot waits for a new chip or a holder has an ingredient to collect.</summary>
     internal bool NeedsGravity() {
         foreach (Slot slot in Slot.allActive.Values) {
             if (slot.generator && IChipPhysic.IsAvailableForFalling(slot)) return true;
             if (slot.chip && !slot.chip.destroying && slot.gravity && physic.GetFallingSlot(slot)) return true;
+            if (IngredientHolder.IsReady(slot)) return true;
         }
         return false;
     }
 
     /// <summary>
     /// Chips fall one slot per step (the level's physic) and new chips enter at the empty top
-    /// slots, until nothing moves; waits for contents being destroyed first.
+    /// slots, until nothing moves; waits for contents being destroyed first, and the holders collect
+    /// their ingredients before each step.
     /// </summary>
     internal IEnumerator Gravity() {
         for (int step = 0; step < 1000; step++) {
             while (ILiveContent.GetAll<ISlotContent>(c => c.destroying).Count > 0)
                 yield return 0;
+            if (IngredientHolder.CollectAll()) continue;
             bool moved = false;
+            HashSet<IChip> seen = new HashSet<IChip>(); // a chip that moved right or up is not moved again this step
             foreach (Slot slot in Slot.allActive.Values.OrderBy(s => s.position.y).ThenBy(s => s.position.x).ToList()) {
                 IChip chip = slot.chip;
-                if (!chip || chip.destroying || !slot.gravity) continue;
+                if (!chip || chip.destroying || !slot.gravity || !seen.Add(chip)) continue;
                 Slot target = physic.GetFallingSlot(slot);
                 if (!target) continue;
                 slot.chip = null;

@@ -8,6 +8,12 @@ using UnityEngine;
 public abstract class ILiveContent : MonoBehaviour {
     static List<ILiveContent> all = new List<ILiveContent>();
 
+    /// <summary>A program start (PlayerLoop.Reset): nothing lives.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        all.Clear();
+    }
+
     public ContentAnimator animator;
     public ContentSound sound;
 

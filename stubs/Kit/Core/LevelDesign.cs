@@ -25,6 +25,12 @@ using System.Xml.Linq;
 public class LevelDesign {
     public static LevelDesign selected;
 
+    /// <summary>A program start (PlayerLoop.Reset): no design is selected.</summary>
+    [UnityEngine.RuntimeInitializeOnLoadMethod(UnityEngine.RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        selected = null;
+    }
+
     public int number;
     public int iconSet = -1;
     public int width;

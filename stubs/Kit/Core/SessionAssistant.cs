@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>
 /// Runs the session: builds it, shows the "Field" page, hands the mouse to the rule in Wait, runs
 /// Matching and Gravity, spends a move per player action (MatchThreeSwapRule.matchDate), shuffles
-/// when no move is left, and ends it with a win (every goal complete) or a loss (no moves left). Calls the
-/// ALVAVOService benefit hooks when a service exists.
+/// when no move is left, and ends it with a win (every goal complete) or a loss (no moves left, the
+/// "YouLose" page). Calls the ALVAVOService benefit hooks when a service exists.
 /// </summary>
 public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
     /// <summary>Speed factor of the session's own animations (and of the UI autoplayer).</summary>
@@ -81,7 +81,7 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         Vector2 point = camera.ScreenToWorldPoint(Input.mousePosition);
         if (down && !touching) {
             if (Slot.interactive != null) {
-                Slot slot = FieldAssistant.main.SlotAt(point);
+                Slot slot = TouchedSlot(point);
                 if (!slot || !Slot.interactive.Contains(slot.position)) return;
             }
             touching = true;
@@ -93,6 +93,13 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
             touching = false;
             session.rule.Control(false, false, false, point);
         }
+    }
+
+    /// <summary>The slot of the content whose collider is under the point (pieces lying free), else the slot whose square holds it.</summary>
+    static Slot TouchedSlot(Vector2 point) {
+        RaycastHit2D hit = Physics2D.Raycast(point, Vector2.zero);
+        ISlotContent content = hit ? hit.transform.GetComponentInParent<ISlotContent>() : null;
+        return content && content.slot ? content.slot : FieldAssistant.main.SlotAt(point);
     }
 
     IEnumerator Playing(SessionInfo session) {
@@ -149,7 +156,7 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         Finish(session, true);
     }
 
-    /// <summary>Ends the session with its result: the win updates and saves the profile.</summary>
+    /// <summary>Ends the session with its result: the win updates and saves the profile; a loss shows the "YouLose" page.</summary>
     void Finish(SessionInfo session, bool win) {
         session.isWin = win;
         session.isPlaying = false;
@@ -163,6 +170,7 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         } else if (Service()) ALVAVOService.Instance.OnBenefitNoteAboutAtYouLose(session);
         if (Service()) ALVAVOService.Instance.OnBenefitNoteAboutLevelFinished(session);
         SessionInfo.DeleteSaved();
+        if (!win && UIAssistant.main) UIAssistant.main.ShowPage("YouLose");
     }
 
     /// <summary>Ends a session without a result (quit, or replaced by another).</summary>

@@ -11,6 +11,12 @@ using UnityEngine;
 public class SessionInfo {
     public static SessionInfo current;
 
+    /// <summary>A program start (PlayerLoop.Reset): no session runs.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        current = null;
+    }
+
     public LevelRule rule;
     public LevelDesign design;
     public bool isPlaying;
@@ -75,11 +81,17 @@ public class SessionInfo {
         movesCount--;
     }
 
-    /// <summary>Lets each goal count a content about to be destroyed; a counted one gets a collection effect.</summary>
+    /// <summary>Lets each goal count a content about to be destroyed; a counted one gets a collection effect, and the goal panels shown show what is left.</summary>
     internal void CheckTargets(ISlotContent content) {
+        bool counted = false;
         foreach (ILevelGoal goal in GetGoals().ToList())
-            if (goal.CheckTargets(content))
+            if (goal.CheckTargets(content)) {
+                counted = true;
                 CollectionEffect.Show(content, content.colored != null ? content.colored.color : ItemColor.Unknown);
+            }
+        if (counted)
+            foreach (TargetPanelPreview panel in Object.FindObjectsOfType<TargetPanelPreview>(false))
+                if (panel.type == PreviewType.Current) panel.EmitCounters();
     }
 
     /// <summary>Every goal is complete (a level without goals: the moves are spent and the first star score is made).</summary>

@@ -14,6 +14,14 @@ public class Slot : MonoBehaviour {
     /// <summary>When set, only touches on these slots are handed to the rule.</summary>
     public static List<int2> interactive;
 
+    /// <summary>A program start (PlayerLoop.Reset): there is no field.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        all.Clear();
+        allActive.Clear();
+        interactive = null;
+    }
+
     public int2 position;
     public IChip chip;
     public IBlock block;
@@ -24,7 +32,7 @@ public class Slot : MonoBehaviour {
     internal bool generator;
     internal List<ISlotModifier> modifiers = new List<ISlotModifier>();
 
-    /// <summary>The eight neighbours that exist.</summary>
+    /// <summary>The eight neighbours (null where there is no slot).</summary>
     public Dictionary<Side, Slot> nearSlot = new Dictionary<Side, Slot>();
     /// <summary>The neighbours below (straight and diagonal) that a chip may fall into.</summary>
     public Dictionary<Side, Slot> falling = new Dictionary<Side, Slot>();

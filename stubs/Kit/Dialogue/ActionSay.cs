@@ -12,6 +12,12 @@ public class ActionSay : ActionInfo {
 
     static SpeechBubble active;
 
+    /// <summary>A program start (PlayerLoop.Reset): no bubble shows.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        active = null;
+    }
+
     public string text = string.Empty;
     public string character = string.Empty;
     public bool teletype = true;

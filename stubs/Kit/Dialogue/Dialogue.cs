@@ -22,6 +22,13 @@ public class Dialogue : ILevelExtension {
     /// <summary>Set to skip the dialogue that shows; cleared when a dialogue starts or ends.</summary>
     public static bool IsSkipped = false;
 
+    /// <summary>A program start (PlayerLoop.Reset): no dialogue shows.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        current = null;
+        IsSkipped = false;
+    }
+
     public LevelExtensionInfo info;
 
     protected List<ActionInfo> actions = new List<ActionInfo>();
@@ -53,12 +60,16 @@ public class Dialogue : ILevelExtension {
         return statistic == null || !statistic.levelDialogIsPlayed;
     }
 
-    /// <summary>Runs the steps in order, then removes the dialogue.</summary>
+    /// <summary>Runs the steps in order (a level's once its session plays), then removes the dialogue.</summary>
     public virtual IEnumerator Showing() {
         current = this;
         IsSkipped = false;
         foreach (ActionInfo action in actions)
             action.OnDialogueStart();
+        // A level's steps start once its session plays (its field page shows).
+        SessionInfo session = SessionInfo.current;
+        while (session != null && !session.isPlaying && !session.IsFinished)
+            yield return null;
         foreach (ActionInfo action in actions) {
             OnStep(action);
             yield return action.Logic();

@@ -14,6 +14,12 @@ public class DialogueHelper : MonoBehaviour {
 
     static DialogueHelper active;
 
+    /// <summary>A program start (PlayerLoop.Reset): no helper shows.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        active = null;
+    }
+
     public LoopingMode loopingMode = LoopingMode.Path;
     public bool autohide = true;
     public float loopTime = 1f;

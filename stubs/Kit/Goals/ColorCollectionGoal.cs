@@ -4,7 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Yurowm.GameCore;
 
-/// <summary>Collect chips by colour. Design/save element: &lt;goal type="ColorCollectionGoal" Red="10" Blue="5"/&gt;.</summary>
+/// <summary>Collect chips by colour. Design/save element: &lt;goal type="ColorCollectionGoal" Red="10" Blue="5" [counter="TargetCounterPrefab"]/&gt;.</summary>
 public class ColorCollectionGoal : ILevelGoal {
     /// <summary>Chips still to collect, per colour.</summary>
     public Dictionary<ItemColor, int> colorTarget = new Dictionary<ItemColor, int>();
@@ -29,12 +29,13 @@ public class ColorCollectionGoal : ILevelGoal {
         return colorTarget.TryGetValue(slot.chip.colored.color, out left) && left > 0 ? 100 : 0;
     }
 
-    /// <summary>One copy of the first TargetCounterColor prefab per colour, showing the design's target, the goal's count, or complete.</summary>
+    /// <summary>One copy of the counter prefab the design names (else the first TargetCounterColor prefab) per colour, showing the design's target, the goal's count, or complete.</summary>
     public override List<TargetCounter> GetPreviewCounters(ILevelGoal goal, LevelDesign design, LevelGoalInfo info, PreviewType type) {
         List<TargetCounter> counters = new List<TargetCounter>();
         ColorCollectionGoal running = goal as ColorCollectionGoal;
-        foreach (KeyValuePair<string, KitParameter> p in info.parameters) {
-            TargetCounterColor counter = Content.Emit<TargetCounterColor>();
+        string name = info.parameters.ContainsKey("counter") ? info["counter"].text : null;
+        foreach (KeyValuePair<string, KitParameter> p in info.parameters.Where(x => x.Key != "counter")) {
+            TargetCounterColor counter = name != null ? Content.GetItem<TargetCounterColor>(name) : Content.Emit<TargetCounterColor>();
             if (!counter) break;
             ItemColor color = (ItemColor)System.Enum.Parse(typeof(ItemColor), p.Key);
             counter.color = color;
@@ -49,18 +50,20 @@ public class ColorCollectionGoal : ILevelGoal {
 
     public override void SetInfo(LevelGoalInfo info, SessionInfo session) {
         colorTarget.Clear();
-        foreach (KeyValuePair<string, KitParameter> p in info.parameters)
+        foreach (KeyValuePair<string, KitParameter> p in info.parameters.Where(x => x.Key != "counter"))
             colorTarget[(ItemColor)System.Enum.Parse(typeof(ItemColor), p.Key)] = p.Value.Int;
     }
 
     public override void Serialize(XElement xml) {
         foreach (KeyValuePair<ItemColor, int> target in colorTarget)
             xml.Add(new XAttribute(target.Key.ToString(), target.Value));
+        if (info != null && info.parameters.ContainsKey("counter")) xml.Add(new XAttribute("counter", info["counter"].text));
     }
 
     public override void Deserialize(XElement xml, LevelGoalInfo info) {
         foreach (XAttribute a in xml.Attributes()) {
             ItemColor color;
+            if (a.Name.LocalName == "counter") info["counter"].text = a.Value;
             if (System.Enum.TryParse(a.Name.LocalName, out color))
                 info[color.ToString()].Int = int.Parse(a.Value);
         }

@@ -18,6 +18,14 @@ public class IngredientsGoal : ILevelGoal {
         return count <= 0;
     }
 
+    /// <summary>Counts an ingredient collected by a holder compatible with this goal.</summary>
+    public override bool CheckTargets(ISlotContent content) {
+        if (count <= 0 || !(content is IngredientChip) || !content.slot) return false;
+        if (!content.slot.CheckModifier(m => m is IngredientHolder && ((IngredientHolder)m).IsCompatibleWithGoal(this))) return false;
+        count--;
+        return true;
+    }
+
     /// <summary>100 for a slot (or move target) holding an ingredient, else 0.</summary>
     public override int GetAssess(Slot slot, Slot movingTo = null) {
         if (movingTo != null) slot = movingTo;

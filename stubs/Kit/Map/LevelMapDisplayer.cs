@@ -13,6 +13,12 @@ public class LevelMapDisplayer : MonoBehaviour {
 
     static List<LevelMapDisplayer> all = new List<LevelMapDisplayer>();
 
+    /// <summary>A program start (PlayerLoop.Reset): no map is shown.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        all.Clear();
+    }
+
     public Camera mapCamera;
     public Transform content;
     public Dictionary<int, MapLocation> locationsList = new Dictionary<int, MapLocation>();

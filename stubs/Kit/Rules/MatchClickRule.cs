@@ -78,6 +78,11 @@ public class MatchClickRule : LevelRule {
         return color != ItemColor.Unknown && color != ItemColor.Uncolored && color != ItemColor.Universal;
     }
 
+    /// <summary>Any colour of the level, beside whatever: groups are what a click level plays.</summary>
+    public override ItemColor[] ColorGeneration(ItemColor[] colors, Dictionary<Side, ItemColor> nears, GenerationType type) {
+        return colors;
+    }
+
     internal override bool IsThereAnyMoves() {
         return FindMoves(true).Count > 0;
     }

@@ -56,10 +56,17 @@ public class MatchThreeSwapRule : LevelRule {
         StartCoroutine(SwapByPlayerRoutine(slot, neighbour));
     }
 
-    /// <summary>Swaps the chips of a and b in Wait; without a match they swap back and no move is spent.</summary>
+    /// <summary>Swaps the chips of a and b in Wait; without a match they swap back and no move is spent. Two bombs with a mix (Project.bombMixes) set it off instead.</summary>
     public IEnumerator SwapByPlayerRoutine(Slot a, Slot b) {
         if (swapping || GetMode() != PlayingMode.Wait || !IsPlaying()) yield break;
         if (!a || !b || !IsInteractableChip(a.GetCurrentContent()) || !IsInteractableChip(b.GetCurrentContent())) yield break;
+        IChipMix mix = a.chip is IBomb && b.chip is IBomb ? Project.main.GetMix(a.chip, b.chip) : null;
+        if (mix != null) {
+            matchDate++;
+            mix.Mix(a.chip, b.chip);
+            SetMode(PlayingMode.Matching);
+            yield break;
+        }
         swapping = true;
         Exchange(a, b, true);
         yield return FieldAssistant.main.Settle();

@@ -11,6 +11,12 @@ public class CPanel : MonoBehaviour {
 
     static HashSet<CPanel> playingPanels = new HashSet<CPanel>();
 
+    /// <summary>A program start (PlayerLoop.Reset): no panel plays.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        playingPanels.Clear();
+    }
+
     /// <summary>Number of panels playing a show or hide clip right now.</summary>
     public static int uiAnimation {
         get {

@@ -11,6 +11,12 @@ public class ItemCounter : MonoBehaviour {
 
     public static Action refresh;
 
+    /// <summary>A program start (PlayerLoop.Reset): nothing is subscribed.</summary>
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+    static void ResetStatics() {
+        refresh = null;
+    }
+
     public ItemID itemID;
     public Text label;
 

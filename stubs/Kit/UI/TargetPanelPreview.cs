@@ -14,7 +14,7 @@ public class TargetPanelPreview : MonoBehaviour {
             EmitCounters();
     }
 
-    /// <summary>Replaces the panel's counters by one set per goal of the current session.</summary>
+    /// <summary>Replaces the panel's counters by one set per goal of the current session; each counter gets its goal.</summary>
     public virtual List<TargetCounter> EmitCounters() {
         foreach (TargetCounter old in GetComponentsInChildren<TargetCounter>(true))
             Destroy(old.gameObject);
@@ -22,6 +22,7 @@ public class TargetPanelPreview : MonoBehaviour {
         SessionInfo session = SessionInfo.current;
         foreach (ILevelGoal goal in session.GetGoals())
             foreach (TargetCounter counter in goal.GetPreviewCounters(goal, session.design, goal.info, type)) {
+                counter.SetGoal(goal);
                 counter.transform.SetParent(transform, false);
                 result.Add(counter);
             }

@@ -1,12 +1,10 @@
 // Stand-in for TextMesh Pro: text components with their per-character text info, and TMP_InputField.
 using System;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro {
     public struct TMP_CharacterInfo {
-        public char character;
         public bool isVisible;
         public int materialReferenceIndex;
         public int vertexIndex;
@@ -35,7 +33,7 @@ namespace TMPro {
             var info = new TMP_TextInfo { characterCount = m_text.Length, characterInfo = new TMP_CharacterInfo[m_text.Length] };
             var vertices = new Vector3[m_text.Length * 4];
             for (int i = 0; i < m_text.Length; i++) {
-                info.characterInfo[i] = new TMP_CharacterInfo { character = m_text[i], isVisible = !char.IsWhiteSpace(m_text[i]), vertexIndex = i * 4 };
+                info.characterInfo[i] = new TMP_CharacterInfo { isVisible = !char.IsWhiteSpace(m_text[i]), vertexIndex = i * 4 };
                 vertices[i * 4] = new Vector3(i, 0f);
                 vertices[i * 4 + 1] = new Vector3(i, 1f);
                 vertices[i * 4 + 2] = new Vector3(i + 1, 1f);
@@ -54,11 +52,7 @@ namespace TMPro {
     public class TextMeshProUGUI : TMP_Text { }
 
     public class TMP_InputField : Selectable {
-        public class OnChangeEvent : UnityEvent<string> { }
         [SerializeField] string m_Text = "";
-        [NonSerialized] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-        public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        /// <summary>A change calls onValueChanged.</summary>
-        public string text { get { return m_Text; } set { value = value ?? ""; if (m_Text == value) return; m_Text = value; m_OnValueChanged.Invoke(value); } }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: UI behaviours and graphics (Graphic, Image, Text, CanvasScaler) as plain holders.
-using UnityEngine.UI;
-
 namespace UnityEngine.EventSystems {
     /// <summary>Base of the UI components; its messages are virtual, as in Unity.</summary>
     public abstract class UIBehaviour : MonoBehaviour {
@@ -9,7 +7,6 @@ namespace UnityEngine.EventSystems {
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
-        public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 }
 
@@ -18,16 +15,12 @@ namespace UnityEngine.UI {
     public abstract class Graphic : EventSystems.UIBehaviour {
         [SerializeField] Color m_Color = Color.white;
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        [field: SerializeField] public bool raycastTarget { get; set; } = true;
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic {
         [field: SerializeField] public Sprite sprite { get; set; }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-        [SerializeField] float m_FillAmount = 1f;
     }
 
     public class Text : MaskableGraphic {

@@ -4,11 +4,41 @@ using System.Collections.Generic;
 namespace UnityEngine.UI {
     [RequireComponent(typeof(RectTransform))]
     public abstract class LayoutGroup : EventSystems.UIBehaviour {
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+        internal static readonly List<LayoutGroup> s_All = new List<LayoutGroup>();
+        internal override void OnAttached() { s_All.Add(this); }
+        internal override void OnDetached() { s_All.Remove(this); }
+
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
         public abstract void SetLayoutHorizontal();
         public abstract void SetLayoutVertical();
+
+        /// <summary>The active RectTransform children, in order.</summary>
+        internal List<RectTransform> RectChildren() {
+            var list = new List<RectTransform>();
+            foreach (Transform t in transform.m_Children) if (t is RectTransform rt && t.m_GameObject.activeInHierarchy) list.Add(rt);
+            return list;
+        }
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup {
+        [field: SerializeField] public float spacing { get; set; }
+    }
+
+    /// <summary>Stacks its active children from the top down, spacing apart (upper alignment, no padding).</summary>
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup {
+        public override void SetLayoutHorizontal() { }
+        public override void SetLayoutVertical() {
+            float y = 0f;
+            foreach (RectTransform child in RectChildren()) {
+                float h = child.rect.height;
+                child.anchorMin = new Vector2(child.anchorMin.x, 1f);
+                child.anchorMax = new Vector2(child.anchorMax.x, 1f);
+                child.sizeDelta = new Vector2(child.sizeDelta.x, h);
+                child.anchoredPosition = new Vector2(child.anchoredPosition.x, -y - h * 0.5f);
+                y += h + spacing;
+            }
+        }
     }
 
     public static class LayoutRebuilder {
@@ -20,6 +50,16 @@ namespace UnityEngine.UI {
             foreach (LayoutGroup g in groups) g.SetLayoutHorizontal();
             for (int i = groups.Count - 1; i >= 0; i--) groups[i].CalculateLayoutInputVertical();
             foreach (LayoutGroup g in groups) g.SetLayoutVertical();
+        }
+
+        /// <summary>Once a frame, as the canvas updates before rendering: every active layout group without one above it.</summary>
+        internal static void RebuildAll() {
+            foreach (LayoutGroup g in LayoutGroup.s_All.ToArray()) {
+                if (g.m_Destroyed || !g.isActiveAndEnabled || !(g.transform is RectTransform rt)) continue;
+                Transform p = g.transform.m_Parent;
+                while (p != null && p.m_GameObject.GetComponent<LayoutGroup>() == null) p = p.m_Parent;
+                if (p == null) ForceRebuildLayoutImmediate(rt);
+            }
         }
     }
 }
