@@ -19,6 +19,12 @@ public class ActionLimitInteractionAdvanced : ActionLimitInteraction {
 	/// </summary>
 	public static LimitTypes activeLimitType = LimitTypes.NoActive;
 
+	/// <summary>A program start (PlayerLoop.Reset): no limit is active.</summary>
+	[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
+	static void ResetStatics() {
+		activeLimitType = LimitTypes.NoActive;
+	}
+
 	public string highlight = string.Empty;
 
 	public override IEnumerator Logic() {

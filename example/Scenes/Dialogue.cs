@@ -17,7 +17,7 @@ namespace Example
     public static class DialogueScene
     {
         /// <summary>The level the first page's Story button starts.</summary>
-        public const int StoryLevel = 14;
+        const int StoryLevel = 14;
 
         static readonly Dictionary<string, string> shown = new Dictionary<string, string>();
         static StoryFader fader;
@@ -26,7 +26,6 @@ namespace Example
         static void Build()
         {
             shown.Clear();
-            var prefabs = KitScene.Prefabs;
             var dialogue = KitScene.Prefab<ALVAVODialogue>("TutorialDialogue");
             dialogue.Shader = Sprite("Shader", dialogue.transform, Vector3.zero, new Color(0f, 0f, 0f, 0.6f)).gameObject;
             dialogue.SkipButton = KitScene.Make("Skip", dialogue.transform).AddComponent<Button>();
@@ -49,20 +48,15 @@ namespace Example
             Clips(KitScene.Prefab<EvolveSlotHighlight>("EvolveSlotHighlight").gameObject.AddComponent<ContentAnimator>(), "Show", "Hide");
 
             var story = KitScene.Prefab<StoryRule>("StoryRule");
-            story.ContentBG = Background("StoryBackground", prefabs, "Dawn", 2f);
+            story.ContentBG = Background("StoryBackground", KitScene.Prefabs, "Dawn", 2f);
 
             // The field root and area of the pair levels' part carry the story bar and animated backgrounds.
-            var root = Object.FindObjectsOfType<GroupedFieldRoot>(true).FirstOrDefault();
-            if (root != null)
-            {
-                root.TopBarStory = KitScene.Make("TopBarStory", root.transform);
-                root.TopBarStory.SetActive(false);
-                KitScene.UIButton("StoryExit", root.TopBarStory.transform, () => root.ExitFromStory("FirstPage"));
-            }
-            var area = Object.FindObjectsOfType<GroupedFieldArea>(true).FirstOrDefault();
-            if (area != null)
-                foreach (var normal in area.NormalBGs.Where(b => b.GetComponentInChildren<StoryAnimator>(true) == null))
-                    Animate(normal, "Storm", 1f);
+            var root = Object.FindObjectsOfType<GroupedFieldRoot>(true).First();
+            root.TopBarStory = KitScene.Make("TopBarStory", root.transform);
+            root.TopBarStory.SetActive(false);
+            KitScene.UIButton("StoryExit", root.TopBarStory.transform, () => root.ExitFromStory("FirstPage"));
+            foreach (var normal in Object.FindObjectsOfType<GroupedFieldArea>(true).First().NormalBGs)
+                Animate(normal, "Storm", 1f);
 
             var first = Object.FindObjectsOfType<CPanel>(true).First(p => p.name == "FirstPage").transform;
             fader = KitScene.Make("StoryFader", first).AddComponent<RectTransform>().gameObject.AddComponent<StoryFader>();
@@ -132,23 +126,24 @@ namespace Example
                 return;
             var dialogue = Object.FindObjectOfType<ALVAVODialogue>();
             Show("dialogue", Dialogue.IsShowing ? "Dialogue: showing" : "Dialogue: over");
-            Show("shader", dialogue != null && dialogue.Shader.activeSelf ? "Shader: on" : "Shader: off");
-            Show("skip", dialogue != null && dialogue.SkipButton.gameObject.activeSelf ? "Skip button: shown" : "Skip button: hidden");
+            Show("shader", dialogue != null && dialogue.Shader != null && dialogue.Shader.activeSelf ? "Shader: on" : "Shader: off");
+            Show("skip", dialogue != null && dialogue.SkipButton != null && dialogue.SkipButton.gameObject.activeSelf ? "Skip button: shown" : "Skip button: hidden");
             var bubble = Object.FindObjectOfType<SpeechBubble>();
             string line = "Bubble: closed";
             if (bubble != null)
             {
                 string text = ShownText(bubble), full = bubble.labelTMP.text;
                 int words = text == full ? text.Length : text.LastIndexOf(' ');
-                line = (bubble.arrowConnector ? bubble.arrowConnector.GetComponentInParent<Character>().name : "Bubble") + ":"
+                var speaker = bubble.arrowConnector ? bubble.arrowConnector.GetComponentInParent<Character>() : null;
+                line = (speaker ? speaker.name : "Bubble") + ":"
                     + (words > 0 ? " " + text.Substring(0, words) : "") + (text == full ? "" : " ...");
             }
             Show("bubble", line);
             Show("touch", Slot.interactive == null ? "Touch: anywhere" : Slot.interactive.Count == 0 ? "Touch: nowhere" : "Touch: only " + string.Join(" ", Slot.interactive));
             Show("hand", Object.FindObjectOfType<DialogueHelper>() != null ? "Hand: pointing" : "Hand: none");
             Show("highlight", Object.FindObjectsOfType<SlotHighlight>(false).Any(h => !h.hidden) ? "Highlight: shown" : "Highlight: none");
-            var animator = Object.FindObjectsOfType<StoryAnimator>(false).FirstOrDefault(a => a.Animator.IsPlaying());
-            Show("animation", animator != null ? "Background plays: " + animator.Clips.First(c => animator.Animator.IsPlaying(c)) : "Background: still");
+            var animator = Object.FindObjectsOfType<StoryAnimator>(false).FirstOrDefault(a => a.Animator && a.Animator.IsPlaying());
+            Show("animation", animator != null ? "Background plays: " + animator.Clips.FirstOrDefault(c => animator.Animator.IsPlaying(c)) : "Background: still");
             var root = GroupedFieldRoot.current;
             Show("bar", root != null && root.TopBarStory != null && root.TopBarStory.activeInHierarchy ? "Story bar: shown" : "Story bar: hidden");
             Show("fader", !fader ? "Story fader: gone" : !fader.FaderLayer.gameObject.activeSelf ? "Story fader: clear"

@@ -50,8 +50,8 @@ namespace Example
             var counter = KitScene.Prefab<TargetCounterMultiIconIngredient>("IngredientCounter");
             counter.label = KitScene.Make("Count", counter.transform).AddComponent<Text>();
             counter.CounterObject = counter.label.gameObject;
-            counter.nodeTarget = KitScene.Make("Icon", counter.transform).transform;
-            counter.nodeTarget.gameObject.AddComponent<Image>().sprite = KitScene.Blank;
+            counter.nodeTarget = KitScene.Make("Icon", counter.transform).AddComponent<Image>().transform; // the RectTransform an Image brings
+            counter.nodeTarget.GetComponent<Image>().sprite = KitScene.Blank;
             counter.Icons = icons;
             counter.gameObject.AddComponent<ContentAnimator>().clips = new[] { "Complete", "Failed" }
                 .Select(name => new ContentAnimator.Clip { name = name, length = 1f }).ToList();
@@ -74,7 +74,7 @@ namespace Example
                 .Where(Icons.Contains).Select(s => s.name).Distinct());
         }
 
-        /// <summary>Prints an ingredient level's path (outline, holder) once, the ingredients left, the collection effects and the counters that show Failed.</summary>
+        /// <summary>Prints an ingredient level's path and holder once, the ingredients left, the collection effects and the counters that show Failed.</summary>
         [Watcher]
         static void Watch()
         {
@@ -84,13 +84,12 @@ namespace Example
             var goal = session != null ? session.GetGoal<IngredientsGoal>() : null;
             if (goal == null)
                 return;
-            var outline = UnityEngine.Object.FindObjectOfType<SlotRenderer>();
-            if (shownPath != session && outline != null)
+            if (shownPath != session)
             {
                 shownPath = session;
                 shownLeft = null;
-                Console.WriteLine("Ingredient path: " + string.Join(", ", outline.positions.OrderByDescending(Steps).Select(p => p.x + " " + p.y))
-                    + " -> holder " + string.Join(", ", Slot.all.Values.Where(s => s.CheckModifier(m => m is IngredientHolder)).Select(s => s.position.x + " " + s.position.y)));
+                Console.WriteLine("Ingredient path: " + Slots<IngredientPath>(s => -((IngredientPath) s.GetModifier(m => m is IngredientPath)).DistanceToHolder)
+                    + " -> holder " + Slots<IngredientHolder>(s => 0));
             }
             string left = "Ingredients left: " + goal.count;
             if (left != shownLeft)
@@ -103,10 +102,10 @@ namespace Example
                 Console.WriteLine("Counter: " + counter.label.text + " icon " + Icon(counter) + ", Failed");
         }
 
-        static int Steps(int2 position)
+        /// <summary>The positions of the slots with a T modifier, in the order given.</summary>
+        static string Slots<T>(Func<Slot, int> order)
         {
-            var path = (IngredientPath) Slot.all[position].GetModifier(m => m is IngredientPath);
-            return path.DistanceToHolder;
+            return string.Join(", ", Slot.all.Values.Where(s => s.CheckModifier(m => m is T)).OrderBy(order).Select(s => s.position.x + " " + s.position.y));
         }
     }
 }

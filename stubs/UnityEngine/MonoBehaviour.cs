@@ -31,7 +31,7 @@ namespace UnityEngine {
                 foreach (MethodInfo m in t.GetMethods(Flags)) {
                     if (m.Name != name || m.IsGenericMethodDefinition) continue;
                     ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 0 || (ps.Length == 1 && ps[0].ParameterType == typeof(bool))) { found = m; break; }
+                    if (ps.Length == (name == "OnApplicationFocus" ? 1 : 0) && (ps.Length == 0 || ps[0].ParameterType == typeof(bool))) { found = m; break; }
                 }
                 if (found != null) break;
             }
@@ -39,14 +39,12 @@ namespace UnityEngine {
             return found;
         }
 
-        internal static bool Has(MonoBehaviour mb, string name) { return Find(mb.GetType(), name) != null; }
-
         /// <summary>Calls the message if the behaviour has it; exceptions are logged, as Unity does.</summary>
         internal static object Send(MonoBehaviour mb, string name, bool arg = false) {
             MethodInfo m = Find(mb.GetType(), name);
             if (m == null) return null;
             try {
-                return m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { arg });
+                return m.Invoke(mb, name != "OnApplicationFocus" ? null : new object[] { arg });
             } catch (TargetInvocationException e) {
                 Debug.LogException(e.InnerException ?? e);
                 return null;

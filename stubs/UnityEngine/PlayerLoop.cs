@@ -197,7 +197,7 @@ namespace UnityEngine {
 
         internal static void SendToStarted(string message) {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                if (mb.m_On && mb.m_Started && !mb.m_Destroyed && Messages.Has(mb, message)) Messages.Send(mb, message);
+                if (mb.m_On && mb.m_Started && !mb.m_Destroyed) Messages.Send(mb, message);
         }
 
         internal static void ScheduleDestroy(Object obj) {

@@ -98,16 +98,13 @@ namespace UnityEngine {
 
     [Serializable]
     public struct Keyframe {
-        float m_Time, m_Value, m_InTangent, m_OutTangent;
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { m_Time = time; m_Value = value; m_InTangent = inTangent; m_OutTangent = outTangent; }
+        float m_Time, m_Value;
+        public Keyframe(float time, float value) { m_Time = time; m_Value = value; }
         public float time { get { return m_Time; } set { m_Time = value; } }
         public float value { get { return m_Value; } set { m_Value = value; } }
-        public float inTangent { get { return m_InTangent; } set { m_InTangent = value; } }
-        public float outTangent { get { return m_OutTangent; } set { m_OutTangent = value; } }
     }
 
-    /// <summary>Keyframed curve: cubic Hermite between keys (by their tangents), clamped outside them.</summary>
+    /// <summary>Keyframed curve (flat tangents, as Keyframe(time, value) makes them: eased between keys), clamped outside the keys.</summary>
     [Serializable]
     public class AnimationCurve {
         [SerializeField] Keyframe[] m_Keys;
@@ -119,12 +116,6 @@ namespace UnityEngine {
             set { m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
         }
 
-        /// <summary>A straight line between two keys.</summary>
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-            float t = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, t), new Keyframe(timeEnd, valueEnd, t, 0f));
-        }
-
         public float Evaluate(float time) {
             int n = m_Keys.Length;
             if (n == 0) return 0f;
@@ -133,10 +124,8 @@ namespace UnityEngine {
             int i = 0;
             while (time > m_Keys[i + 1].time) i++;
             Keyframe k0 = m_Keys[i], k1 = m_Keys[i + 1];
-            float dt = k1.time - k0.time;
-            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
-            float t = (time - k0.time) / dt, t2 = t * t, t3 = t2 * t, m0 = k0.outTangent * dt, m1 = k1.inTangent * dt;
-            return (2f * t3 - 3f * t2 + 1f) * k0.value + (t3 - 2f * t2 + t) * m0 + (-2f * t3 + 3f * t2) * k1.value + (t3 - t2) * m1;
+            float t = (time - k0.time) / (k1.time - k0.time);
+            return k0.value + (k1.value - k0.value) * t * t * (3f - 2f * t);
         }
     }
 

@@ -177,30 +177,26 @@ namespace Game.Tests
             Assert.Equal(19, Session.GetMovesCount());
         }
 
-        // Job 5: the grey and the colour bomb swapped together find their mix by name (either order)
-        // and blast the 5x5 square around the second one.
+        // Job 5: the grey and the colour bomb swapped together (level 6: plain swap rule, static
+        // physics) find their mix by name, either order, and blast the 5x5 square around the second.
         [Fact]
         public void TwoBombsSwappedTogetherSetOffTheirMix()
         {
             Start("game");
-            Run("level 5");
-            FieldAssistant.main.Add(global::Content.GetPrefab<IChip>("ColorBomb"), new int2(2, 1));
-            var grey = At(1, 1).chip;
-            var bomb = At(2, 1).chip;
+            Run("level 6");
+            var grey = At(3, 1).chip;
+            var bomb = At(4, 1).chip;
             var mix = Project.main.GetMix(grey, bomb);
             Assert.IsType<SquareBlastMix>(mix);
             Assert.Same(mix, Project.main.GetMix(bomb, grey));
             Assert.Null(Project.main.GetMix(grey, grey));
 
-            var square = Slot.all.Values.Where(s => s.position.x <= 4 && s.position.y <= 3).Select(s => s.GetCurrentContent()).ToList();
-            var outside = At(5, 1).chip;
-            Host.Drag(KitScene.SlotPoint(1, 1), KitScene.SlotPoint(2, 1));
+            Run("drag 3 1 4 1");
             Assert.True(grey == null && bomb == null);
-            Assert.All(square.Except(new ISlotContent[] { grey, bomb, Content<SideLockBlock>(2, 2) }), c => Assert.True(c.destroying));
-            Assert.Equal(2, Content<SideLockBlock>(2, 2).layer);
-            Assert.False(outside.destroying);
-            KitScene.Settle();
-            Assert.Equal(19, Session.GetMovesCount());
+            string[] rows = KitScene.Board().Split(Environment.NewLine);
+            Assert.All(rows.Skip(3).Take(4), row => Assert.Equal("-----", row.Substring(2))); // x 2..6, y 0..3
+            Assert.All(rows.Take(3).Concat(rows.Skip(3).Take(4).Select(r => r.Substring(0, 2))), row => Assert.DoesNotContain('-', row));
+            Assert.Equal(9, Session.GetMovesCount());
         }
 
         // Job 6: each match beside the side-lock block lowers its counter; the last one destroys it
@@ -255,20 +251,21 @@ namespace Game.Tests
         public void MultiIconChipCounterAndEffectShowTheLevelsIconSet()
         {
             Start("game");
-            Run("level 6");
-            var set = ClickScene.IconSets[1];
-            var chips = Enumerable.Range(0, 5).Select(x => (MultiIconSimpleChip) At(x, 0).chip).ToList();
-            Assert.All(chips, chip => Assert.Same(set, chip.GetIcon().Sprite));
+            Run("level 5");
+            var set = ClickScene.IconSets[2];
+            Assert.All(Enumerable.Range(2, 4), x => Assert.Same(set, ((MultiIconSimpleChip) At(x, 0).chip).GetIcon().Sprite));
             var counter = UnityEngine.Object.FindObjectsOfType<TargetCounterMultiIconColor>(false).Single();
-            Assert.Equal("6", counter.label.text);
+            Assert.Equal("15", counter.label.text);
             Assert.False(counter.nodeTarget.GetComponent<UnityEngine.UI.Image>().enabled);
             Assert.Same(set, counter.nodeTarget.GetComponentInChildren<SpriteRenderer>().sprite);
 
-            Paint((x, y) => y == 0 ? ' ' : x == 2 && y == 1 ? 'R' : Pattern("GBY", x, y));
-            Host.Drag(KitScene.SlotPoint(2, 1), KitScene.SlotPoint(2, 0)); // R R R R in row 0
+            Paint((x, y) => y == 0 ? ' ' : x == 4 && y == 1 ? 'R' : Pattern("GBYP", x, y));
+            Host.Drag(KitScene.SlotPoint(4, 1), KitScene.SlotPoint(4, 0)); // R R R R in row 0, three of them multi-icon
+            while (Left(ItemColor.Red) == 15)
+                Host.Frame();
             var effects = UnityEngine.Object.FindObjectsOfType<MultiIconCollectionEffect>(false);
             Assert.Equal(3, effects.Count(e => !e.icon.enabled && e.GetComponentsInChildren<SpriteRenderer>().Any(r => r.sprite == set)));
-            Assert.Equal(2, Left(ItemColor.Red));
+            Assert.Equal(11, Left(ItemColor.Red));
         }
 
         // Job 9: on the level that names StaticChipPhysics nothing falls into the holes a match leaves.
@@ -277,13 +274,13 @@ namespace Game.Tests
         {
             Start("game");
             Run("level 6");
-            Paint((x, y) => y == 0 ? ' ' : x == 2 && y == 1 ? 'R' : Pattern("GBY", x, y));
+            Paint((x, y) => (y == 5 && (x == 0 || x == 2)) || (x == 1 && y == 6) ? 'R' : Pattern("GBY", x, y));
             string[] before = KitScene.Board().Split(Environment.NewLine);
-            Run("drag 2 1 2 0");
+            Run("drag 1 6 1 5"); // R R R at x 0..2 of row 5
             Host.Wait(1f);
             string[] after = KitScene.Board().Split(Environment.NewLine);
-            Assert.Equal("----B", after[4]);
-            Assert.Equal(before.Take(3), after.Take(3));
+            Assert.Equal("---", after[1].Substring(0, 3));
+            Assert.Equal(before.Skip(2), after.Skip(2));
             Assert.Equal(9, Session.GetMovesCount());
         }
 
@@ -303,6 +300,31 @@ namespace Game.Tests
             Assert.All(effects, e => Assert.True(e));
             Host.Wait(0.2f);
             Assert.All(effects, e => Assert.True(e == null));
+        }
+
+        // A level 5 session saved after a move resumes after a restart with the block's layer, the
+        // bombs, the pearl left, the multi-icon chips and the goal's multi-icon counter (the goal
+        // writes and reads its counter's name).
+        [Fact]
+        public void SavedBombLevelResumesWithItsContentsAndCounter()
+        {
+            Start("game");
+            Run("level 5");
+            Tap(1, 1);
+            KitScene.Settle();
+            string board = KitScene.Board(), block = ClickScene.Look(At(2, 2).GetCurrentContent());
+            int red = Left(ItemColor.Red), chips = UnityEngine.Object.FindObjectsOfType<MultiIconSimpleChip>(false).Length;
+
+            Run("restart");
+            Assert.Equal(5, Session.level);
+            Assert.Equal(board, KitScene.Board());
+            Assert.Equal(block, ClickScene.Look(At(2, 2).GetCurrentContent())); // its layer and counter
+            Assert.Equal(1, Session.GetGoal<CollectionGoal>().count);
+            var bomb = UnityEngine.Object.FindObjectsOfType<ClickableColoredNodeBomb>(false).Single();
+            Assert.Equal(ItemColor.Red, bomb.color);
+            Assert.Same(ClickScene.IconSets[2], bomb.GetIcon().Sprite);
+            Assert.Equal(chips, UnityEngine.Object.FindObjectsOfType<MultiIconSimpleChip>(false).Length);
+            Assert.Equal(red.ToString(), UnityEngine.Object.FindObjectsOfType<TargetCounterMultiIconColor>(false).Single().label.text);
         }
     }
 }

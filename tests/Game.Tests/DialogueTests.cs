@@ -187,5 +187,84 @@ namespace Game.Tests
             Run("piece " + At(other));
             Assert.True(rule.IsSelected(other));
         }
+
+        // Job 4: the story level ignores touches, runs its dialogue over its own animated background,
+        // shows the story bar once the dialogue is over, and is saved as played with best score 1.
+        [Fact]
+        public void StoryLevelRunsItsDialogueShowsItsBarIgnoresTouchesAndIsSavedAsPlayed()
+        {
+            Start("game");
+            Run("level 14");
+            var background = ((GroupedFieldArea) FieldArea.main).FieldBGContainer.GetComponentInChildren<StoryAnimator>();
+            Assert.StartsWith("StoryBackground", background.name);
+            Assert.True(background.Animator.IsPlaying("Dawn"));
+            var bar = GroupedFieldRoot.current.TopBarStory;
+            Read("Long ago the swamp was quiet.");
+            Assert.False(bar.activeInHierarchy);
+            Read("Then the pumpkins came.");
+            Until(() => bar.activeInHierarchy);
+            Assert.False(Dialogue.IsShowing);
+
+            string board = KitScene.Board();
+            Run("tap 2 2");
+            Run("drag 2 2 3 2");
+            Assert.Equal(board, KitScene.Board());
+            Assert.Equal(1, Session.GetMovesCount());
+            Assert.True(Session.isPlaying); // a story is left, not won
+            Run("press StoryExit");
+            Assert.Equal("FirstPage", UIAssistant.main.GetCurrentPage().name);
+
+            Run("restart");
+            var statistic = CurrentUser.main.GetLevelStatistic(14);
+            Assert.True(statistic.mapDialogIsPlayed);
+            Assert.Equal(1, statistic.bestScore);
+        }
+
+        // Job 5: the first page's Story button fades the layer in, starts the level, waits until it
+        // plays, fades the layer out and removes the fader.
+        [Fact]
+        public void StoryFaderFadesInStartsTheLevelAndFadesOut()
+        {
+            Start("game");
+            var fader = UnityEngine.Object.FindObjectOfType<StoryFader>();
+            var layer = fader.FaderLayer;
+            Run("press Story");
+            Host.Wait(0.9f); // the page shows for a second first
+            Assert.False(layer.gameObject.activeSelf);
+            Host.Wait(0.6f);
+            Assert.InRange(layer.color.a, 0.15f, 0.25f); // halfway to 0.4
+            Assert.Null(Session);
+            Until(() => Session != null, 1f);
+            Assert.InRange(layer.color.a, 0.38f, 0.4f);
+            Assert.Equal(14, Session.level);
+            Assert.True(Session.isPlaying && !fader.IsFaderOn);
+            Host.Wait(0.25f);
+            Assert.InRange(layer.color.a, 0.15f, 0.25f); // halfway out
+            Until(() => fader == null, 0.5f);
+            Assert.Equal("Field", UIAssistant.main.GetCurrentPage().name);
+        }
+
+        // Pressing the skip button jumps to its label: the steps between run skipped (no move is
+        // waited for, the lines are not said, the bombs are still placed) and the dialogue ends; it
+        // does not show again on the level.
+        [Fact]
+        public void SkipButtonJumpsToItsLabelAndAPlayedDialogueDoesNotShowAgain()
+        {
+            Start("game");
+            Run("level 12");
+            var lines = new List<string>();
+            Until(() => Line() == "Welcome to my swamp!");
+            Run("press Skip");
+            Until(() => { lines.Add(Line()); return !Dialogue.IsShowing; }, 3f);
+            Assert.Equal(new string[] { "Welcome to my swamp!", null }, lines.Distinct());
+            Assert.Equal(20, Session.GetMovesCount());
+            Assert.Null(Slot.interactive);
+            Assert.All(new[] { new int2(0, 6), new int2(6, 6) }, p => Assert.IsType<ClickableGreySimpleBomb>(Slot.HasSlot(p).chip));
+            Assert.False(ALVAVODialogue.IsShadedForAutoplayer);
+
+            Run("level 12");
+            Assert.False(Dialogue.IsShowing);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<ALVAVODialogue>());
+        }
     }
 }

@@ -66,7 +66,7 @@ namespace Game.Tests
         static IChip[] CollectingBoard(bool both = true)
         {
             var added = both ? AddIngredients(3, 2, 3, 3) : AddIngredients(3, 2);
-            Paint("2 1 R, 4 0 R");
+            Paint("2 1 R, 4 0 R, 1 2 P");
             return added;
         }
 
@@ -164,7 +164,7 @@ namespace Game.Tests
         {
             Start("game");
             var design = LevelAssistant.main.GetDesign(7).Load();
-            design.movesCount = 1;
+            design.movesCount = design.movesCountAtStart = 1;
             Run("level 7");
             CollectingBoard(false);
             Run("drag 4 0 4 1");

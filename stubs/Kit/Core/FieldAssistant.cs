@@ -188,10 +188,9 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
                 yield return 0;
             if (IngredientHolder.CollectAll()) continue;
             bool moved = false;
-            HashSet<IChip> seen = new HashSet<IChip>(); // a chip that moved right or up is not moved again this step
             foreach (Slot slot in Slot.allActive.Values.OrderBy(s => s.position.y).ThenBy(s => s.position.x).ToList()) {
                 IChip chip = slot.chip;
-                if (!chip || chip.destroying || !slot.gravity || !seen.Add(chip)) continue;
+                if (!chip || chip.destroying || !slot.gravity) continue;
                 Slot target = physic.GetFallingSlot(slot);
                 if (!target) continue;
                 slot.chip = null;

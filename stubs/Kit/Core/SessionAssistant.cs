@@ -95,10 +95,11 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         }
     }
 
-    /// <summary>The slot of the content whose collider is under the point (pieces lying free), else the slot whose square holds it.</summary>
+    /// <summary>The slot of the content whose collider is under the point (a pair piece lies free of its slot), else the slot whose square holds it.</summary>
     static Slot TouchedSlot(Vector2 point) {
         RaycastHit2D hit = Physics2D.Raycast(point, Vector2.zero);
-        ISlotContent content = hit ? hit.transform.GetComponentInParent<ISlotContent>() : null;
+        EvolveChipPlace place = hit ? EvolveChip.GetChipPlaceFromColliderT(hit.transform) : null;
+        ISlotContent content = place ? place.Chip : hit ? hit.transform.GetComponentInParent<ISlotContent>() : null;
         return content && content.slot ? content.slot : FieldAssistant.main.SlotAt(point);
     }
 

@@ -21,7 +21,7 @@ public class MatchClickRule : LevelRule {
             List<Slot> group = GetGroup(slot);
             foreach (Slot s in group) seen.Add(s);
             if (group.Count >= 2) moves.Add(group);
-            else if (flag && IsClickable(slot)) moves.Add(group);
+            else if (flag && IsClickable(slot)) moves.Add(new List<Slot> { slot });
         }
         return moves;
     }

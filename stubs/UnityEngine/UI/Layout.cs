@@ -21,11 +21,9 @@ namespace UnityEngine.UI {
         }
     }
 
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup {
-        [field: SerializeField] public float spacing { get; set; }
-    }
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { }
 
-    /// <summary>Stacks its active children from the top down, spacing apart (upper alignment, no padding).</summary>
+    /// <summary>Stacks its active children from the top down (upper alignment, no padding or spacing).</summary>
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup {
         public override void SetLayoutHorizontal() { }
         public override void SetLayoutVertical() {
@@ -36,7 +34,7 @@ namespace UnityEngine.UI {
                 child.anchorMax = new Vector2(child.anchorMax.x, 1f);
                 child.sizeDelta = new Vector2(child.sizeDelta.x, h);
                 child.anchoredPosition = new Vector2(child.anchoredPosition.x, -y - h * 0.5f);
-                y += h + spacing;
+                y += h;
             }
         }
     }
