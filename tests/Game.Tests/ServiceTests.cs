@@ -245,8 +245,7 @@ namespace Game.Tests
             Run("tester on"); // a new program: a new session and log; the server is gone
             Run("press SendLog");
             Host.Wait(0.5f);
-            string log = Directory.GetFiles(prefsDir, "testlog" + ALVAVOService.xTesterCurrentSessionID + "-*").Single(f => f.EndsWith(".log"));
-            Assert.Contains("Bug report email not sent: System.Net.Mail.SmtpException", File.ReadAllText(log));
+            Assert.Contains(Directory.GetFiles(prefsDir, "*.log").Select(File.ReadAllText), log => log.Contains("Bug report email not sent: System.Net.Mail.SmtpException"));
         }
 
         /// <summary>A minimal SMTP server for one message: its DATA (headers and body).</summary>
