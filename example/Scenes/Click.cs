@@ -44,23 +44,23 @@ namespace Example
             sparks.duration = 0.5f;
             sparks.startLifetimeMultiplier = 0.3f;
 
-            var grey = Content<ClickableGreySimpleBomb>("GreyBomb", "Destroying", 0.3f);
-            var bomb = Content<ClickableColoredNodeBomb>("ColorBomb", "Destroying", 0.3f);
+            var grey = Piece<ClickableGreySimpleBomb>("GreyBomb", "Destroying", 0.3f);
+            var bomb = Piece<ClickableColoredNodeBomb>("ColorBomb", "Destroying", 0.3f);
             bomb.gameObject.AddComponent<SetSpriteColor>().colors = KitScene.ChipColors;
             bomb.IconContainer = KitScene.Make("Icon", bomb.transform).AddComponent<AnySprite>();
             bomb.Icons = icons;
             bomb.blastEffect = blast;
             Project.main.bombMixes.Add(new BombMix { firstBomb = grey, secondBomb = bomb, mix = Project.main.gameObject.AddComponent<SquareBlastMix>() });
 
-            var block = Content<SideLockBlock>("SideLock", "Destroying", 0.3f);
+            var block = Piece<SideLockBlock>("SideLock", "Destroying", 0.3f);
             block.animator.clips.Add(new ContentAnimator.Clip { name = "LayerDown", length = 0.2f });
             block.counter = KitScene.Make("Counter", block.transform).AddComponent<Text>();
 
-            var pearl = Content<FlashingPearl>("Pearl", "Destroying", 0.5f);
+            var pearl = Piece<FlashingPearl>("Pearl", "Destroying", 0.5f);
             pearl.GlowingSprite = KitScene.Make("Glow", pearl.transform).AddComponent<AnySprite>();
             pearl.GlowingSprite.Sprite = KitScene.Blank;
 
-            var chip = Content<MultiIconSimpleChip>("MultiIconChip", "Destroying", 0f);
+            var chip = Piece<MultiIconSimpleChip>("MultiIconChip", "Destroying", 0f);
             chip.color = ItemColor.Red;
             chip.gameObject.AddComponent<SetSpriteColor>().colors = KitScene.ChipColors;
             chip.IconContainer = KitScene.Make("Icon", chip.transform).AddComponent<AnySprite>();
@@ -78,7 +78,7 @@ namespace Example
         }
 
         /// <summary>A slot content prefab with blank art, an animator with one clip and a sound.</summary>
-        static T Content<T>(string name, string clip, float length) where T : ILiveContent
+        static T Piece<T>(string name, string clip, float length) where T : ILiveContent
         {
             var content = KitScene.Prefab<T>(name);
             content.gameObject.AddComponent<SpriteRenderer>().sprite = KitScene.Blank;

@@ -68,8 +68,8 @@ namespace Example
             }
             var counter = Prefab<TargetCounterColor>("TargetCounterColor");
             counter.label = Make("Label", counter.transform).AddComponent<Text>();
-            counter.nodeTarget = Make("Icon", counter.transform).transform;
-            counter.nodeTarget.gameObject.AddComponent<Image>().sprite = Blank;
+            counter.nodeTarget = Make("Icon", counter.transform).AddComponent<Image>().transform; // after the Image: its RectTransform
+            counter.nodeTarget.GetComponent<Image>().sprite = Blank;
             counter.nodeTarget.gameObject.AddComponent<SetSpriteColor>().colors = ChipColors;
             kit.SetActive(true);
         }

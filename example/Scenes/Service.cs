@@ -64,9 +64,6 @@ namespace Example
             service.UICanvasScaler.referenceResolution = new Vector2(1920f, 1080f);
             service.CustomCursor = KitScene.Make("Cursor", null);
             service.CustomCursor.AddComponent<SpriteRenderer>().sprite = KitScene.Blank;
-            // The build's expiry date: the check runs, on a date to come (`expire` moves it to today).
-            service.RandomSelected = true;
-            service.RandomRates = new[] { 2099, 12, 31 };
 
             service.xTestLog = Tester;
             service.xLevelStart = LevelStart;
@@ -290,10 +287,11 @@ namespace Example
             Host.Frame();
         }
 
-        [Command("expire", "expire: the build's expiry date (RandomRates) becomes today")]
+        [Command("expire", "expire: the build gets an expiry date (RandomSelected, RandomRates): today")]
         static void ExpireCommand(string[] args)
         {
             DateTime today = DateTime.Now;
+            service.RandomSelected = true;
             service.RandomRates = new[] { today.Year, today.Month, today.Day };
             Console.WriteLine("Expiry: " + today.ToString("yyyy-MM-dd"));
         }

@@ -170,6 +170,8 @@ namespace Game.Tests
         public void PastExpiryDateQuitsThePlayingSessionAfter20SecondsAndOpensTheAddress()
         {
             Start("game");
+            Service.RandomSelected = true;
+            Service.RandomRates = new[] { DateTime.Now.Year + 1, 1, 1 };
             Run("level 1");
             Assert.DoesNotContain("OpenURL", Printed(() => Host.Wait(21f)));
             Assert.True(Session.isPlaying);
