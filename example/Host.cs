@@ -74,16 +74,11 @@ namespace Example
                 watcher.Invoke(null, null);
         }
 
-        public static void Frames(int count)
-        {
-            for (int i = 0; i < count; i++)
-                Frame();
-        }
-
         /// <summary>Runs frames for the given seconds of game time.</summary>
         public static void Wait(float seconds)
         {
-            Frames(Mathf.CeilToInt(seconds / FrameTime));
+            for (int i = 0, frames = Mathf.CeilToInt(seconds / FrameTime); i < frames; i++)
+                Frame();
         }
 
         /// <summary>Press and release of the mouse at a screen point, a frame each.</summary>
@@ -97,8 +92,9 @@ namespace Example
         }
 
         /// <summary>Press at one screen point, move to the other in steps, release there.</summary>
-        public static void Drag(Vector2 from, Vector2 to, int steps = 5)
+        public static void Drag(Vector2 from, Vector2 to)
         {
+            const int steps = 5;
             Input.mousePosition = from;
             Input.SetMouseButton(0, true);
             Frame();

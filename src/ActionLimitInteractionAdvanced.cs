@@ -49,10 +49,4 @@ public class ActionLimitInteractionAdvanced : ActionLimitInteraction {
 		if (hl != null)
 			highlight = hl.Value;
 	}
-
-	public override void Serialize(XElement xml) {
-		base.Serialize(xml);
-		if (!string.IsNullOrEmpty(highlight))
-			xml.Add(new XAttribute("highlight", highlight));
-	}
 }

@@ -29,8 +29,7 @@ namespace Example
             var icons = new AnySprite[3];
             for (int i = 0; i < 3; i++)
             {
-                IconSets[i] = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f), 64f);
-                IconSets[i].name = "Set" + i;
+                IconSets[i] = KitScene.NewSprite("Set" + i);
                 icons[i] = KitScene.Make("IconSet" + i, KitScene.Prefabs).AddComponent<AnySprite>();
                 icons[i].Sprite = IconSets[i];
                 icons[i].gameObject.AddComponent<SetSpriteColor>().colors = KitScene.ChipColors;

@@ -27,7 +27,8 @@ namespace Example
         {
             shown.Clear();
             var dialogue = KitScene.Prefab<ALVAVODialogue>("TutorialDialogue");
-            dialogue.Shader = Sprite("Shader", dialogue.transform, Vector3.zero, new Color(0f, 0f, 0f, 0.6f)).gameObject;
+            dialogue.Shader = KitScene.Art("Shader", dialogue.transform);
+            dialogue.Shader.GetComponent<SpriteRenderer>().color = new Color(0f, 0f, 0f, 0.6f);
             dialogue.SkipButton = KitScene.Make("Skip", dialogue.transform).AddComponent<Button>();
             Character("Witch", dialogue.transform, new Vector3(-5f, 2f, 0f), new Vector3(1f, 1f, 0f));
             Character("Cat", dialogue.transform, new Vector3(5f, 2f, 0f), new Vector3(-1f, 1f, 0f));
@@ -38,8 +39,7 @@ namespace Example
             bubble.labelTMP = KitScene.Make("Text", bubble.transform).AddComponent<TextMeshPro>();
             bubble.teletypeLetterScale = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
             bubble.clickHandler = KitScene.Make("Bubble", bubble.transform).AddComponent<Button>();
-            var arrow = new GameObject("Arrow").AddComponent<RectTransform>();
-            arrow.SetParent(bubble.transform, false);
+            var arrow = KitScene.UIObject("Arrow", bubble.transform);
             arrow.localPosition = new Vector3(0f, -1f, 0f);
             bubble.arrow = arrow;
 
@@ -58,7 +58,7 @@ namespace Example
             foreach (var normal in Object.FindObjectsOfType<GroupedFieldArea>(true).First().NormalBGs)
                 Animate(normal, "Storm", 1f);
 
-            var first = Object.FindObjectsOfType<CPanel>(true).First(p => p.name == "FirstPage").transform;
+            var first = KitScene.Pages.Find("FirstPage");
             fader = KitScene.Make("StoryFader", first).AddComponent<RectTransform>().gameObject.AddComponent<StoryFader>();
             fader.FaderLayer = KitScene.Make("FaderLayer", fader.transform).AddComponent<Image>();
             fader.FaderLayer.color = Color.black;
@@ -67,18 +67,10 @@ namespace Example
             KitScene.UIButton("Story", first, () => { if (fader) fader.StartFaderForSessionLoading(StoryLevel); });
         }
 
-        static SpriteRenderer Sprite(string name, Transform parent, Vector3 position, Color color)
-        {
-            var renderer = KitScene.Make(name, parent).AddComponent<SpriteRenderer>();
-            renderer.transform.localPosition = position;
-            renderer.sprite = KitScene.Blank;
-            renderer.color = color;
-            return renderer;
-        }
-
         static void Character(string name, Transform parent, Vector3 position, Vector3 mouth)
         {
-            var character = Sprite(name, parent, position, Color.white).gameObject.AddComponent<Character>();
+            var character = KitScene.Art(name, parent).AddComponent<Character>();
+            character.transform.localPosition = position;
             character.currentPose = KitScene.Make("Talk", character.transform).AddComponent<CharacterPose>();
             character.currentPose.bubbleConnector = KitScene.Make("Mouth", character.currentPose.transform).transform;
             character.currentPose.bubbleConnector.localPosition = mouth;
@@ -98,7 +90,7 @@ namespace Example
         static GameObject Background(string name, Transform parent, string clip, float length)
         {
             var background = KitScene.Make(name, parent);
-            Sprite("Wide", background.transform, Vector3.zero, Color.white).gameObject.AddComponent<GroupedFieldAreaBGVariation>().FieldBGWidthMax = 2400f;
+            KitScene.Art("Wide", background.transform).AddComponent<GroupedFieldAreaBGVariation>().FieldBGWidthMax = 2400f;
             Animate(background, clip, length);
             return background;
         }

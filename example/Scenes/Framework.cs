@@ -6,7 +6,6 @@ using Union.Menu.Proto;
 using Union.Session;
 using Union.Visuals;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Example
@@ -25,12 +24,12 @@ namespace Example
         {
             shownMenu = shownFader = shownLevel = shownLanguage = shownScreen = null;
             // Built inactive and woken root by root, camera first, as the scene loads.
-            var camera = Root("Main Camera", new Vector3(0f, 0f, -10f));
+            var camera = KitScene.Root("Main Camera", new Vector3(0f, 0f, -10f));
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>().orthographicSize = 5f;
             camera.AddComponent<OrthoCamera>();
 
-            var globals = Root("Globals", Vector3.zero);
+            var globals = KitScene.Root("Globals", Vector3.zero);
             globals.AddComponent<TbGlobals>().TimesToNextFreeCoin = new double[] { 300, 600, 1200 };
             globals.AddComponent<TbPlatformGlobals>();
             globals.AddComponent<TbPersistenceGlobals>().TbPurchaserProducts = new[]
@@ -38,45 +37,44 @@ namespace Example
                 new TbPersistencePurchaserProduct { ID = "Coins10", Type = TbPersistencePurchaserProduct.ItemTypes.Coins, Number = 10 },
                 new TbPersistencePurchaserProduct { ID = "UnlimitedCoins", Type = TbPersistencePurchaserProduct.ItemTypes.UnlimitedCoins },
             };
-            Make("Level1", globals.transform, Vector3.zero).AddComponent<TbLevelSource>();
-            Make("Level2", globals.transform, Vector3.zero).AddComponent<TbLevelSource>();
+            KitScene.Make("Level1", globals.transform).AddComponent<TbLevelSource>();
+            KitScene.Make("Level2", globals.transform).AddComponent<TbLevelSource>();
 
-            var rules = Root("RulesMenu", Vector3.zero);
+            var rules = KitScene.Root("RulesMenu", Vector3.zero);
             rules.AddComponent<Union.Menu.Menu>();
 
-            var sceneObject = Root("GameScene", Vector3.zero);
+            var sceneObject = KitScene.Root("GameScene", Vector3.zero);
             sceneObject.tag = TbGlobals.GameSceneTag;
             var scene = sceneObject.AddComponent<TbGameScene>();
             scene.GeneralRandomList = new RandomList();
             scene.TransitionToRules = "RulesMenu";
             scene.xIsConsolLogOnActions = true;
-            Make("Session", sceneObject.transform, Vector3.zero).AddComponent<Union.Session.Session>();
+            KitScene.Make("Session", sceneObject.transform).AddComponent<Union.Session.Session>();
 
-            var menuObject = Make("GameMenu", sceneObject.transform, Vector3.zero);
+            var menuObject = KitScene.Make("GameMenu", sceneObject.transform);
             var menu = menuObject.AddComponent<TbGameMenu>();
             scene.Menu = menu;
             menu.LevelIndex = 1;
             menu.RestartText = Label("RestartText", menuObject.transform, new Vector3(0f, 4.5f, 0f), "Level:1");
             menu.MovesText = Label("MovesText", menuObject.transform, new Vector3(6f, 4.5f, 0f), "Moves:0");
             menu.ScoreText = Label("ScoreText", menuObject.transform, new Vector3(-6f, 4.5f, 0f), "Score:0");
-            var noMoreMoves = Make("NoMoreMoves", menuObject.transform, Vector3.zero);
+            var noMoreMoves = KitScene.Make("NoMoreMoves", menuObject.transform);
             menu.NoMoreMoves = noMoreMoves.AddComponent<PureSprite>();
             noMoreMoves.SetActive(false);
-            UIButton("LevelUp", menuObject.transform, menu.IncreaseLevel);
-            UIButton("LevelDown", menuObject.transform, menu.DecreaseLevel);
-            // The whole view (behind), a box in the middle, a home button at the top left.
+            KitScene.UIButton("LevelUp", menuObject.transform, menu.IncreaseLevel);
+            KitScene.UIButton("LevelDown", menuObject.transform, menu.DecreaseLevel);
+            // The whole view (behind) and a box in the middle.
             Interactor("Background", menuObject.transform, TbInteractor.Functions.Background, new Vector3(0f, 0f, 1f), new Vector2(17.8f, 10f));
             Interactor("Box", menuObject.transform, TbInteractor.Functions.Box, Vector3.zero, new Vector2(2f, 2f));
-            Interactor("Home", menuObject.transform, TbInteractor.Functions.Home, new Vector3(-8f, 4f, 0f), new Vector2(1f, 1f));
 
-            var options = Root("Options", Vector3.zero);
+            var options = KitScene.Root("Options", Vector3.zero);
             var language = options.AddComponent<ALVAVOLanguageSelector>();
-            language.next = UIButton("LanguageNext", options.transform, null);
-            language.previous = UIButton("LanguagePrevious", options.transform, null);
+            language.next = KitScene.UIButton("LanguageNext", options.transform, null);
+            language.previous = KitScene.UIButton("LanguagePrevious", options.transform, null);
             var screenMode = options.AddComponent<ScreenModeButton>();
             // Each button shows the mode the screen is in; a click switches to the other.
-            screenMode.FullScreenButton = UIButton("FullScreenButton", options.transform, () => screenMode.SetByButton(false));
-            screenMode.WindowedButton = UIButton("WindowedButton", options.transform, () => screenMode.SetByButton(true));
+            screenMode.FullScreenButton = KitScene.UIButton("FullScreenButton", options.transform, () => screenMode.SetByButton(false));
+            screenMode.WindowedButton = KitScene.UIButton("WindowedButton", options.transform, () => screenMode.SetByButton(true));
 
             camera.SetActive(true);
             globals.SetActive(true);
@@ -84,40 +82,18 @@ namespace Example
             options.SetActive(true);
         }
 
-        static GameObject Make(string name, Transform parent, Vector3 position)
-        {
-            var gameObject = new GameObject(name);
-            if (parent != null)
-                gameObject.transform.SetParent(parent, false);
-            gameObject.transform.localPosition = position;
-            return gameObject;
-        }
-
-        static GameObject Root(string name, Vector3 position)
-        {
-            var gameObject = Make(name, null, position);
-            gameObject.SetActive(false);
-            return gameObject;
-        }
-
         static TextMeshProSprite Label(string name, Transform parent, Vector3 position, string text)
         {
-            var label = Make(name, parent, position).AddComponent<TextMeshProSprite>();
+            var label = KitScene.Make(name, parent).AddComponent<TextMeshProSprite>();
+            label.transform.localPosition = position;
             label.Text = text;
             return label;
         }
 
-        static Button UIButton(string name, Transform parent, UnityAction onClick)
-        {
-            var button = Make(name, parent, Vector3.zero).AddComponent<Button>();
-            if (onClick != null)
-                button.onClick.AddListener(onClick);
-            return button;
-        }
-
         static void Interactor(string name, Transform parent, TbInteractor.Functions function, Vector3 position, Vector2 size)
         {
-            var gameObject = Make(name, parent, position);
+            var gameObject = KitScene.Make(name, parent);
+            gameObject.transform.localPosition = position;
             float x = size.x / 2f, y = size.y / 2f;
             gameObject.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) };
             gameObject.AddComponent<TbInteractor>().Function = function;
@@ -162,25 +138,17 @@ namespace Example
         {
             if (Globals.Current == null)
                 return;
-            Show(ref shownMenu, "Menu: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Union.Menu.Menu>().Select(m => m.name)));
+            KitScene.Show(ref shownMenu, "Menu: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Union.Menu.Menu>().Select(m => m.name)));
             var fader = UnityEngine.Object.FindObjectOfType<FaderSprite>();
             if (fader != null)
-                Show(ref shownFader, fader.IsFadedIn ? "Fader: in (scene hidden)" : "Fader: out");
+                KitScene.Show(ref shownFader, fader.IsFadedIn ? "Fader: in (scene hidden)" : "Fader: out");
             var menu = UnityEngine.Object.FindObjectOfType<TbGameMenu>();
             if (menu != null && menu.RestartText != null)
-                Show(ref shownLevel, menu.RestartText.Text);
+                KitScene.Show(ref shownLevel, menu.RestartText.Text);
             string code = PersistenceGlobals.CurrentUserPrefs.LanguageCode;
             if (!string.IsNullOrEmpty(code))
-                Show(ref shownLanguage, "Language: " + code);
-            Show(ref shownScreen, Screen.fullScreen ? "Screen: fullscreen" : "Screen: windowed");
-        }
-
-        static void Show(ref string shown, string line)
-        {
-            if (line == shown)
-                return;
-            shown = line;
-            Console.WriteLine(line);
+                KitScene.Show(ref shownLanguage, "Language: " + code);
+            KitScene.Show(ref shownScreen, Screen.fullScreen ? "Screen: fullscreen" : "Screen: windowed");
         }
     }
 }

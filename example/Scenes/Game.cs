@@ -44,7 +44,7 @@ namespace Example
         {
             shownPage = shownState = shownQuestion = null;
             shownEnd = null;
-            Blank = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f), 64f);
+            Blank = NewSprite("Blank");
             Prefabs = new GameObject("Prefabs").transform;
             Prefabs.gameObject.SetActive(false);
 
@@ -147,6 +147,22 @@ namespace Example
             return GameCamera.camera.WorldToScreenPoint(slot.transform.position);
         }
 
+        /// <summary>A new blank 64x64 sprite (the art) of that name.</summary>
+        public static Sprite NewSprite(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f), 64f);
+            sprite.name = name;
+            return sprite;
+        }
+
+        /// <summary>A new object showing blank art (a SpriteRenderer).</summary>
+        public static GameObject Art(string name, Transform parent)
+        {
+            var art = Make(name, parent);
+            art.AddComponent<SpriteRenderer>().sprite = Blank;
+            return art;
+        }
+
         public static GameObject Make(string name, Transform parent)
         {
             var gameObject = new GameObject(name);
@@ -155,7 +171,8 @@ namespace Example
             return gameObject;
         }
 
-        static GameObject Root(string name, Vector3 position)
+        /// <summary>A new root object, inactive until the scene part wakes it.</summary>
+        public static GameObject Root(string name, Vector3 position)
         {
             var gameObject = Make(name, null);
             gameObject.transform.position = position;
@@ -163,7 +180,7 @@ namespace Example
             return gameObject;
         }
 
-        static RectTransform UIObject(string name, Transform parent)
+        public static RectTransform UIObject(string name, Transform parent)
         {
             var gameObject = new GameObject(name);
             var rect = gameObject.AddComponent<RectTransform>();
@@ -174,7 +191,8 @@ namespace Example
         public static Button UIButton(string name, Transform parent, UnityAction onClick)
         {
             var button = Make(name, parent).AddComponent<Button>();
-            button.onClick.AddListener(onClick);
+            if (onClick != null)
+                button.onClick.AddListener(onClick);
             return button;
         }
 
@@ -185,13 +203,13 @@ namespace Example
             return button;
         }
 
-        /// <summary>Runs frames until the field is still (the rule waits, no chip moves or is destroyed) or no session plays; a minute at most.</summary>
-        public static void Settle()
+        /// <summary>Runs frames until the field is still (by default: the rule waits, no chip moves or is destroyed, or no session plays) for three frames; a minute at most.</summary>
+        public static void Settle(Func<bool> isStill = null)
         {
             for (int i = 0, still = 0; i < 1800 && still < 3; i++)
             {
                 Host.Frame();
-                still = IsStill() ? still + 1 : 0;
+                still = (isStill ?? IsStill)() ? still + 1 : 0;
             }
         }
 
@@ -346,12 +364,13 @@ namespace Example
             return ", " + goal.GetType().Name + (goal.IsComplete() ? " complete" : "");
         }
 
-        static void Show(ref string shown, string line)
+        /// <summary>Prints the line when it differs from the one shown last (nothing for an empty one).</summary>
+        public static void Show(ref string shown, string line)
         {
             if (line == shown)
                 return;
             shown = line;
-            if (line != null)
+            if (!string.IsNullOrEmpty(line))
                 Console.WriteLine(line);
         }
     }

@@ -34,8 +34,7 @@ namespace Example
             var icons = new AnySprite[names.Length];
             for (int i = 0; i < names.Length; i++)
             {
-                Icons[i] = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), new Vector2(0.5f, 0.5f), 64f);
-                Icons[i].name = names[i];
+                Icons[i] = KitScene.NewSprite(names[i]);
                 icons[i] = KitScene.Make(names[i], KitScene.Prefabs).AddComponent<AnySprite>();
                 icons[i].Sprite = Icons[i];
             }

@@ -25,16 +25,16 @@ namespace Example
         static void Build()
         {
             shownMap = shownHint = null;
-            var camera = Root("MapCamera", new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
-            var content = Root("MapContent", Vector3.zero);
+            var camera = KitScene.Root("MapCamera", new Vector3(0f, 0f, -10f)).AddComponent<Camera>();
+            var content = KitScene.Root("MapContent", Vector3.zero);
 
-            var button = Art(KitScene.Make("LevelButton", KitScene.Prefabs));
+            var button = Art("LevelButton", KitScene.Prefabs);
             button.AddComponent<Button>();
-            var face = Art(KitScene.Make("face", button.transform));
+            var face = Art("face", button.transform);
             for (int i = 0; i < 3; i++)
-                Art(KitScene.Make(i.ToString(), face.transform));
-            Art(KitScene.Make("light-left", button.transform)).transform.localPosition = new Vector3(-0.3f, 0f, 0f);
-            Art(KitScene.Make("light-right", button.transform)).transform.localPosition = new Vector3(0.3f, 0f, 0f);
+                Art(i.ToString(), face.transform);
+            Art("light-left", button.transform).transform.localPosition = new Vector3(-0.3f, 0f, 0f);
+            Art("light-right", button.transform).transform.localPosition = new Vector3(0.3f, 0f, 0f);
             button.AddComponent<HalloLevelButton>().SparklingPx = KitScene.Make("Sparkles", button.transform).AddComponent<ParticleSystem>();
 
             var assistant = new GameObject("LevelMapAssistant").AddComponent<LevelMapAssistant>();
@@ -51,7 +51,7 @@ namespace Example
             var map = KitScene.Make("MapDisplayer", page.transform).AddComponent<HalloLevelMapDisplayer>();
             map.mapCamera = camera;
             map.content = content.transform;
-            map.StaticLayer = Art(KitScene.Make("Sky", content.transform));
+            map.StaticLayer = Art("Sky", content.transform);
             map.FaceIndices = new[] { 0, 1, 2 };
             map.LightingCenter = new Vector3(0f, 3f, 0f);
             map.LightingColor = new Color(1f, 0.6f, 0.2f);
@@ -66,8 +66,8 @@ namespace Example
             KitScene.UIButton("Back", map.UIPanel.transform, () => UIAssistant.main.ShowPage("FirstPage"));
             page.gameObject.AddComponent<UIAutoplayerPage>().Buttons = new[] { new UIAutoplayerButton { IButtonObject = map.gameObject } };
 
-            KitScene.UIButton("Map", Toolkit.FindChild<CPanel>(KitScene.Pages, "FirstPage", true, false).transform, () => UIAssistant.main.ShowPage("LevelList"));
-            KitScene.UIButton("Map", Toolkit.FindChild<CPanel>(KitScene.Pages, "Field", true, false).transform, () => SessionAssistant.main.QuitTo("LevelList"));
+            KitScene.UIButton("Map", KitScene.Pages.Find("FirstPage"), () => UIAssistant.main.ShowPage("LevelList"));
+            KitScene.UIButton("Map", KitScene.Pages.Find("Field"), () => SessionAssistant.main.QuitTo("LevelList"));
         }
 
         /// <summary>
@@ -85,34 +85,26 @@ namespace Example
             location.nextLocationConnector.localPosition = new Vector3(index == count - 1 ? 18f : 10f, 0f, 0f);
             for (int i = 0; i < LevelsPerLocation; i++)
             {
-                var connector = Art(KitScene.Make("Level" + (i + 1), t)).transform;
+                var connector = Art("Level" + (i + 1), t).transform;
                 connector.localPosition = new Vector3(-8f + 4f * i, i % 2 == 0 ? -0.8f : 0.8f, 0f);
                 location.levelConnectors.Add(connector);
             }
             location.buttonPrefab = button;
-            location.Parallax1 = Art(KitScene.Make("Hills", t)).transform;
+            location.Parallax1 = Art("Hills", t).transform;
             location.Parallax1.localPosition = new Vector3(0f, -3f, 1f);
             location.ParallaxIsAt0 = false;
-            var tree = Art(KitScene.Make("Tree", t));
+            var tree = Art("Tree", t);
             tree.transform.localPosition = new Vector3(-6f, 2.5f, 0f);
             tree.AddComponent<HalloLevelElement>().ModelName = HalloLevelMapLightingModel.ModelNames.Normal;
             return location;
         }
 
-        static GameObject Root(string name, Vector3 position)
-        {
-            var gameObject = KitScene.Make(name, null);
-            gameObject.transform.position = position;
-            gameObject.SetActive(false);
-            return gameObject;
-        }
-
         /// <summary>Blank art: a sprite and its AnySprite.</summary>
-        static GameObject Art(GameObject gameObject)
+        static GameObject Art(string name, Transform parent)
         {
-            gameObject.AddComponent<SpriteRenderer>().sprite = KitScene.Blank;
-            gameObject.AddComponent<AnySprite>();
-            return gameObject;
+            var art = KitScene.Art(name, parent);
+            art.AddComponent<AnySprite>();
+            return art;
         }
 
         static TextMeshProUGUI Hint(string name, Transform parent, string text)
@@ -197,19 +189,10 @@ namespace Example
             }
             if (Input.GetMouseButton(0) || map.inertion != Vector2.zero || HorizontalLevelMapDisplayer.IsPlayingAnimations)
                 return;
-            Show(ref shownMap, "Map: " + string.Join(", ", map.buttons.Where(b => b && OnScreen(b)).OrderBy(b => b.level)
+            KitScene.Show(ref shownMap, "Map: " + string.Join(", ", map.buttons.Where(b => b && OnScreen(b)).OrderBy(b => b.level)
                 .Select(b => b.level + (map.IsLevelCentre((HorizontalLevelButton) b) ? "*" : "") + (LevelButton.IsLocked(b.level) ? " locked" : ""))));
             var hints = new[] { map.ClickOnCenteredLevel, map.TapOnCenteredLevel }.Where(h => h.gameObject.activeSelf && h.color.a >= 1f).ToArray();
-            Show(ref shownHint, hints.Length > 0 ? "Map hint: " + string.Join(", ", hints.Select(h => h.text)) : null);
-        }
-
-        static void Show(ref string shown, string line)
-        {
-            if (line == shown)
-                return;
-            shown = line;
-            if (line != null)
-                Console.WriteLine(line);
+            KitScene.Show(ref shownHint, hints.Length > 0 ? "Map hint: " + string.Join(", ", hints.Select(h => h.text)) : null);
         }
     }
 }

@@ -101,33 +101,26 @@ namespace Example
         static void BuildDressing()
         {
             var field = KitScene.Pages.Find("Field");
-            var area = UI("FieldArea", field).gameObject.AddComponent<GroupedFieldArea>();
+            var area = KitScene.UIObject("FieldArea", field).gameObject.AddComponent<GroupedFieldArea>();
             area.ScreenRect = new Rect(0f, 0f, 1920f, 1080f);
             area.FieldBGContainer = KitScene.Make("FieldBG", null);
             area.NormalBGs = new[] { Background("NormalBG0"), Background("NormalBG1"), Background("NormalBG2") };
             area.MatchPairBG = Background("MatchPairBG");
             area.EvolveBG = Background("EvolveBG");
-            var root = UI("FieldRoot", field).gameObject.AddComponent<GroupedFieldRoot>();
+            var root = KitScene.UIObject("FieldRoot", field).gameObject.AddComponent<GroupedFieldRoot>();
             root.FieldArea = area;
-            root.TopBarNormal = UI("TopBar", root.transform).gameObject;
-            root.TopBarEvolve = UI("TopBarEvolve", root.transform).gameObject;
+            root.TopBarNormal = KitScene.UIObject("TopBar", root.transform).gameObject;
+            root.TopBarEvolve = KitScene.UIObject("TopBarEvolve", root.transform).gameObject;
             foreach (string mode in new[] { "PairMatching", "EvolvingSweet", "HalvesMaching" })
             {
-                var filter = UI(mode, root.TopBarEvolve.transform).gameObject.AddComponent<FilterByLevelRule>();
+                var filter = KitScene.UIObject(mode, root.TopBarEvolve.transform).gameObject.AddComponent<FilterByLevelRule>();
                 filter.Filter = "EvolveMenu." + mode;
-                filter.FilteredObject = UI("Title", filter.transform).gameObject;
+                filter.FilteredObject = KitScene.UIObject("Title", filter.transform).gameObject;
                 filter.FilteredObject.SetActive(false);
                 filter.DefaultAction = FilterByLevelRule.Actions.Deactivate;
             }
-            root.BottomBar = UI("Boosters", root.transform).gameObject;
-            root.BottomBarEvolve = UI("BottomBarEvolve", root.transform).gameObject;
-        }
-
-        static RectTransform UI(string name, Transform parent)
-        {
-            var rect = new GameObject(name).AddComponent<RectTransform>();
-            rect.SetParent(parent, false);
-            return rect;
+            root.BottomBar = KitScene.UIObject("Boosters", root.transform).gameObject;
+            root.BottomBarEvolve = KitScene.UIObject("BottomBarEvolve", root.transform).gameObject;
         }
 
         /// <summary>A background prefab with a narrow (portrait) and a wide (landscape) variation.</summary>
@@ -136,9 +129,8 @@ namespace Example
             var background = KitScene.Make(name, KitScene.Prefabs);
             foreach (var width in new[] { 800f, 2400f })
             {
-                var variation = KitScene.Make(width < 1000f ? "Narrow" : "Wide", background.transform);
+                var variation = KitScene.Art(width < 1000f ? "Narrow" : "Wide", background.transform);
                 variation.AddComponent<GroupedFieldAreaBGVariation>().FieldBGWidthMax = width;
-                variation.AddComponent<SpriteRenderer>().sprite = KitScene.Blank;
                 variation.SetActive(false);
             }
             return background;
@@ -161,7 +153,7 @@ namespace Example
         }
 
         /// <summary>The piece whose chip lies in the slot at x y.</summary>
-        public static EvolveChipPlace Piece(int x, int y)
+        static EvolveChipPlace Piece(int x, int y)
         {
             var place = Pieces().FirstOrDefault(p => p.Chip.slot != null && p.Chip.slot.position == new int2(x, y));
             if (place == null)
@@ -207,11 +199,7 @@ namespace Example
         /// <summary>Runs frames until no piece joins, evolves or is collected and the rule waits (or the session is over); a minute at most.</summary>
         public static void Settle()
         {
-            for (int i = 0, still = 0; i < 1800 && still < 3; i++)
-            {
-                Host.Frame();
-                still = IsStill(Rule()) ? still + 1 : 0;
-            }
+            KitScene.Settle(() => IsStill(Rule()));
         }
 
         static readonly EvolveChip.Actions[] Moving = { EvolveChip.Actions.PrepareJoining, EvolveChip.Actions.Joining, EvolveChip.Actions.Evolving, EvolveChip.Actions.Collecting, EvolveChip.Actions.CoinCollecting };
@@ -278,16 +266,16 @@ namespace Example
             var rule = Rule();
             if (rule != null && IsStill(rule))
             {
-                Show(ref shownState, "Pieces " + rule.GetChipCounter() + ", coins " + rule.GetCoinCounter() + ", targets left " + Math.Max(0, rule.GetTargetCounter()));
-                Show(ref shownHint, rule.isHighlighting ? "Hint: " + string.Join(", ", rule.highlightingChipPlaces.Where(p => p && p.Chip).Select(Describe)) : null);
+                KitScene.Show(ref shownState, "Pieces " + rule.GetChipCounter() + ", coins " + rule.GetCoinCounter() + ", targets left " + Math.Max(0, rule.GetTargetCounter()));
+                KitScene.Show(ref shownHint, rule.isHighlighting ? "Hint: " + string.Join(", ", rule.highlightingChipPlaces.Where(p => p && p.Chip).Select(Describe)) : null);
                 var selected = Pieces().FirstOrDefault(p => rule.IsSelected(p));
-                Show(ref shownSelection, selected != null ? "Selected: " + Describe(selected) : null);
+                KitScene.Show(ref shownSelection, selected != null ? "Selected: " + Describe(selected) : null);
             }
             var root = GroupedFieldRoot.current;
             if (root != null && root.gameObject.activeInHierarchy)
             {
                 var background = root.FieldArea.FieldBGContainer.GetComponentsInChildren<GroupedFieldAreaBGVariation>().FirstOrDefault();
-                Show(ref shownDressing, "Field: top bar " + Active(root.TopBarNormal, root.TopBarEvolve) + ", bottom bar " + Active(root.BottomBar, root.BottomBarEvolve)
+                KitScene.Show(ref shownDressing, "Field: top bar " + Active(root.TopBarNormal, root.TopBarEvolve) + ", bottom bar " + Active(root.BottomBar, root.BottomBarEvolve)
                     + ", background " + (background != null ? background.transform.parent.name + " " + background.name : "none"));
             }
         }
@@ -297,15 +285,6 @@ namespace Example
             var shown = bars.Where(b => b.activeSelf).Select(b => b.name + string.Concat(b.GetComponentsInChildren<FilterByLevelRule>()
                 .Where(f => f.FilteredObject.activeSelf).Select(f => " " + f.name))).ToArray();
             return shown.Length > 0 ? string.Join(" + ", shown) : "none";
-        }
-
-        static void Show(ref string shown, string line)
-        {
-            if (line == shown)
-                return;
-            shown = line;
-            if (line != null)
-                Console.WriteLine(line);
         }
     }
 }

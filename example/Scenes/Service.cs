@@ -9,13 +9,13 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// The service's part of the game scene (issue 10). Before the service wakes (Game.cs calls
-    /// Configure): its platforms, canvas scaler, custom cursor, expiry date and the tester build's
-    /// values. At order 70: the debug panel's buttons, the first page's buttons (store, profiles, exit,
-    /// rate) with their platform filters, volume slider, spin wheel, backdrop variants, logo and
-    /// layout guide, the tip on the field page, the store and the in-game boosters store with their
-    /// views, the profiles page and the tester login panel. Commands reach them; the watcher prints
-    /// what a player would see.
+    /// The service's part of the game scene. Before the service wakes (Game.cs calls
+    /// Configure): its platforms, canvas scaler, custom cursor, the tester build's values and the
+    /// tester login panel. At order 70: the debug panel's buttons, the first page's buttons (store,
+    /// profiles, exit, rate) with their platform filters, volume slider, spin wheel, backdrop
+    /// variants, logo and layout guide, the tip on the field page, the store and the in-game boosters
+    /// store with their views, and the profiles page. Commands reach them; the watcher prints what a
+    /// player would see.
     /// </summary>
     public static class ServiceScene
     {
@@ -87,16 +87,16 @@ namespace Example
         static void Build()
         {
             var debug = UnityEngine.Object.FindObjectOfType<DebugPanel>();
-            debug.lockButton = Button("Lock", debug.transform);
-            debug.sendLogButton = Button("SendLog", debug.transform);
+            debug.lockButton = KitScene.UIButton("Lock", debug.transform, null);
+            debug.sendLogButton = KitScene.UIButton("SendLog", debug.transform, null);
 
-            var first = Page("FirstPage");
+            var first = KitScene.Pages.Find("FirstPage");
             var store = KitScene.UIButton("StoreButton", first, () => UIAssistant.main.ShowPage("Store"));
             Filter(store.gameObject, ALVAVOService.PlatformFilters.IsCoinStore, ALVAVOServicePlatformFilter.FilterActions.Activate);
             var profiles = KitScene.UIButton("ProfilesButton", first, () => UIAssistant.main.ShowPage("Profiles"));
             Filter(profiles.gameObject, ALVAVOService.PlatformFilters.IsMultiProfiles, ALVAVOServicePlatformFilter.FilterActions.Activate);
             Filter(KitScene.UIButton("ExitButton", first, service.Exit).gameObject, ALVAVOService.PlatformFilters.IsExit, ALVAVOServicePlatformFilter.FilterActions.Activate);
-            Filter(Button("RateButton", first).gameObject, ALVAVOService.PlatformFilters.IsRating, ALVAVOServicePlatformFilter.FilterActions.UnlockButton);
+            Filter(KitScene.UIButton("RateButton", first, null).gameObject, ALVAVOService.PlatformFilters.IsRating, ALVAVOServicePlatformFilter.FilterActions.UnlockButton);
             Filter(KitScene.Make("NoAdsBadge", first), ALVAVOService.PlatformFilters.IsAdverts, ALVAVOServicePlatformFilter.FilterActions.Deactivate);
             var hd = KitScene.Make("HDBadge", first).AddComponent<ALVAVOServicePlatformFilter>();
             hd.Filter = ALVAVOService.PlatformFilters.UICanvasHeight;
@@ -115,13 +115,13 @@ namespace Example
                 var dot = KitScene.Make("Dot" + i, wheel.transform).AddComponent<SpinWheelDotDefined>();
                 dot.Order = i;
                 dot.Angle = i * 45f;
-                dot.UnlitSprite = Sprite("Unlit", dot.transform);
-                dot.LitSprite = Sprite("Lit", dot.transform);
+                dot.UnlitSprite = KitScene.Art("Unlit", dot.transform);
+                dot.LitSprite = KitScene.Art("Lit", dot.transform);
             }
             background = KitScene.Make("Backdrop", first);
             background.AddComponent<RandomObject>().Objects = new GameObject[0];
             foreach (string variant in new[] { "Sky", "Forest", "Sea" })
-                Sprite(variant, background.transform);
+                KitScene.Art(variant, background.transform);
             var placements = KitScene.Make("Placements", first);
             placements.SetActive(false);
             var alter = KitScene.Make("Logo", first).AddComponent<TransformAlter>();
@@ -134,7 +134,7 @@ namespace Example
             guide = KitScene.Make("Guide", first);
             guide.AddComponent<PrefabHiderInEditor>();
 
-            var field = Page("Field");
+            var field = KitScene.Pages.Find("Field");
             var tip = KitScene.Make("Tip", field);
             tip.AddComponent<TextMeshProUGUI>();
             var tips = tip.AddComponent<TipSelectorByLevel>();
@@ -167,7 +167,7 @@ namespace Example
             item.title = Label("Title", item.transform);
             item.price = Label("Price", item.transform);
             item.bonus = Label("Bonus", item.transform);
-            item.buyButton = Button("Buy", item.transform);
+            item.buyButton = KitScene.UIButton("Buy", item.transform, null);
             var group = KitScene.Prefab<FilteredStoreGroup>("StoreGroup");
             group.title = Label("Title", group.transform);
             group.description = Label("Description", group.transform);
@@ -203,8 +203,8 @@ namespace Example
                 return new ProfileButton { Checkbox = toggle, NameText = KitScene.Make("Name", toggle.transform).AddComponent<TextMeshProUGUI>() };
             }).ToArray();
             profiles.NameField = KitScene.Make("Name", page.transform).AddComponent<TMP_InputField>();
-            profiles.AddButton = Button("Add", page.transform);
-            profiles.RemoveButton = Button("Remove", page.transform);
+            profiles.AddButton = KitScene.UIButton("Add", page.transform, null);
+            profiles.RemoveButton = KitScene.UIButton("Remove", page.transform, null);
             var back = KitScene.UIButton("Back", page.transform, () => UIAssistant.main.ShowPage("FirstPage"));
             page.gameObject.AddComponent<UIAutoplayerPage>().Buttons = new[] { new UIAutoplayerButton { Button = back } };
         }
@@ -217,32 +217,9 @@ namespace Example
             filter.Action = action;
         }
 
-        static Transform Page(string name)
-        {
-            return KitScene.Pages.Cast<Transform>().First(page => page.name == name);
-        }
-
-        static Button Button(string name, Transform parent)
-        {
-            return KitScene.Make(name, parent).AddComponent<Button>();
-        }
-
         static Text Label(string name, Transform parent)
         {
             return KitScene.Make(name, parent).AddComponent<Text>();
-        }
-
-        static GameObject Sprite(string name, Transform parent)
-        {
-            var sprite = KitScene.Make(name, parent);
-            sprite.AddComponent<SpriteRenderer>().sprite = KitScene.Blank;
-            return sprite;
-        }
-
-        /// <summary>A fresh start of the program built as that build.</summary>
-        static void Rebuild()
-        {
-            Host.Start("game");
         }
 
         [Command("platform", "platform: the service's platform, its UI height, every flag, and what the platform filters show")]
@@ -263,7 +240,7 @@ namespace Example
         static void PartnerCommand(string[] args)
         {
             Partner = (ALVAVOService.Partners) Enum.Parse(typeof(ALVAVOService.Partners), args[0], true);
-            Rebuild();
+            Host.Start("game");
         }
 
         [Command("tester", "tester on [n]|off: starts the program again as the tester's build (log file, login; levels up to n played) or the player's")]
@@ -271,7 +248,7 @@ namespace Example
         {
             Tester = args[0] == "on";
             LevelStart = Tester && args.Length > 1 ? int.Parse(args[1]) : -1;
-            Rebuild();
+            Host.Start("game");
         }
 
         [Command("login", "login code: types the code into the tester login panel and presses Login")]
@@ -364,17 +341,17 @@ namespace Example
         {
             if (!service)
                 return;
-            Show(ref shownStores, string.Concat(UnityEngine.Object.FindObjectsOfType<FilteredStore>(false).Select(s => (s.IsFilteringForBoostersInTheGame ? "Boosters" : "Store") + ": " + string.Join(", ",
+            KitScene.Show(ref shownStores, string.Concat(UnityEngine.Object.FindObjectsOfType<FilteredStore>(false).Select(s => (s.IsFilteringForBoostersInTheGame ? "Boosters" : "Store") + ": " + string.Join(", ",
                 s.Container.transform.Cast<Transform>().Select(Entry)) + Environment.NewLine)).TrimEnd());
             var profiles = UnityEngine.Object.FindObjectOfType<ProfilePage>();
-            Show(ref shownProfiles, profiles == null ? null : "Profiles: " + string.Join(", ", profiles.Buttons.Where(b => b.Checkbox.gameObject.activeSelf)
+            KitScene.Show(ref shownProfiles, profiles == null ? null : "Profiles: " + string.Join(", ", profiles.Buttons.Where(b => b.Checkbox.gameObject.activeSelf)
                 .Select(b => (b.Checkbox.isOn ? "*" : "") + b.NameText.text)));
             string code = service.xTesterLogin.GetComponentInChildren<TMP_InputField>(true).text;
-            Show(ref shownLogin, service.xTesterLogin.activeSelf ? "Tester login: " + (code.Length > 0 ? code : "shown") : null);
-            Show(ref shownCursor, service.CustomCursor.activeSelf ? "Cursor: custom" + (Cursor.visible ? "" : ", system cursor hidden") : "Cursor: system");
-            Show(ref shownBenefit, "Benefit: " + service.Benefit);
+            KitScene.Show(ref shownLogin, service.xTesterLogin.activeSelf ? "Tester login: " + (code.Length > 0 ? code : "shown") : null);
+            KitScene.Show(ref shownCursor, service.CustomCursor.activeSelf ? "Cursor: custom" + (Cursor.visible ? "" : ", system cursor hidden") : "Cursor: system");
+            KitScene.Show(ref shownBenefit, "Benefit: " + service.Benefit);
             var tip = UnityEngine.Object.FindObjectOfType<TipSelectorByLevel>();
-            Show(ref shownTip, tip == null ? null : "Tip: " + tip.GetComponent<TextMeshProUGUI>().text);
+            KitScene.Show(ref shownTip, tip == null ? null : "Tip: " + tip.GetComponent<TextMeshProUGUI>().text);
             var question = Question.main;
             if (asked && !question.Wait())
                 Console.WriteLine("Answered: " + question.GetResult());
@@ -390,13 +367,5 @@ namespace Example
             return item.title.text + " for " + item.price.text + (item.bonus.text.Length > 0 ? " " + item.bonus.text : "");
         }
 
-        static void Show(ref string shown, string line)
-        {
-            if (line == shown)
-                return;
-            shown = line;
-            if (!string.IsNullOrEmpty(line))
-                Console.WriteLine(line);
-        }
     }
 }

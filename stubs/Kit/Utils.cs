@@ -20,6 +20,14 @@ namespace Yurowm.GameCore {
             }
         }
 
+        /// <summary>A new instance of the class of that name (kit or game) deriving from T; throws when there is none.</summary>
+        internal static T Create<T>(string name) {
+            Type type = typeof(T).Assembly.GetType(name);
+            if (type == null || type.IsAbstract || !typeof(T).IsAssignableFrom(type))
+                throw new InvalidOperationException("No " + typeof(T).Name + " named " + name);
+            return (T)Activator.CreateInstance(type);
+        }
+
         /// <summary>Angle of a vector in degrees, counter-clockwise from the x axis.</summary>
         public static float Angle(Vector2 v) {
             return Mathf.Atan2(v.y, v.x) * Mathf.Rad2Deg;

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -40,8 +40,8 @@ namespace UnityEngine {
         public static void LogException(Exception exception) { Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception); }
     }
 
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
-    public enum NPOTSupport { None = 0, Restricted = 1, Full = 2 }
+    public enum DeviceType { Desktop = 3 }
+    public enum NPOTSupport { None = 0 }
 
     /// <summary>The running machine, read from the runtime; no graphics device is used, so graphics values are those of Unity's null device.</summary>
     public static class SystemInfo {

@@ -12,9 +12,8 @@ namespace UnityEngine {
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class RangeAttribute : PropertyAttribute {
-        public readonly float min;
-        public readonly float max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+        /// <summary>Only the inspector reads the bounds.</summary>
+        public RangeAttribute(float min, float max) { }
     }
 
     /// <summary>AddComponent adds the named component first when the object lacks it.</summary>
@@ -29,13 +28,13 @@ namespace UnityEngine {
         public AddComponentMenu(string menuName) { }
     }
 
-    public enum RuntimeInitializeLoadType { AfterSceneLoad = 0, BeforeSceneLoad = 1, AfterAssembliesLoaded = 2, BeforeSplashScreen = 3, SubsystemRegistration = 4 }
+    /// <summary>Unity's load times used here; SubsystemRegistration comes first.</summary>
+    public enum RuntimeInitializeLoadType { BeforeSceneLoad = 1, SubsystemRegistration = 4 }
 
     /// <summary>Marks a static method that runs at every program start (PlayerLoop.Reset).</summary>
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute {
-        public RuntimeInitializeOnLoadMethodAttribute() : this(RuntimeInitializeLoadType.AfterSceneLoad) { }
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
-        public RuntimeInitializeLoadType loadType { get; private set; }
+        public RuntimeInitializeLoadType loadType { get; }
     }
 }

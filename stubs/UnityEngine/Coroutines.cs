@@ -23,11 +23,11 @@ namespace UnityEngine {
 
     public class WaitForSecondsRealtime : CustomYieldInstruction {
         float m_WaitUntil = -1f;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
+        readonly float m_WaitTime;
+        public WaitForSecondsRealtime(float time) { m_WaitTime = time; }
         public override bool keepWaiting {
             get {
-                if (m_WaitUntil < 0f) m_WaitUntil = Time.unscaledTime + waitTime;
+                if (m_WaitUntil < 0f) m_WaitUntil = Time.unscaledTime + m_WaitTime;
                 bool wait = Time.unscaledTime < m_WaitUntil;
                 if (!wait) Reset();
                 return wait;

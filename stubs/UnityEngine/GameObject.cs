@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: GameObjects, their components, activation, tags and layers.
+// Stand-in for the Unity engine: GameObjects, their components, activation and tags.
 using System;
 using System.Collections.Generic;
 
@@ -8,14 +8,9 @@ namespace UnityEngine {
         [NonSerialized] internal Transform m_Transform;
         internal bool m_ActiveSelf = true;
         internal string m_Tag = "Untagged";
-        internal int m_Layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        /// <summary>With typeof(RectTransform) among the components the transform is a RectTransform.</summary>
-        public GameObject(string name, params Type[] components) : this(name, true) {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool withTransform) {
             this.name = name;
             if (withTransform) World.Attach(this, new Transform());
@@ -32,10 +27,6 @@ namespace UnityEngine {
             }
         }
         public string tag { get { return m_Tag; } set { m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
-        public int layer {
-            get { return m_Layer; }
-            set { if (value < 0 || value > 31) throw new ArgumentException("A game object can only be in one layer. The layer needs to be in the range [0...31]"); m_Layer = value; }
-        }
 
         /// <summary>Activates or deactivates the object; OnEnable/OnDisable run through the hierarchy.</summary>
         public void SetActive(bool value) {
@@ -46,18 +37,12 @@ namespace UnityEngine {
         }
 
         /// <summary>Awake, then OnEnable, when the object is active in the hierarchy; [RequireComponent] types are added first.</summary>
-        public Component AddComponent(Type componentType) { return World.AddComponent(this, componentType); }
         public T AddComponent<T>() where T : Component { return (T)World.AddComponent(this, typeof(T)); }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) {
             foreach (Component c in m_Components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
-        }
-        public T[] GetComponents<T>() {
-            var l = new List<T>();
-            foreach (Component c in m_Components) if (!c.m_Destroyed && c is T t) l.Add(t);
-            return l.ToArray();
         }
 
         /// <summary>Depth first from this object; inactive objects only with includeInactive.</summary>
@@ -75,17 +60,10 @@ namespace UnityEngine {
         }
 
         /// <summary>From this object up the parents; inactive objects only with includeInactive.</summary>
-        public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
         public Component GetComponentInParent(Type type, bool includeInactive = false) {
             foreach (Component c in World.InParent(this, type, includeInactive)) return c;
             return null;
-        }
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) {
-            var l = new List<T>();
-            foreach (Component c in World.InParent(this, typeof(T), includeInactive)) l.Add((T)(object)c);
-            return l.ToArray();
         }
 
         /// <summary>The first active GameObject with the tag, or null.</summary>

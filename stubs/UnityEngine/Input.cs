@@ -23,9 +23,7 @@ namespace UnityEngine {
         public static bool GetMouseButton(int button) { return s_Held.Contains(MouseBase + button) || s_Down.Contains(MouseBase + button); }
         public static bool GetMouseButtonDown(int button) { return s_Down.Contains(MouseBase + button); }
         public static bool GetMouseButtonUp(int button) { return s_Up.Contains(MouseBase + button); }
-        public static bool GetKey(KeyCode key) { return s_Held.Contains((int)key) || s_Down.Contains((int)key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains((int)key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains((int)key); }
 
         internal static void BeginFrame() {
             s_Down.Clear(); s_Up.Clear();

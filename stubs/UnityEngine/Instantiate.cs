@@ -38,7 +38,7 @@ namespace UnityEngine {
         static float NonZero(float f) { return f == 0f ? 1f : f; }
 
         static GameObject CopyStructure(GameObject src, Dictionary<Object, Object> map) {
-            var dst = new GameObject(src.name, false) { m_ActiveSelf = src.m_ActiveSelf, m_Tag = src.m_Tag, m_Layer = src.m_Layer };
+            var dst = new GameObject(src.name, false) { m_ActiveSelf = src.m_ActiveSelf, m_Tag = src.m_Tag };
             map[src] = dst;
             foreach (Component c in src.m_Components) {
                 if (c.m_Destroyed) continue;

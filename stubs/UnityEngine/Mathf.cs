@@ -21,14 +21,13 @@ namespace UnityEngine {
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
-        public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
         public static float DeltaAngle(float current, float target) { float d = Repeat(target - current, 360f); return d > 180f ? d - 360f : d; }
     }
 
-    /// <summary>Unity's xorshift128 generator; Range(int,int) excludes max, Range(float,float) includes it.</summary>
+    /// <summary>Unity's xorshift128 generator; Range(int,int) excludes max.</summary>
     public static class Random {
         static uint s0, s1, s2, s3;
         static Random() { InitState(Environment.TickCount); }
@@ -47,8 +46,6 @@ namespace UnityEngine {
             return s3;
         }
 
-        public static float value { get { return (Next() & 0x7FFFFFu) / 8388607f; } }
-        public static float Range(float minInclusive, float maxInclusive) { return minInclusive + (maxInclusive - minInclusive) * value; }
         public static int Range(int minInclusive, int maxExclusive) {
             if (maxExclusive <= minInclusive) return minInclusive;
             return (int)(minInclusive + (long)(Next() % (ulong)((long)maxExclusive - minInclusive)));

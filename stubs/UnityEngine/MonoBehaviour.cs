@@ -16,7 +16,6 @@ namespace UnityEngine {
             }
             return Coroutines.Start(this, routine);
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) Coroutines.Stop(routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
     }
 

@@ -34,7 +34,6 @@ namespace UnityEngine {
 
         /// <summary>A copy at the original's world place, without parent.</summary>
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, true); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
 
         /// <summary>The first live object of the type on an active GameObject.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: 2D colliders and Physics2D queries (point/ray casts, polygon overlap).
+// Stand-in for the Unity engine: 2D colliders and Physics2D queries (point queries, polygon overlap).
 using System;
 using System.Collections.Generic;
 
@@ -38,11 +38,9 @@ namespace UnityEngine {
 
     public struct RaycastHit2D {
         Collider2D m_Collider;
-        internal RaycastHit2D(Collider2D collider, Vector2 point, float distance) { m_Collider = collider; this.point = point; this.distance = distance; }
+        internal RaycastHit2D(Collider2D collider) { m_Collider = collider; }
         public Collider2D collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Vector2 point { get; set; }
-        public float distance { get; set; }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
@@ -61,35 +59,23 @@ namespace UnityEngine {
         public const int DefaultRaycastLayers = -5;
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) {
-            return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers, float.NegativeInfinity, float.PositiveInfinity);
+            return Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers, float.NegativeInfinity);
         }
+
+        /// <summary>A point query (every caller passes a zero direction; no ray is cast): the front-most (lowest z) collider holding origin.
+        /// Every object is on the Default layer (0).</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth) {
-            return Raycast(origin, direction, distance, layerMask, minDepth, float.PositiveInfinity);
-        }
-
-        /// <summary>A zero direction is a point query answered by the front-most (lowest z) collider; otherwise the nearest along the ray.</summary>
-        static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth, float maxDepth) {
-            bool point = direction.sqrMagnitude == 0f;
-            Vector2 dir = direction.normalized;
-            RaycastHit2D best = default;
-            float bestZ = float.PositiveInfinity;
+            if (direction != Vector2.zero) throw new NotSupportedException("Only point queries (a zero direction) are supported.");
+            if ((layerMask & 1) == 0) return default;
+            Collider2D best = null;
             foreach (Collider2D c in Candidates()) {
-                if ((layerMask & (1 << c.m_GameObject.m_Layer)) == 0) continue;
                 float z = c.transform.position.z;
-                if (z < minDepth || z > maxDepth) continue;
-                Vector2[] poly = c.WorldShape();
-                float d;
-                if (Geometry.Contains(poly, origin)) d = 0f;
-                else if (point || !Geometry.RayDistance(poly, origin, dir, out d) || d > distance) continue;
-                if (best.collider == null || d < best.distance || (d == best.distance && z < bestZ)) {
-                    best = new RaycastHit2D(c, origin + dir * d, d);
-                    bestZ = z;
-                }
+                if (z >= minDepth && Geometry.Contains(c.WorldShape(), origin) && (best == null || z < best.transform.position.z)) best = c;
             }
-            return best;
+            return new RaycastHit2D(best);
         }
 
-        /// <summary>Colliders overlapping the collider's polygon that pass the filter (triggers, layer mask, depth); returns how many were written.</summary>
+        /// <summary>Colliders overlapping the collider's polygon that pass the filter (triggers, layer mask of the Default layer, depth); returns how many were written.</summary>
         public static int OverlapCollider(Collider2D collider, ContactFilter2D contactFilter, Collider2D[] results) {
             if (collider == null || !collider.InSimulation) return 0;
             Vector2[] shape = collider.WorldShape();
@@ -98,7 +84,7 @@ namespace UnityEngine {
                 if (n >= results.Length) break;
                 if (c == collider) continue;
                 if (!contactFilter.useTriggers && c.isTrigger) continue;
-                if (contactFilter.useLayerMask && (contactFilter.layerMask & (1 << c.m_GameObject.m_Layer)) == 0) continue;
+                if (contactFilter.useLayerMask && (contactFilter.layerMask & 1) == 0) continue;
                 if (contactFilter.useDepth) {
                     float z = c.transform.position.z;
                     if (z < contactFilter.minDepth || z > contactFilter.maxDepth) continue;
@@ -145,21 +131,6 @@ namespace UnityEngine {
                 for (int j = 0; j < q.Length; j++)
                     if (SegmentsIntersect(p[i], p[(i + 1) % p.Length], q[j], q[(j + 1) % q.Length])) return true;
             return Contains(q, p[0]) || Contains(p, q[0]);
-        }
-
-        /// <summary>Distance along the ray to the nearest edge.</summary>
-        internal static bool RayDistance(Vector2[] poly, Vector2 o, Vector2 dir, out float distance) {
-            distance = float.PositiveInfinity;
-            if (poly.Length < 3) return false;
-            for (int i = 0; i < poly.Length; i++) {
-                Vector2 a = poly[i], e = poly[(i + 1) % poly.Length] - a;
-                float den = dir.x * e.y - dir.y * e.x;
-                if (Math.Abs(den) < 1e-12f) continue;
-                Vector2 ao = a - o;
-                float t = (ao.x * e.y - ao.y * e.x) / den, u = (ao.x * dir.y - ao.y * dir.x) / den;
-                if (t >= 0f && u >= 0f && u <= 1f && t < distance) distance = t;
-            }
-            return !float.IsPositiveInfinity(distance);
         }
     }
 }

@@ -60,9 +60,7 @@ namespace UnityEngine {
     /// <summary>The [RuntimeInitializeOnLoadMethod] methods of the assemblies that use the engine, in Unity's load order.</summary>
     static class RuntimeInitializers {
         static readonly Dictionary<Assembly, MethodInfo[]> s_Methods = new Dictionary<Assembly, MethodInfo[]>();
-        static readonly RuntimeInitializeLoadType[] s_Order = {
-            RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
-            RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad, RuntimeInitializeLoadType.AfterSceneLoad };
+        static readonly RuntimeInitializeLoadType[] s_Order = { RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.BeforeSceneLoad };
 
         static bool UsesEngine(Assembly a) {
             foreach (AssemblyName r in a.GetReferencedAssemblies()) if (r.Name == "UnityEngine") return true;

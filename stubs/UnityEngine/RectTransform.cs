@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: RectTransform (anchors, size, pivot) for UI layout.
-using System;
-
 namespace UnityEngine {
     /// <summary>The local position follows the anchors in the parent's rect; rect is sized by the anchors and sizeDelta.</summary>
     public sealed class RectTransform : Transform {
@@ -39,7 +37,6 @@ namespace UnityEngine {
 
         /// <summary>World corners: bottom-left, top-left, top-right, bottom-right.</summary>
         public void GetWorldCorners(Vector3[] fourCornersArray) {
-            if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements."); return; }
             Rect r = rect;
             fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
             fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));

@@ -13,13 +13,11 @@ namespace UnityEngine {
         [field: SerializeField] public Color color { get; set; } = Color.white;
     }
 
-    public class Texture : Object {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
 
+    /// <summary>Blank art: nothing reads its pixels, so only the sprites made from it keep a size.</summary>
     public sealed class Texture2D : Texture {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     /// <summary>A sprite: a rect of a texture with a pivot; bounds are in units (pixels / pixelsPerUnit).</summary>
@@ -35,7 +33,6 @@ namespace UnityEngine {
             return new Sprite { m_Rect = rect, m_Pivot = Vector2.Scale(pivot, rect.size), m_PixelsPerUnit = pixelsPerUnit };
         }
 
-        public Rect rect { get { return m_Rect; } }
         public Rect textureRect { get { return m_Rect; } }
         public Bounds bounds {
             get {
@@ -85,13 +82,9 @@ namespace UnityEngine {
         }
     }
 
+    /// <summary>No audio is loaded here, so a clip has no samples.</summary>
     public sealed class AudioClip : Object {
-        float m_Length;
-        /// <summary>A silent clip of the given length (lengthSamples / frequency seconds).</summary>
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) {
-            return new AudioClip { name = name, m_Length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-        }
-        public float length { get { return m_Length; } }
+        public float length { get { return 0f; } }
     }
 
     /// <summary>Nothing is heard; isPlaying follows the clip's length in real time.</summary>

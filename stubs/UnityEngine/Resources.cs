@@ -6,10 +6,8 @@ using System.IO;
 namespace UnityEngine {
     public class TextAsset : Object {
         readonly string m_Text;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { m_Text = text ?? ""; }
         public string text { get { return m_Text; } }
-        public override string ToString() { return m_Text; }
     }
 
     /// <summary>Loads text assets: Resources/&lt;path&gt;.* beside the program (src/Resources is copied there).</summary>
@@ -20,15 +18,13 @@ namespace UnityEngine {
             return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
         }
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object Load(string path) { return Load(path, typeof(TextAsset)); }
-        public static Object Load(string path, Type systemTypeInstance) {
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+        public static T Load<T>(string path) where T : Object {
+            if (!typeof(T).IsAssignableFrom(typeof(TextAsset))) return null;
             string full = Path.Combine(Root, path.Replace('/', Path.DirectorySeparatorChar));
             string dir = Path.GetDirectoryName(full), stem = Path.GetFileName(full);
             if (!Directory.Exists(dir)) return null;
             foreach (string file in Directory.GetFiles(dir, stem + ".*"))
-                if (Path.GetFileNameWithoutExtension(file) == stem && !file.EndsWith(".meta")) return Read(file);
+                if (Path.GetFileNameWithoutExtension(file) == stem && !file.EndsWith(".meta")) return Read(file) as T;
             return null;
         }
 

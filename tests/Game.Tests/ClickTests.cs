@@ -16,21 +16,6 @@ namespace Game.Tests
     /// </summary>
     public class ClickTests : GameTest
     {
-        static SessionInfo Session
-        {
-            get { return SessionInfo.current; }
-        }
-
-        static void Run(string line)
-        {
-            Host.Run(line);
-        }
-
-        static Slot At(int x, int y)
-        {
-            return Slot.HasSlot(new int2(x, y));
-        }
-
         static T Content<T>(int x, int y) where T : ISlotContent
         {
             return At(x, y).Content().OfType<T>().First();
@@ -45,7 +30,7 @@ namespace Game.Tests
                     char c = color(slot.position.x, slot.position.y);
                     if (c == ' ')
                         continue;
-                    ((SimpleChip) slot.chip).Repaint(Enum.GetValues(typeof(ItemColor)).Cast<ItemColor>().First(i => i > ItemColor.Universal && i.ToString()[0] == c));
+                    ((SimpleChip) slot.chip).Repaint(ColorOf(c));
                 }
         }
 
@@ -58,18 +43,6 @@ namespace Game.Tests
         static void Tap(int x, int y)
         {
             Host.Click(KitScene.SlotPoint(x, y));
-        }
-
-        static int Left(ItemColor color)
-        {
-            return Session.GetGoal<ColorCollectionGoal>().colorTarget[color];
-        }
-
-        static void PlayOut(float seconds)
-        {
-            for (int i = 0; i < seconds / Host.FrameTime && !Session.IsFinished; i++)
-                Host.Frame();
-            Assert.True(Session.IsFinished);
         }
 
         // Job 1: a tap on a group of two clears it, the chips above fall, a move is spent and the

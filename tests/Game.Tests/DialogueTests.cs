@@ -4,7 +4,6 @@ using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
-using Yurowm.GameCore;
 
 namespace Game.Tests
 {
@@ -27,11 +26,6 @@ namespace Game.Tests
             "RRBYPRG",
         };
 
-        static SessionInfo Session
-        {
-            get { return SessionInfo.current; }
-        }
-
         static SpeechBubble Bubble
         {
             get { return UnityEngine.Object.FindObjectOfType<SpeechBubble>(); }
@@ -42,35 +36,12 @@ namespace Game.Tests
             return Bubble != null ? Bubble.labelTMP.text : null;
         }
 
-        static void Run(string line)
-        {
-            Host.Run(line);
-        }
-
-        /// <summary>Runs frames until the condition holds, for the seconds given at most.</summary>
-        static void Until(Func<bool> condition, float seconds = 20f)
-        {
-            for (int i = 0; !condition(); i++)
-            {
-                Assert.True(i < seconds / Host.FrameTime, "Timed out");
-                Host.Frame();
-            }
-        }
-
         /// <summary>Waits for the line, lets all its letters show, then taps it away.</summary>
         static void Read(string text)
         {
             Until(() => Line() == text && DialogueScene.ShownText(Bubble) == text);
             Run("press Bubble");
             Until(() => Line() != text);
-        }
-
-        static void Paint(string[] rows)
-        {
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                    ((SimpleChip) Slot.HasSlot(new int2(x, rows.Length - 1 - y)).chip)
-                        .Repaint(Enum.GetValues(typeof(ItemColor)).Cast<ItemColor>().First(c => c > ItemColor.Universal && c.ToString()[0] == rows[y][x]));
         }
 
         // Job 1: the tutorial limits touches, points, waits for the move, adds bombs, turns its shader
@@ -152,11 +123,6 @@ namespace Game.Tests
             bubble = Bubble;
             Until(() => bubble.clicked, 6f);
             Assert.InRange(Time.time - shownAt, 5f, 5.5f);
-        }
-
-        static string At(EvolveChipPlace place)
-        {
-            return place.Chip.slot.position.x + " " + place.Chip.slot.position.y;
         }
 
         // Job 3: the top pair is highlighted and is all that can be touched until it is joined.

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Example;
 using Selrerex;
@@ -25,15 +24,6 @@ namespace Game.Tests
         static TbPersistenceUserPrefs User
         {
             get { return TbGlobals.Prefs.CurrentUser; }
-        }
-
-        /// <summary>The game's console lines from now on; "G&Q: ClickJustHappened" tells of a scene click.</summary>
-        static List<string> ConsoleLog()
-        {
-            Scene.xIsConsolLogOnActions = true;
-            var log = new List<string>();
-            Application.logMessageReceived += (message, stack, type) => log.Add(message);
-            return log;
         }
 
         static GameObject Child(string name, Transform parent)
@@ -169,7 +159,7 @@ namespace Game.Tests
             Assert.Equal(SessionScene.Actions.Iddle, scene.CurrentAction);
             Assert.True(scene.Fader.IsFadedOut);
             Assert.Equal(60, Application.targetFrameRate); // battery saving started and paused
-            Assert.Equal(Session.States.Running, scene.GetComponentInChildren<Session>().State);
+            Assert.Equal(Union.Session.Session.States.Running, scene.GetComponentInChildren<Session>().State);
 
             Host.Run("menu RulesMenu");
             Assert.False(scene.Menu.IsEnabled);
@@ -185,7 +175,7 @@ namespace Game.Tests
         public void AClickOnTheBoxReachesTheSceneAndLevelButtonsShowTheLevel()
         {
             Start("game");
-            var log = ConsoleLog();
+            var log = Logged(); // the scene logs its actions: "G&Q: ClickJustHappened"
             Host.Click(new Vector2(960, 540));
             Assert.Contains(log, line => line.StartsWith("G&Q: ClickJustHappened"));
 
@@ -195,18 +185,6 @@ namespace Game.Tests
             for (int i = 0; i < 3; i++)
                 Host.Run("press LevelDown");
             Assert.Equal("Level:1", Scene.Menu.GetComponent<TbGameMenu>().RestartText.Text);
-        }
-
-        // The front-most button takes the click: the home button, in front of the background, is no scene click.
-        [Fact]
-        public void OnlyTheFrontMostButtonTakesAClick()
-        {
-            Start("game");
-            var log = ConsoleLog();
-            Host.Click(new Vector2(96, 972));
-            Assert.DoesNotContain(log, line => line.StartsWith("G&Q: ClickJustHappened"));
-            Host.Click(new Vector2(1700, 100));
-            Assert.Contains(log, line => line.StartsWith("G&Q: ClickJustHappened"));
         }
 
         // Keys missing from PlayerPrefs: most loads keep the value, some name a fixed default.

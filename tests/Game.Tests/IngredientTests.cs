@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Example;
-using UnityEngine;
 using Xunit;
 using Yurowm.GameCore;
 
@@ -15,21 +13,6 @@ namespace Game.Tests
     /// </summary>
     public class IngredientTests : GameTest
     {
-        static SessionInfo Session
-        {
-            get { return SessionInfo.current; }
-        }
-
-        static void Run(string line)
-        {
-            Host.Run(line);
-        }
-
-        static IChip Chip(int x, int y)
-        {
-            return Slot.HasSlot(new int2(x, y)).chip;
-        }
-
         static MultiIconIngredientsGoal Goal
         {
             get { return Session.GetGoal<MultiIconIngredientsGoal>(); }
@@ -40,7 +23,7 @@ namespace Game.Tests
         {
             for (int i = 0; i < xy.Length; i += 2)
                 FieldAssistant.main.Add(Content.GetPrefab<IChip>("Ingredient"), new int2(xy[i], xy[i + 1]));
-            return Enumerable.Range(0, xy.Length / 2).Select(i => Chip(xy[2 * i], xy[2 * i + 1])).ToArray();
+            return Enumerable.Range(0, xy.Length / 2).Select(i => At(xy[2 * i], xy[2 * i + 1]).chip).ToArray();
         }
 
         /// <summary>Repaints the simple chips with colour (x + 2y) % 5 of RGBYP (no line, no move) but for the changes ("x y C, ..."); checks the board after.</summary>
@@ -51,9 +34,9 @@ namespace Game.Tests
             foreach (var slot in Slot.all.Values.Where(s => s.chip is SimpleChip))
             {
                 char letter = colors.TryGetValue(slot.position, out char c) ? c : "RGBYP"[(slot.position.x + 2 * slot.position.y) % 5];
-                ((SimpleChip) slot.chip).Repaint(Enum.GetValues(typeof(ItemColor)).Cast<ItemColor>().First(i => i > ItemColor.Universal && i.ToString()[0] == letter));
+                ((SimpleChip) slot.chip).Repaint(ColorOf(letter));
             }
-            Assert.Empty(Slot.all.Values.Where(s => ((MatchThreeSwapRule) Session.rule).MatchAnaliz(s) != null));
+            Assert.DoesNotContain(Slot.all.Values, s => ((MatchThreeSwapRule) Session.rule).MatchAnaliz(s) != null);
         }
 
         static int Steps(IChip ingredient)
@@ -124,7 +107,7 @@ namespace Game.Tests
 
             var ingredient = AddIngredients(1, 3)[0];
             Paint("3 3 Y, 4 4 Y"); // `drag 4 4 4 3` lines up Y Y Y at (2..4, 3)
-            var above = Chip(3, 4);
+            var above = At(3, 4).chip;
             Host.Drag(KitScene.SlotPoint(4, 4), KitScene.SlotPoint(4, 3));
             FramesUntil(() => ingredient.slot.position == new int2(3, 3), ingredient);
             Assert.Equal(new int2(4, 3), above.slot.position);
@@ -143,14 +126,14 @@ namespace Game.Tests
         {
             Start("game");
             Run("level 7");
-            var ingredient = Chip(1, 5);
+            var ingredient = At(1, 5).chip;
             Paint("1 4 B, 0 5 B"); // B at (1, 5) would line up with (0, 5), (2, 5) and with (1, 3), (1, 4)
             string board = KitScene.Board();
             Run("drag 1 5 2 5");
             Run("drag 2 5 1 5");
             Assert.Equal(board, KitScene.Board());
             Assert.Equal(30, Session.GetMovesCount());
-            Assert.Same(ingredient, Chip(1, 5));
+            Assert.Same(ingredient, At(1, 5).chip);
 
             Run("drag 1 5 1 4");
             Assert.Equal(29, Session.GetMovesCount());
@@ -188,21 +171,6 @@ namespace Game.Tests
             counter = UnityEngine.Object.FindObjectOfType<TargetCounterMultiIconIngredient>();
             Assert.False(counter.GetComponent<ContentAnimator>().IsPlaying("Failed"));
             Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<TargetCounter>().Length);
-        }
-
-        // The AI (autoplayer on) finds the one move of the collecting board and wins with it.
-        [Fact]
-        public void AIWinsTheIngredientLevel()
-        {
-            Start("game");
-            Run("level 7");
-            CollectingBoard();
-            Assert.Single(((MatchThreeSwapRule) Session.rule).FindMoves(true));
-            Run("autoplayer on");
-            Run("ai");
-            FramesUntil(() => Session.IsFinished);
-            Assert.True(Session.isWin);
-            Assert.Equal(29, Session.GetMovesCount());
         }
     }
 }

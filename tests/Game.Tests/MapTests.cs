@@ -24,11 +24,6 @@ namespace Game.Tests
             get { return Map.mapCamera.transform.position.x; }
         }
 
-        static void Run(string line)
-        {
-            Host.Run(line);
-        }
-
         static HalloLevelButton Button(int level)
         {
             return (HalloLevelButton) Map.GetLevelButton(level);
@@ -84,16 +79,16 @@ namespace Game.Tests
             Run("map");
             Assert.False(Button(2).GetComponent<Button>().interactable);
             Run("mapclick 2");
-            Assert.Null(SessionInfo.current);
+            Assert.Null(Session);
             Run("mapdrag -300");
             Assert.False(Map.IsLevelCentre(1));
             Run("mapclick 1");
-            Assert.Null(SessionInfo.current);
+            Assert.Null(Session);
             Assert.Equal(Button(1).transform.position.x, CameraX, 2);
             Run("mapclick 1");
-            Assert.Equal(1, SessionInfo.current.level);
+            Assert.Equal(1, Session.level);
             Assert.Null(Map);
-            Assert.True(SessionInfo.current.isWin);
+            Assert.True(Session.isWin);
 
             Run("map");
             Assert.Equal(2, CurrentUser.main.level);
@@ -120,7 +115,7 @@ namespace Game.Tests
             Assert.True(HorizontalLevelMapDisplayer.IsPlayingAnimations);
             Assert.False(Map.UIPanel.gameObject.activeSelf);
             Run("mapclick 2"); // ignored while the dialogue shows
-            Assert.Null(SessionInfo.current);
+            Assert.Null(Session);
             for (int i = 0; i < 20 && Dialogue.IsShowing; i++)
                 Run("press Bubble");
             Host.Wait(1f);
@@ -200,9 +195,8 @@ namespace Game.Tests
             CurrentUser.main.level = 3;
             Run("map");
             Run("autoplayer on");
-            for (int i = 0; i < 1800 && SessionInfo.current == null; i++)
-                Host.Frame();
-            Assert.InRange(SessionInfo.current.level, 1, 3);
+            Until(() => Session != null, 60f);
+            Assert.InRange(Session.level, 1, 3);
             Run("autoplayer off");
         }
     }

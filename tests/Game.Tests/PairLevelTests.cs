@@ -13,30 +13,14 @@ namespace Game.Tests
     /// </summary>
     public class PairLevelTests : GameTest
     {
-        static SessionInfo Session
-        {
-            get { return SessionInfo.current; }
-        }
-
         static MatchPairEvolveRule Rule
         {
             get { return (MatchPairEvolveRule) Session.rule; }
         }
 
-        static void Run(string line)
-        {
-            Host.Run(line);
-        }
-
         static int Left()
         {
             return Session.GetGoal<EvolveChipCollectionGoal>().count;
-        }
-
-        /// <summary>The piece's slot, as the commands name it.</summary>
-        static string At(EvolveChipPlace place)
-        {
-            return place.Chip.slot.position.x + " " + place.Chip.slot.position.y;
         }
 
         /// <summary>The dealt pieces (no coins) grouped as the rule matches them: colour and step.</summary>
@@ -300,8 +284,7 @@ namespace Game.Tests
                 if (level == 9)
                     Run("autoplayer on");
                 Run("ai");
-                for (int i = 0; i < 120 / Host.FrameTime && !Session.IsFinished; i++)
-                    Host.Frame();
+                PlayOut(120f);
                 Assert.True(Session.isWin);
                 Assert.Equal(level, Session.level);
             }

@@ -14,7 +14,6 @@ using Union.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Yurowm.GameCore;
 
 namespace Game.Tests
 {
@@ -24,24 +23,11 @@ namespace Game.Tests
     /// benefit measuring, the helpers, the store, profiles, the question with exit, the UI autoplayer
     /// and the scene helpers.
     /// </summary>
-    public class ServiceTests : GameTest, IDisposable
+    public class ServiceTests : GameTest
     {
-        /// <summary>Level 1's field (top row first): `drag 2 1 2 0` lines up R R R in row 0, and the fall lines up R R R in row 1.</summary>
-        static readonly string[] TwoLines = { "BYPRGBY", "RGBYPRG", "YPRGBYP", "GBYPRGB", "PRRBYPR", "BYRRGBY", "RRBYPRG" };
-
         static ALVAVOService Service
         {
             get { return ALVAVOService.Instance; }
-        }
-
-        static SessionInfo Session
-        {
-            get { return SessionInfo.current; }
-        }
-
-        static void Run(string line)
-        {
-            Host.Run(line);
         }
 
         /// <summary>The scene object (active or not) of that name.</summary>
@@ -60,23 +46,6 @@ namespace Game.Tests
             return text.ToString();
         }
 
-        static List<string> Logged()
-        {
-            var log = new List<string>();
-            Application.logMessageReceived += (message, stack, type) => log.Add(message);
-            return log;
-        }
-
-        static void Paint(string[] rows)
-        {
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                {
-                    var color = Enum.GetValues(typeof(ItemColor)).Cast<ItemColor>().First(c => c > ItemColor.Universal && c.ToString()[0] == rows[y][x]);
-                    ((SimpleChip) Slot.HasSlot(new int2(x, rows.Length - 1 - y)).chip).Repaint(color);
-                }
-        }
-
         /// <summary>Level 1 with its goal (reds, blues) and moves; the board painted for `drag 2 1 2 0`, which removes six reds.</summary>
         static void PlayLevel1(int reds, int blues)
         {
@@ -89,7 +58,7 @@ namespace Game.Tests
             Assert.True(Session.IsFinished);
         }
 
-        public new void Dispose()
+        public override void Dispose()
         {
             ServiceScene.Partner = ALVAVOService.Partners.CalreRen;
             ServiceScene.Tester = false;
@@ -476,9 +445,7 @@ namespace Game.Tests
             Host.Wait(10f);
             Assert.True(Dialogue.IsShowing);
             Run("autoplayer on");
-            for (int i = 0; i < 1800 && Dialogue.IsShowing; i++)
-                Host.Frame();
-            Assert.False(Dialogue.IsShowing);
+            Until(() => !Dialogue.IsShowing, 60f);
         }
 
         // Job 13: the spin wheel's light program, one background variant, the desktop placement, the
@@ -496,7 +463,7 @@ namespace Game.Tests
             Assert.Contains(false, dots.Select(d => d.LitSprite.activeSelf));
             Assert.Contains(true, dots.Select(d => d.LitSprite.activeSelf));
 
-            Assert.Single(Named("Backdrop").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf));
+            Assert.Single(Named("Backdrop").transform.Cast<Transform>(), t => t.gameObject.activeSelf);
             Assert.True(Named("Logo").transform.localPosition == Named("LogoDesktop").transform.localPosition);
             Assert.True(Named("Logo").transform.localScale == Named("LogoDesktop").transform.localScale);
             Assert.False(Named("Guide").activeSelf);

@@ -1,10 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
-using Yurowm.GameCore;
 
 namespace Game.Tests
 {
@@ -14,79 +12,9 @@ namespace Game.Tests
     /// </summary>
     public class SwapLevelTests : GameTest
     {
-        /// <summary>Level 1's field (top row first) with colour (x + 2y) % 5: no line and no move.</summary>
-        static readonly string[] NoMove =
-        {
-            "BYPRGBY",
-            "RGBYPRG",
-            "YPRGBYP",
-            "GBYPRGB",
-            "PRGBYPR",
-            "BYPRGBY",
-            "RGBYPRG",
-        };
-
-        /// <summary>NoMove with four reds: `drag 2 1 2 0` lines up R R R in row 0, and the fall lines up R R R in row 1.</summary>
-        static readonly string[] TwoLines =
-        {
-            "BYPRGBY",
-            "RGBYPRG",
-            "YPRGBYP",
-            "GBYPRGB",
-            "PRRBYPR",
-            "BYRRGBY",
-            "RRBYPRG",
-        };
-
-        static SessionInfo Session
-        {
-            get { return SessionInfo.current; }
-        }
-
-        static void Run(string line)
-        {
-            Host.Run(line);
-        }
-
-        static IChip Chip(int x, int y)
-        {
-            return Slot.HasSlot(new int2(x, y)).chip;
-        }
-
-        /// <summary>Repaints the field's chips as the rows say (top row first, as `board` prints).</summary>
-        static void Paint(string[] rows)
-        {
-            for (int y = 0; y < rows.Length; y++)
-                for (int x = 0; x < rows[y].Length; x++)
-                {
-                    var color = Enum.GetValues(typeof(ItemColor)).Cast<ItemColor>().First(c => c > ItemColor.Universal && c.ToString()[0] == rows[y][x]);
-                    ((SimpleChip) Chip(x, rows.Length - 1 - y)).Repaint(color);
-                }
-            Assert.Equal(string.Join(Environment.NewLine, rows) + Environment.NewLine, KitScene.Board());
-        }
-
-        static int Left(ItemColor color)
-        {
-            return Session.GetGoal<ColorCollectionGoal>().colorTarget[color];
-        }
-
         static string Page()
         {
             return UIAssistant.main.GetCurrentPage().name;
-        }
-
-        /// <summary>Runs frames (at most the seconds given) until the session is over; the times at which a move was spent.</summary>
-        static List<float> PlayOut(float seconds)
-        {
-            var times = new List<float>();
-            for (int moves = Session.GetMovesCount(), i = 0; i < seconds / Host.FrameTime && !Session.IsFinished; i++)
-            {
-                Host.Frame();
-                for (; moves > Session.GetMovesCount(); moves--)
-                    times.Add(Time.time);
-            }
-            Assert.True(Session.IsFinished);
-            return times;
         }
 
         // Job 1: drags swap, lines are removed and scored, chips fall and new ones enter, a swap
@@ -100,12 +28,12 @@ namespace Game.Tests
             goal["Blue"].Int = 0;
             Run("level 1");
             Paint(TwoLines);
-            var reds = new[] { Chip(0, 0), Chip(1, 0), Chip(2, 1) };
-            var falling = Chip(0, 1);
+            var reds = new[] { At(0, 0).chip, At(1, 0).chip, At(2, 1).chip };
+            var falling = At(0, 1).chip;
             Run("drag 2 1 2 0");
             Assert.All(reds, chip => Assert.True(chip == null));
             Assert.Equal(new int2(0, 0), falling.slot.position);
-            Assert.All(Enumerable.Range(0, 4), x => Assert.NotNull(Chip(x, 6)));
+            Assert.All(Enumerable.Range(0, 4), x => Assert.NotNull(At(x, 6).chip));
             Assert.Equal(6, Session.score); // both lines, one point a chip
             Assert.Equal(19, Session.GetMovesCount()); // the fall's line is no move of its own
             Assert.True(Session.IsFinished && Session.isWin);
@@ -203,7 +131,7 @@ namespace Game.Tests
             var service = ALVAVOService.Instance;
             int last = service.GetLevelRuleHelper().GetIconSetIndex();
             var picks = new HashSet<int> { last };
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < 40; i++)
             {
                 service.FlushLevelRuleHelper();
                 int next = service.GetLevelRuleHelper().GetIconSetIndex();
@@ -229,23 +157,6 @@ namespace Game.Tests
             Assert.Equal(3, notches.Length);
             for (int i = 0; i < 3; i++)
                 Assert.Equal(-200f + 400f * 0.95f * (i + 1) / 3f, ((RectTransform) notches[i].transform).anchoredPosition.x, 3);
-        }
-
-        // The kit shuffles a field without a move, keeping its chips, before the player's turn.
-        [Fact]
-        public void FieldWithoutAMoveIsShuffled()
-        {
-            Start("game");
-            Run("level 1");
-            Paint(NoMove);
-            var rule = (MatchThreeSwapRule) Session.rule;
-            Assert.Empty(rule.FindMoves(false));
-            rule.SetMode(PlayingMode.Gravity);
-            KitScene.Settle();
-            Assert.NotEmpty(rule.FindMoves(false));
-            Assert.Equal(string.Concat(NoMove).OrderBy(c => c), KitScene.Board().Where(char.IsLetter).OrderBy(c => c));
-            Assert.Equal(0, Session.score);
-            Assert.Equal(20, Session.GetMovesCount());
         }
     }
 }

@@ -46,17 +46,7 @@ public class Globals : LoadableComponent
    /// </summary>
    public static PersistenceGlobals PersistenceGlobals
    {
-      get
-      {
-         Globals current = Current;
-         if (current == null)
-            return null;
-         if (current.mPersistenceGlobals == null)
-            current.mPersistenceGlobals = current.GetComponentInChildren<PersistenceGlobals>(true);
-         if (current.mPersistenceGlobals != null)
-            current.mPersistenceGlobals.LoadComponent();
-         return current.mPersistenceGlobals;
-      }
+      get { return (Current != null) ? Current.GetLoaded(ref Current.mPersistenceGlobals) : null; }
    }
    private PersistenceGlobals mPersistenceGlobals = null;
 
@@ -65,19 +55,21 @@ public class Globals : LoadableComponent
    /// </summary>
    public static PlatformGlobals PlatformGlobals
    {
-      get
-      {
-         Globals current = Current;
-         if (current == null)
-            return null;
-         if (current.mPlatformGlobals == null)
-            current.mPlatformGlobals = current.GetComponentInChildren<PlatformGlobals>(true);
-         if (current.mPlatformGlobals != null)
-            current.mPlatformGlobals.LoadComponent();
-         return current.mPlatformGlobals;
-      }
+      get { return (Current != null) ? Current.GetLoaded(ref Current.mPlatformGlobals) : null; }
    }
    private PlatformGlobals mPlatformGlobals = null;
+
+   /// <summary>
+   /// The component T of this object or its children (found once), loaded.
+   /// </summary>
+   private T GetLoaded<T>(ref T component) where T : LoadableComponent
+   {
+      if (component == null)
+         component = GetComponentInChildren<T>(true);
+      if (component != null)
+         component.LoadComponent();
+      return component;
+   }
 
    /// <summary>
    /// The prefs of the persistence globals.

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace Union.Common
@@ -9,26 +8,17 @@ namespace Union.Common
 /// </summary>
 public class LoadableComponent : MonoBehaviour
 {
-   // Loaded components, by reference: a copy made by Instantiate is a new object and loads again.
-   private static ConditionalWeakTable<LoadableComponent, object> loadedComponents = new ConditionalWeakTable<LoadableComponent, object>();
-
-   private bool IsComponentLoaded
-   {
-      get
-      {
-         object dummy;
-         return loadedComponents.TryGetValue(this, out dummy);
-      }
-   }
+   // Not serialized: a copy made by Instantiate loads again.
+   private bool mIsComponentLoaded = false;
 
    /// <summary>
    /// Runs OnComponentIsLoading the first time only, however often it is called.
    /// </summary>
    public void LoadComponent()
    {
-      if (IsComponentLoaded)
+      if (mIsComponentLoaded)
          return;
-      loadedComponents.Add(this, null);
+      mIsComponentLoaded = true;
       OnComponentIsLoading();
    }
 
@@ -77,7 +67,7 @@ public class LoadableComponent : MonoBehaviour
    protected void OnDestroy()
    {
       // A component that never loaded has nothing to release.
-      if (IsComponentLoaded)
+      if (mIsComponentLoaded)
          OnComponentIsDestroying();
    }
 }

@@ -177,7 +177,6 @@ public abstract class PersistenceGlobals : LoadableComponent
          return;
       if (mMusicAudio == null)
          mMusicAudio = this.AddOneComponent<AudioSource>();
-      mMusicAudio.Stop();
       mMusicAudio.Play();
       CurrentMusic = musicName;
       mMusicStartTime = Time.unscaledTime;

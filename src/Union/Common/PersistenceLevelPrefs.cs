@@ -10,9 +10,6 @@ namespace Union.Common
 [Serializable]
 public class PersistenceLevelPrefs
 {
-   public PersistenceLevelPrefs()
-   { }
-
    public virtual void OnPrefsIsSaving(string prefix)
    { }
 

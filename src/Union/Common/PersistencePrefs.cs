@@ -18,9 +18,6 @@ public abstract class PersistencePrefs
    [NonSerialized]
    private bool mIsDirty = false;
 
-   public PersistencePrefs()
-   { }
-
    public PersistenceUserPrefs DefaultUser
    {
       get { return OnGettingDefaultUser(); }

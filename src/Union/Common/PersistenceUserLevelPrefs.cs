@@ -10,9 +10,6 @@ namespace Union.Common
 [Serializable]
 public class PersistenceUserLevelPrefs
 {
-   public PersistenceUserLevelPrefs()
-   { }
-
    public virtual void OnPrefsIsSaving(string prefix)
    { }
 

@@ -11,9 +11,6 @@ namespace Union.Common
 [Serializable]
 public abstract class PersistenceUserPrefs
 {
-   public PersistenceUserPrefs()
-   { }
-
    public string LanguageCode
    { get; set; }
 

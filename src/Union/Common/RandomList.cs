@@ -1,27 +1,22 @@
 using System;
-using UnityEngine;
 
 namespace Union.Common
 {
 /// <summary>
-/// A series of random numbers; the same Seed (when not 0) gives the same series.
+/// A series of random numbers.
 /// </summary>
 [Serializable]
 public class RandomList
 {
-   public int Seed = 0;
-
    [NonSerialized]
-   private System.Random mRandom = null;
+   private System.Random mRandom = new System.Random();
 
    /// <summary>
-   /// The next number from min (included) to max (excluded).
+   /// The next number from min (included) to max (excluded); min when the range is empty.
    /// </summary>
    public int Range(int min, int max)
    {
-      if (mRandom == null)
-         mRandom = (Seed != 0) ? new System.Random(Seed) : new System.Random();
-      return (max > min) ? mRandom.Next(min, max) : min;
+      return mRandom.Next(min, max);
    }
 }
 

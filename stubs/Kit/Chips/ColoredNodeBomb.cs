@@ -9,7 +9,6 @@ using Yurowm.GameCore;
 public class ColoredNodeBomb : IChip, IColored, IBomb, IDestroyable, INeedToBeSetup {
     [UnityEngine.SerializeField]
     ItemColor _color;
-    public int score = 10;
     /// <summary>Effect prefab launched at each slot the blast hits (none: no effect).</summary>
     public IEffect blastEffect;
 
@@ -18,8 +17,9 @@ public class ColoredNodeBomb : IChip, IColored, IBomb, IDestroyable, INeedToBeSe
         set { _color = value; }
     }
 
+    /// <summary>Points for the bomb itself.</summary>
     public int destroyReward {
-        get { return score; }
+        get { return 10; }
     }
 
     public virtual void OnSetupByContentInfo(Slot slot, SlotContent info) {

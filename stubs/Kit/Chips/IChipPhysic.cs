@@ -16,11 +16,7 @@ public abstract class IChipPhysic {
 
     /// <summary>The physic named by a design (a class name), or the straight falling for none.</summary>
     internal static IChipPhysic Create(string name) {
-        if (string.IsNullOrEmpty(name)) return new Straight();
-        System.Type type = typeof(IChipPhysic).Assembly.GetType(name);
-        if (type == null || !typeof(IChipPhysic).IsAssignableFrom(type))
-            throw new System.InvalidOperationException("No chip physic named " + name);
-        return (IChipPhysic)System.Activator.CreateInstance(type);
+        return string.IsNullOrEmpty(name) ? new Straight() : Yurowm.GameCore.Utils.Create<IChipPhysic>(name);
     }
 
     /// <summary>Down if free; else diagonally down into a slot whose upper neighbour lets nothing through.</summary>

@@ -1,7 +1,4 @@
 // Stand-in for the match-three kit's Ice block.
-/// <summary>Ice over a slot, holding its chip.</summary>
+/// <summary>Ice over a slot.</summary>
 public class Ice : IBlock {
-    public override bool CanItContainChip() {
-        return true;
-    }
 }

@@ -6,10 +6,8 @@ using System.Linq;
 /// Collects the ingredient that reaches its slot, for a compatible goal: the kit's gravity hits
 /// it (no score), and the goal counts it as it goes. No new chip is put into its slot.
 /// </summary>
-public class IngredientHolder : ISlotModifier {
-    public virtual bool IsCompatibleWithGoal(ILevelGoal goal) {
-        return goal is IngredientsGoal;
-    }
+public abstract class IngredientHolder : ISlotModifier {
+    public abstract bool IsCompatibleWithGoal(ILevelGoal goal);
 
     /// <summary>The slot's ingredient rests on a holder compatible with a goal of the session.</summary>
     internal static bool IsReady(Slot slot) {

@@ -11,10 +11,6 @@ public abstract class CompleteBonus {
 
     /// <summary>The bonus named by a design (a class name), or null for none.</summary>
     internal static CompleteBonus Create(string name) {
-        if (string.IsNullOrEmpty(name)) return null;
-        System.Type type = typeof(CompleteBonus).Assembly.GetType(name);
-        if (type == null || !typeof(CompleteBonus).IsAssignableFrom(type))
-            throw new System.InvalidOperationException("No complete bonus named " + name);
-        return (CompleteBonus)System.Activator.CreateInstance(type);
+        return string.IsNullOrEmpty(name) ? null : Yurowm.GameCore.Utils.Create<CompleteBonus>(name);
     }
 }

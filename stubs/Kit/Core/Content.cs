@@ -18,12 +18,8 @@ public static class Content {
     }
 
     /// <summary>Registers a prefab under its name (a later one with the same name replaces it).</summary>
-    public static void Register(GameObject prefab) {
-        prefabs[prefab.name] = prefab;
-    }
-
     public static void Register(Component prefab) {
-        Register(prefab.gameObject);
+        prefabs[prefab.name] = prefab.gameObject;
     }
 
     /// <summary>The registered prefab of that name with a T, or null.</summary>

@@ -34,7 +34,6 @@ public class FieldAssistant : MonoBehaviourAssistant<FieldAssistant> {
     /// <summary>Makes the field of the session: the rule's OnFieldIsPrepared, slots and neighbours, the design's (or saved) contents, random chips in empty slots (not in ingredient holders), OnFieldIsCreated.</summary>
     internal void CreateField(SessionInfo session) {
         this.session = session;
-        MakeFolder();
         LevelDesign design = session.design;
         physic = IChipPhysic.Create(design.physic);
         settings = design.slots.ToDictionary(s => s.position);

@@ -1,4 +1,5 @@
 // Stand-in for the match-three kit's GameCamera: the camera that shows the field.
+using System.Linq;
 using UnityEngine;
 
 /// <summary>The field camera; OnScreenResize frames the field's slots.</summary>
@@ -16,20 +17,12 @@ public class GameCamera : MonoBehaviourAssistant<GameCamera> {
     public void OnScreenResize() {
         Camera cam = GetComponent<Camera>();
         if (!cam || Slot.all.Count == 0) return;
-        Vector3 min = Vector3.zero, max = Vector3.zero;
-        bool first = true;
+        Vector3 min = Slot.all.Values.First().transform.position, max = min;
         foreach (Slot slot in Slot.all.Values) {
-            if (!slot) continue;
-            Vector3 p = slot.transform.position;
-            if (first) {
-                min = max = p;
-                first = false;
-            }
-            min = Vector3.Min(min, p);
-            max = Vector3.Max(max, p);
+            min = Vector3.Min(min, slot.transform.position);
+            max = Vector3.Max(max, slot.transform.position);
         }
-        if (first) return;
-        float offset = Project.main ? Project.main.slot_offset : 1f;
+        float offset = Project.main.slot_offset;
         float height = max.y - min.y + offset * 2;
         float width = max.x - min.x + offset * 2;
         Vector3 center = (min + max) / 2;

@@ -147,7 +147,6 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
     }
 
     IEnumerator Win(SessionInfo session) {
-        session.targetReached = true;
         if (Service()) ALVAVOService.Instance.OnBenefitNoteAboutAtTargetReached(session);
         CompleteBonus bonus = CompleteBonus.Create(session.design.bonus);
         if (bonus != null) {

@@ -31,10 +31,8 @@ public class SessionInfo {
     internal List<ILevelGoal> goals;
     internal int movesCount;
     internal int movesAdded;
-    internal bool targetReached;
     /// <summary>The field of a saved session (null: the design's).</summary>
     internal List<SlotSettings> savedSlots;
-    bool finished;
 
     internal SessionInfo(LevelDesign design) {
         this.design = design;
@@ -46,10 +44,7 @@ public class SessionInfo {
         get { return design.number; }
     }
 
-    public bool IsFinished {
-        get { return finished; }
-        internal set { finished = value; }
-    }
+    public bool IsFinished { get; internal set; }
 
     public IEnumerable<ILevelGoal> GetGoals() {
         return goals ?? Enumerable.Empty<ILevelGoal>();
@@ -140,7 +135,7 @@ public class SessionInfo {
         string data = PlayerPrefs.GetString(UserUtils.sessionSaveKey);
         if (PlayerPrefs.GetString(UserUtils.sessionCheckSumKey, "") != Yurowm.GameCore.Utils.CheckSum(data).ToString()) return null;
         XElement xml = XDocument.Parse(data).Root;
-        LevelDesign design = LevelAssistant.main ? LevelAssistant.main.GetDesign((int)xml.Attribute("level")) : null;
+        LevelDesign design = LevelAssistant.main.GetDesign((int)xml.Attribute("level"));
         if (design == null) return null;
         SessionInfo session = new SessionInfo(design.Load());
         session.score = (int)xml.Attribute("score");

@@ -11,14 +11,7 @@ public class SlotContent {
     }
 
     public KitParameter this[string key] {
-        get {
-            KitParameter p;
-            if (!parameters.TryGetValue(key, out p)) {
-                p = new KitParameter();
-                parameters[key] = p;
-            }
-            return p;
-        }
+        get { return KitParameter.Get(parameters, key); }
     }
 
     internal bool Has(string key) {

@@ -17,7 +17,9 @@ public abstract class ActionInfo {
 
     public abstract IEnumerator Logic();
 
-    public abstract void Serialize(XElement xml);
+    /// <summary>Writes the step into its element; nothing calls it at run time.</summary>
+    public virtual void Serialize(XElement xml) {
+    }
 
     public abstract void Deserialize(XElement xml);
 

@@ -63,10 +63,4 @@ public class ActionSay : ActionInfo {
         if (attribute != null)
             teletype = attribute.Value == "1";
     }
-
-    public override void Serialize(XElement xml) {
-        xml.Add(new XAttribute("text", text));
-        xml.Add(new XAttribute("character", character));
-        xml.Add(new XAttribute("teletype", teletype ? 1 : 0));
-    }
 }

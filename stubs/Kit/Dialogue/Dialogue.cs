@@ -1,5 +1,4 @@
 // Stands in for the match-three kit's Dialogue: a level extension running its steps (ActionInfo) in order.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -36,14 +35,8 @@ public class Dialogue : ILevelExtension {
     /// <summary>Reads the steps from the extension's XML.</summary>
     public virtual void Setup(LevelExtensionInfo info) {
         this.info = info;
-        actions.Clear();
-        if (info == null || info.xml == null)
-            return;
         foreach (XElement element in info.xml.Elements()) {
-            Type type = typeof(ActionInfo).Assembly.GetType(element.Name.LocalName);
-            if (type == null || type.IsAbstract || !type.IsSubclassOf(typeof(ActionInfo)))
-                throw new Exception("Dialogue " + name + ": unknown step " + element.Name.LocalName);
-            ActionInfo action = (ActionInfo) Activator.CreateInstance(type);
+            ActionInfo action = Yurowm.GameCore.Utils.Create<ActionInfo>(element.Name.LocalName);
             action.dialogue = this;
             action.Deserialize(element);
             actions.Add(action);

@@ -28,11 +28,10 @@ public abstract class ILevelExtension : MonoBehaviour {
     /// </summary>
     public static void EmitForSession(SessionInfo session) {
         foreach (LevelExtensionInfo info in session.design.extensions) {
-            if (!(info.prefab is Dialogue) || info.prefab is MapDialogue)
+            if (info.prefab is MapDialogue)
                 continue;
-            Dialogue dialogue = (Dialogue) Content.Emit<ILevelExtension>(info.prefab);
+            Dialogue dialogue = (Dialogue) Content.Emit(info.prefab);
             dialogue.transform.SetParent(FieldAssistant.main.sceneFolder);
-            dialogue.info = info;
             dialogue.Setup(info);
             if (!dialogue.IsShowable()) {
                 Destroy(dialogue.gameObject);

@@ -12,14 +12,7 @@ public class LevelGoalInfo {
     }
 
     public KitParameter this[string key] {
-        get {
-            KitParameter p;
-            if (!parameters.TryGetValue(key, out p)) {
-                p = new KitParameter();
-                parameters[key] = p;
-            }
-            return p;
-        }
+        get { return KitParameter.Get(parameters, key); }
     }
 
     /// <summary>A new goal of this type with this info, for the session.</summary>
@@ -32,9 +25,6 @@ public class LevelGoalInfo {
 
     /// <summary>A new goal of this type (not yet given its info).</summary>
     internal ILevelGoal CreateGoal() {
-        System.Type t = typeof(ILevelGoal).Assembly.GetType(type);
-        if (t == null || !typeof(ILevelGoal).IsAssignableFrom(t))
-            throw new System.InvalidOperationException("No level goal type named " + type);
-        return (ILevelGoal)System.Activator.CreateInstance(t);
+        return Yurowm.GameCore.Utils.Create<ILevelGoal>(type);
     }
 }

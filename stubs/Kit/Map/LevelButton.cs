@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// The button of one level on the map. A click through the Button on its object reaches OnClick
 /// only for an unlocked level; the button is not interactable while its level is locked.
 /// </summary>
-public class LevelButton : MonoBehaviour {
+public abstract class LevelButton : MonoBehaviour {
 
     public int level;
 
@@ -24,10 +24,8 @@ public class LevelButton : MonoBehaviour {
         return LevelAssistant.main.GetDesign(level) == null;
     }
 
-    /// <summary>Starts the level.</summary>
-    public virtual void OnClick() {
-        LevelAssistant.SelectDesign(level);
-    }
+    /// <summary>Opens the level.</summary>
+    public abstract void OnClick();
 
     /// <summary>Called once the level is set: wires the click and shows the lock state.</summary>
     public virtual void Initialize() {

@@ -7,9 +7,10 @@ using UnityEngine;
 /// Shows the level map: its locations under content, seen by mapCamera. A mouse drag moves the
 /// map and leaves it gliding with inertion; neighbouring locations are created as they come near
 /// the screen (spawnOffset pixels) and removed when far off. The drag runs in LateUpdate, so a
-/// subclass may have its own Update.
+/// subclass may have its own Update. Showing the map (OnEnable), its camera size, the moves and
+/// what counts as visible are the game's displayer's.
 /// </summary>
-public class LevelMapDisplayer : MonoBehaviour {
+public abstract class LevelMapDisplayer : MonoBehaviour {
 
     static List<LevelMapDisplayer> all = new List<LevelMapDisplayer>();
 
@@ -50,10 +51,7 @@ public class LevelMapDisplayer : MonoBehaviour {
         all.Add(this);
     }
 
-    protected virtual void OnEnable() {
-        ItemCounter.refresh += UpdateMap;
-        UpdateMapParameters();
-    }
+    protected abstract void OnEnable();
 
     /// <summary>Unsubscribes and removes the locations (the map is built again when enabled).</summary>
     protected virtual void OnDisable() {
@@ -78,18 +76,10 @@ public class LevelMapDisplayer : MonoBehaviour {
         all.Remove(this);
     }
 
-    protected virtual void UpdateMapParameters() {
-        mapCamera.orthographicSize = Mathf.Clamp(mapCamera.orthographicSize, camSizeMin, camSizeMax);
-    }
+    protected abstract void UpdateMapParameters();
 
     /// <summary>Moves the map by a screen delta (a world delta when absolute).</summary>
-    protected virtual void Move(Vector2 delta, bool absolute = false) {
-        if (absolute)
-            delta = WorldToScreenDelta(delta);
-        mapCamera.transform.position -= ScreenToWorldDelta(delta);
-        foreach (MapLocation location in locationsList.Values)
-            location.OnPositionChanged();
-    }
+    protected abstract void Move(Vector2 delta, bool absolute = false);
 
     /// <summary>Creates the locations next to the screen and removes those far off it.</summary>
     protected virtual void UpdateWaypoints() {
@@ -152,14 +142,7 @@ public class LevelMapDisplayer : MonoBehaviour {
     }
 
     /// <summary>1 when the object is left of the screen by more than spawnOffset, -1 when right of it, else 0.</summary>
-    public virtual int IsVisible(Transform o) {
-        Vector3 point = mapCamera.WorldToScreenPoint(o.position);
-        if (point.x < -spawnOffset)
-            return 1;
-        if (point.x > Screen.width + spawnOffset)
-            return -1;
-        return 0;
-    }
+    public abstract int IsVisible(Transform o);
 
     protected Vector2 WorldToScreenDelta(Vector2 delta) {
         return mapCamera.WorldToScreenPoint(delta) - mapCamera.WorldToScreenPoint(Vector3.zero);

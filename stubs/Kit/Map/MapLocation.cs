@@ -8,7 +8,7 @@ using UnityEngine;
 /// previousLocationConnector and nextLocationConnector are its left and right ends, where the
 /// neighbouring pieces join. The LevelMapAssistant creates it and gives it its first level.
 /// </summary>
-public class MapLocation : MonoBehaviour {
+public abstract class MapLocation : MonoBehaviour {
 
     public LevelMapDisplayer displayer;
     /// <summary>The displayer's list of buttons; created buttons are added to it.</summary>
@@ -36,8 +36,7 @@ public class MapLocation : MonoBehaviour {
     public virtual void CreateButtons() {
         foreach (LevelButton old in created)
             if (old) {
-                if (buttons != null)
-                    buttons.Remove(old);
+                buttons.Remove(old);
                 Destroy(old.gameObject);
             }
         created.Clear();
@@ -45,8 +44,7 @@ public class MapLocation : MonoBehaviour {
             LevelButton button = Instantiate(buttonPrefab);
             button.level = firstLevel + i;
             created.Add(button);
-            if (buttons != null)
-                buttons.Add(button);
+            buttons.Add(button);
             OnButtonIsCreated(levelConnectors[i], button);
             button.Initialize();
         }
@@ -59,12 +57,7 @@ public class MapLocation : MonoBehaviour {
     }
 
     /// <summary>The button of a level of this piece, or null.</summary>
-    public virtual Transform GetLevelButton(int targetLevel) {
-        foreach (LevelButton button in created)
-            if (button && button.level == targetLevel)
-                return button.transform;
-        return null;
-    }
+    public abstract Transform GetLevelButton(int targetLevel);
 
     /// <summary>Called when the map camera has moved.</summary>
     public virtual void OnPositionChanged() {

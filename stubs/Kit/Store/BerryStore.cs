@@ -5,8 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The store's catalogue (groups and their items, set in the scene) and its billing. Billing is a
-/// stand-in: it never connects, so the store stays unavailable and nothing is paid through it;
-/// only a direct CompletePurchase call (a test's) credits an item.
+/// stand-in: it never connects, so the store stays unavailable and nothing is ever paid.
 /// </summary>
 public class BerryStore : MonoBehaviourAssistant<BerryStore> {
 
@@ -45,19 +44,8 @@ public class BerryStore : MonoBehaviourAssistant<BerryStore> {
         available = false;
     }
 
-    /// <summary>
-    /// The buy request of an item view. Billing would answer through CompletePurchase; the stand-in
-    /// is never available, so the request is refused (false) and nothing is paid.
-    /// </summary>
-    public bool Purchase(Item item) {
+    /// <summary>The buy request of an item view: the store is never available, so it is refused and nothing is paid.</summary>
+    public void Purchase(Item item) {
         Debug.Log("Store: " + item.id + " not bought, the store is unavailable");
-        return false;
-    }
-
-    /// <summary>Billing's answer for a paid item: credits it to the user. Nothing in the game calls it.</summary>
-    public void CompletePurchase(Item item) {
-        CurrentUser.main[item.itemID] += item.count;
-        CurrentUser.main.Save();
-        ItemCounter.RefreshAll();
     }
 }

@@ -2,17 +2,12 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>Shows a store group's name and description.</summary>
-public class BerryStoreGroup : MonoBehaviour {
+/// <summary>Shows a store group's name and description (the game's view fills them).</summary>
+public abstract class BerryStoreGroup : MonoBehaviour {
 
     public BerryStore.Group group;
     public Text title;
     public Text description;
 
-    public virtual void Refresh() {
-        if (title)
-            title.text = group.Name;
-        if (description)
-            description.text = group.Descrition;
-    }
+    public abstract void Refresh();
 }

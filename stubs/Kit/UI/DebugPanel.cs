@@ -7,27 +7,13 @@ using UnityEngine.UI;
 /// The tester's panel. The lock button toggles locked; the send-log button mails the tester log;
 /// StartAI lets the first suitable AIPlayer play the current session.
 /// </summary>
-public class DebugPanel : MonoBehaviour {
-
-    static DebugPanel _main;
-    public static DebugPanel main {
-        get {
-            if (!_main)
-                _main = FindObjectOfType<DebugPanel>();
-            return _main;
-        }
-    }
+public class DebugPanel : MonoBehaviourAssistant<DebugPanel> {
 
     public bool locked = false;
     public Button sendLogButton;
     public Button lockButton;
 
-    bool wired = false;
-
     protected void Start() {
-        if (wired)
-            return;
-        wired = true;
         if (lockButton)
             lockButton.onClick.AddListener(() => locked = !locked);
         if (sendLogButton)

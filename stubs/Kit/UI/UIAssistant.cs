@@ -19,10 +19,8 @@ public class UIAssistant : MonoBehaviourAssistant<UIAssistant> {
                 page = panel;
                 break;
             }
-        if (!page) {
-            Debug.Log("UIAssistant: no page named " + name);
+        if (!page)
             return;
-        }
         foreach (CPanel panel in GetPages())
             if (panel != page && panel.gameObject.activeSelf)
                 panel.SetVisible(false);

@@ -1,13 +1,7 @@
 // Stand-in for the Unity engine: UI behaviours and graphics (Graphic, Image, Text, CanvasScaler) as plain holders.
 namespace UnityEngine.EventSystems {
-    /// <summary>Base of the UI components; its messages are virtual, as in Unity.</summary>
-    public abstract class UIBehaviour : MonoBehaviour {
-        protected virtual void Awake() { }
-        protected virtual void OnEnable() { }
-        protected virtual void Start() { }
-        protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
-    }
+    /// <summary>Base of the UI components.</summary>
+    public abstract class UIBehaviour : MonoBehaviour { }
 }
 
 namespace UnityEngine.UI {
