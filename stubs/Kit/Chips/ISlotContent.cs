@@ -17,6 +17,8 @@ public abstract class ISlotContent : ILiveContent {
     public HitContext context;
     /// <summary>Short tag of the content kind (inspector).</summary>
     public string shortName;
+    /// <summary>Name of the prefab it was emitted from (a rule may rename the object).</summary>
+    internal string prefabName;
 
     public IColored colored {
         get { return this as IColored; }

@@ -45,6 +45,8 @@ public static class Content {
     public static T Emit<T>(T original) where T : Component {
         T copy = Object.Instantiate(original);
         copy.name = original.name;
+        ISlotContent content = copy as ISlotContent;
+        if (content) content.prefabName = original.name;
         copy.gameObject.SetActive(true);
         ILiveContent live = copy as ILiveContent;
         if (live) live.Initialize();

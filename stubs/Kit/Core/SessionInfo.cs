@@ -111,7 +111,7 @@ public class SessionInfo {
             XElement xSlot = new XElement("slot", new XAttribute("pos", slot.position));
             foreach (ISlotContent content in slot.Content()) {
                 if (content.destroying) continue;
-                XElement xContent = new XElement("content", new XAttribute("name", content.name));
+                XElement xContent = new XElement("content", new XAttribute("name", content.prefabName));
                 content.Serialize(xContent);
                 xSlot.Add(xContent);
             }

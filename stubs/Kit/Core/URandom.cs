@@ -12,6 +12,11 @@ public class URandom {
 
     System.Random random = new System.Random();
 
+    /// <summary>Restarts the series from a seed, so a deal can be played again.</summary>
+    public void InitState(int seed) {
+        random = new System.Random(seed);
+    }
+
     /// <summary>A float in [min, max].</summary>
     public float Range(float min, float max) {
         return min + (float)random.NextDouble() * (max - min);
