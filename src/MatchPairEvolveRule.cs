@@ -834,9 +834,6 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
 
         place.Chip = chip;
         chip.OnPlaced(place);
-        // The icon goes along at once: ValidatePlaces may remove the old place with what hangs under it.
-        if (chip.IconContainer != null)
-            chip.IconContainer.transform.SetParent(place.transform, true);
 
         for (int i = 0; i < place.Children.Length; i++) {
             EvolveChipPlace child = place.Children[i];
@@ -879,6 +876,9 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
 
         place.Chip = null;
         chip.OnUnplaced();
+        // The icon leaves with the chip at once: ValidatePlaces may remove the old place with what hangs under it.
+        if (chip.IconContainer != null)
+            chip.IconContainer.transform.SetParent(chip.transform, true);
     }
 
     public void ValidatePlaces() {
@@ -1428,7 +1428,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
 			return;
 
 		EvolveChipPlace topPlace = GetTopPlace();
-		if (topPlace == null || topPlace == place) {
+		if (topPlace == null) {
             return;
 		}
 

@@ -117,25 +117,28 @@ namespace Game.Tests
         {
             Start("game");
             Run("level 9");
+            var top = PairScene.Pieces(); // the pair dealt last, at one order: the front-most one is dragged
+            Run("pull " + At(top[0]) + " " + At(top[1]));
+            Assert.Equal(7, Left());
+            Assert.False(Rule.IsSelected());
+
             var pair = APair();
             var other = PairScene.Pieces().First(p => !p.Chip.IsCoin && p.Chip.color != pair[0].Chip.color);
+            var chips = pair.Select(p => p.Chip).ToArray();
             Spread(pair[0], other, pair[1]);
             Run("piece " + At(pair[0]));
             Assert.True(Rule.IsSelected(pair[0]));
             Run("piece " + At(other));
             Assert.True(Rule.IsSelected(other));
             Run("piece " + At(pair[0]));
-            Run("piece " + At(pair[1]));
-            Assert.Equal(7, Left());
+            Host.Click(GameCamera.camera.WorldToScreenPoint(PairScene.VisiblePoint(pair[1]).Value));
+            Host.Frame();
+            Assert.All(chips, c => Assert.True(c.IconContainer && c.IconContainer.gameObject.activeInHierarchy)); // both fly to the host
+            PairScene.Settle();
+            Assert.Equal(6, Left());
             Assert.DoesNotContain(pair[0], PairScene.Pieces());
             Assert.DoesNotContain(pair[1], PairScene.Pieces());
             Assert.Contains(other, PairScene.Pieces());
-
-            pair = APair();
-            Spread(pair[0], other, pair[1]);
-            Run("pull " + At(pair[0]) + " " + At(pair[1]));
-            Assert.Equal(6, Left());
-            Assert.False(Rule.IsSelected());
         }
 
         // Joining needs the same colour and step, no coin, and in halves two different sides.
