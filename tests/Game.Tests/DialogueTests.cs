@@ -75,6 +75,8 @@ namespace Game.Tests
             }
             Assert.True(path.Max() - path.Min() > 0.9f); // from one slot to the other and back
 
+            Run("drag 2 1 2 0"); // the bubble takes the touch
+            Assert.Equal(20, Session.GetMovesCount());
             Read("Swap these two.");
             Assert.False(dialogue.Shader.activeSelf); // paused for the move
             Run("drag 6 4 6 5");
@@ -146,7 +148,7 @@ namespace Game.Tests
             int targets = rule.GetTargetCounter();
             foreach (var slot in pair)
                 Run("piece " + slot.x + " " + slot.y);
-            Until(() => Line() == "Now find the others.");
+            Read("Now find the others.");
             Assert.NotEqual(targets, rule.GetTargetCounter());
             Assert.Null(Slot.interactive);
             Until(() => !rule.isHighlighting);

@@ -92,7 +92,7 @@ namespace Game.Tests
             Assert.Equal(0, Goal.count);
             Assert.True(Session.isWin);
             Assert.Equal(29, Session.GetMovesCount());
-            Assert.Equal(8, CurrentUser.main.level);
+            Assert.True(CurrentUser.main.GetLevelStatistic(7).bestScore > 0);
         }
 
         // Job 2: the holder's distances along the path; at the bend the ingredient steps right,

@@ -74,7 +74,7 @@ namespace Game.Tests
         {
             Start("game");
             var goal = LevelAssistant.main.GetDesign(1).Load().goals[0];
-            goal["Red"].Int = 0;
+            goal["Red"].Int = 6;
             goal["Blue"].Int = 0;
             Run("map");
             Assert.False(Button(2).GetComponent<Button>().interactable);
@@ -88,6 +88,8 @@ namespace Game.Tests
             Run("mapclick 1");
             Assert.Equal(1, Session.level);
             Assert.Null(Map);
+            Paint(TwoLines);
+            Run("drag 2 1 2 0");
             Assert.True(Session.isWin);
 
             Run("map");
@@ -108,7 +110,7 @@ namespace Game.Tests
             Run("map");
             Assert.True(CurrentUser.main.GetLevelStatistic(1).mapDialogIsPlayed); // level 1 has none
             Run("press Back");
-            CurrentUser.main.level = 2;
+            CurrentUser.main.UpdateLevelStatistic(1, s => s.bestScore = 1);
             Run("map");
             Host.Wait(1f);
             Assert.True(Dialogue.IsShowing);
@@ -192,7 +194,8 @@ namespace Game.Tests
         public void AutoplayerOnTheMapStartsAnOpenLevel()
         {
             Start("game");
-            CurrentUser.main.level = 3;
+            for (int level = 1; level < 3; level++)
+                CurrentUser.main.UpdateLevelStatistic(level, s => s.bestScore = 1);
             Run("map");
             Run("autoplayer on");
             Until(() => Session != null, 60f);

@@ -273,7 +273,7 @@ namespace Game.Tests
                 JoinAPair();
             }
             Assert.True(Session.IsFinished && Session.isWin);
-            Assert.Equal(10, CurrentUser.main.level);
+            Assert.True(CurrentUser.main.GetLevelStatistic(9).bestScore > 0);
         }
 
         // Job 8: with the autoplayer on and started, the AI plays each mode to its win. The deals

@@ -249,7 +249,7 @@ namespace Game.Tests
         }
 
         // Job 7: the start moves follow Benefit; Benefit moves on reaching the target and winning,
-        // and on losing, as the code computes; xLevelStart marks the levels up to it played.
+        // and on losing, as the code computes; xLevelStart marks the levels up to it played, and the next one is current.
         [Fact]
         public void BenefitSetsTheStartMovesAndMovesOnWinAndLossAndXLevelStartMarksLevelsPlayed()
         {
@@ -274,11 +274,13 @@ namespace Game.Tests
             Assert.False(Session.isWin);
             Assert.Equal(45 * 65 / 100, Service.Benefit);
 
-            Run("tester on 1");
-            Assert.True(CurrentUser.main.GetLevelStatistic(1).bestScore >= 1);
-            Assert.True(CurrentUser.main.GetLevelStatistic(1).levelDialogIsPlayed && CurrentUser.main.GetLevelStatistic(1).mapDialogIsPlayed);
-            Assert.Equal(0, CurrentUser.main.GetLevelStatistic(2).bestScore);
-            Assert.False(CurrentUser.main.GetLevelStatistic(2).mapDialogIsPlayed);
+            Run("tester on 5");
+            Assert.True(CurrentUser.main.GetLevelStatistic(5).bestScore >= 1);
+            Assert.True(CurrentUser.main.GetLevelStatistic(5).levelDialogIsPlayed && CurrentUser.main.GetLevelStatistic(5).mapDialogIsPlayed);
+            Assert.Equal(0, CurrentUser.main.GetLevelStatistic(6).bestScore);
+            Assert.False(CurrentUser.main.GetLevelStatistic(6).mapDialogIsPlayed);
+            Assert.Equal(6, CurrentUser.main.level); // Play starts it
+            Assert.Equal(6, LevelDesign.selected.number); // the map opens on it
             Assert.Contains("mapDialogIsPlayed=\"true\"", PlayerPrefs.GetString(UserUtils.userSaveKey));
         }
 
@@ -326,10 +328,8 @@ namespace Game.Tests
             return Named(store).transform.Cast<Transform>().Select(t => t.name).ToArray();
         }
 
-        class CoinBooster : IBooster { }
-
         // Job 9: groups and items by their filters and the platform flags; in a session only the
-        // session's boosters' items; a purchase is never paid.
+        // items of the boosters its level offers; a purchase is never paid.
         [Fact]
         public void StoreShowsItemsByFiltersAndFlagsInASessionTheBoostersOnesAndNeverPays()
         {
@@ -343,10 +343,7 @@ namespace Game.Tests
 
             Run("level 1");
             Assert.Equal(new[] { "Group coins", "Item coins_10", "Item coins_50" }, Shown("BoosterShelf"));
-            Session.mBoostersInTheGame.Add(new CoinBooster { itemID = ItemID.coin });
-            Named("BoosterShelf").SetActive(false);
-            Named("BoosterShelf").SetActive(true);
-            Host.Frame();
+            Run("level 2"); // offers the coin booster
             Assert.Equal(new[] { "Group coins", "Item coins_10", "Group freegift", "Item freegift_1" }, Shown("BoosterShelf"));
 
             Run("press Quit");

@@ -24,8 +24,14 @@ public class CurrentUser : User {
         internal set { _main = value; }
     }
 
-    /// <summary>The next level to play (1 for a new profile).</summary>
-    public int level = 1;
+    /// <summary>The next level to play: the first one not yet played (with no best score; 1 for a new profile).</summary>
+    public int level {
+        get {
+            int level = 1;
+            while (GetLevelStatistic(level) != null && GetLevelStatistic(level).bestScore > 0) level++;
+            return level;
+        }
+    }
     /// <summary>Set while a level is played (item changes are not logged then).</summary>
     public bool isSkipCoinLog;
 
@@ -62,7 +68,7 @@ public class CurrentUser : User {
     }
 
     public XElement Serialize() {
-        XElement xml = new XElement("user", new XAttribute("level", level));
+        XElement xml = new XElement("user");
         foreach (KeyValuePair<ItemID, int> item in items)
             xml.Add(new XElement("item", new XAttribute("id", item.Key), new XAttribute("count", item.Value)));
         foreach (KeyValuePair<int, LevelStatistic> s in statistics)
@@ -76,7 +82,6 @@ public class CurrentUser : User {
 
     public static CurrentUser Deserialize(XElement xml) {
         CurrentUser user = new CurrentUser();
-        user.level = (int)xml.Attribute("level");
         foreach (XElement item in xml.Elements("item"))
             user.items[(ItemID)Enum.Parse(typeof(ItemID), item.Attribute("id").Value)] = (int)item.Attribute("count");
         foreach (XElement s in xml.Elements("levelStatistic"))

@@ -6,7 +6,8 @@ using UnityEngine;
 
 /// <summary>
 /// Reads the level files (Resources/Levels) on first use. At Start it calls the service's
-/// OnLevelsAreLoaded (when there is an ALVAVOService), then onShowingFirstPage.
+/// OnLevelsAreLoaded (when there is an ALVAVOService), selects the current level's design, then
+/// onShowingFirstPage.
 /// </summary>
 public class LevelAssistant : MonoBehaviourAssistant<LevelAssistant> {
     List<LevelDesign> _designs;
@@ -24,13 +25,14 @@ public class LevelAssistant : MonoBehaviourAssistant<LevelAssistant> {
             .Select(t => LevelDesign.ReadHeader(XDocument.Parse(t.text).Root))
             .OrderBy(d => d.number)
             .ToList();
-        if (LevelDesign.selected == null && _designs.Count > 0)
-            LevelDesign.selected = _designs.LastOrDefault(d => d.number <= CurrentUser.main.level) ?? _designs[0];
     }
 
     void Start() {
         if (designs.Count > 0 && ALVAVOService.main)
             ALVAVOService.Instance.OnLevelsAreLoaded();
+        // The current level is selected once the service has set the level statistics.
+        if (LevelDesign.selected == null && designs.Count > 0)
+            LevelDesign.selected = designs.LastOrDefault(d => d.number <= CurrentUser.main.level) ?? designs[0];
         onShowingFirstPage();
     }
 

@@ -3,7 +3,8 @@
 // Level file format (one <level> element per file; attributes in brackets are optional):
 //   <level number="1" rule="HalloMatchThreeSwapRule" width="7" height="7" moves="20" colors="5"
 //          star1="30" star2="60" star3="90" [movesMin="15" movesMax="25"] [iconSet="-1"]
-//          [mapDialog="1"] [physic="StaticChipPhysics"] [bonus="EvolveChipBonus"] [refill="0"]>
+//          [mapDialog="1"] [physic="StaticChipPhysics"] [bonus="EvolveChipBonus"] [refill="0"]
+//          [boosters="coin"]>
 //     [<field>           one row per line, top row first, width characters each:
 //        ##.##           '#' a slot, '.' no slot (without <field> every cell is a slot)
 //        #####
@@ -16,7 +17,8 @@
 //   </level>
 // rule: the LevelRule prefab in Content; colors: the level uses the first N of Red, Green, Blue,
 // Yellow, Purple, Orange; moves: the move limit; physic/bonus: IChipPhysic/CompleteBonus class
-// names; refill="0": no new chips enter the field. Empty chip slots get random chips.
+// names; refill="0": no new chips enter the field; boosters: the ItemIDs of the boosters the level
+// offers, comma-separated. Empty chip slots get random chips.
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
@@ -52,6 +54,7 @@ public class LevelDesign {
     internal string physic;
     internal string bonus;
     internal bool refill = true;
+    internal ItemID[] boosters;
 
     XElement xml;
     bool loaded;
@@ -118,6 +121,8 @@ public class LevelDesign {
         d.physic = (string)xml.Attribute("physic");
         d.bonus = (string)xml.Attribute("bonus");
         d.refill = (string)xml.Attribute("refill") != "0";
+        d.boosters = ((string)xml.Attribute("boosters") ?? "").Split(',', System.StringSplitOptions.RemoveEmptyEntries)
+            .Select(id => (ItemID)System.Enum.Parse(typeof(ItemID), id.Trim())).ToArray();
         return d;
     }
 

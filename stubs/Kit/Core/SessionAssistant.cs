@@ -76,6 +76,8 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         bool down = Input.GetMouseButtonDown(0);
         bool press = Input.GetMouseButton(0);
         if (!touching && !(down && session.rule.GetMode() == PlayingMode.Wait)) return;
+        // A touch while a speech bubble waits for its tap reaches the bubble's click handler, not the rule.
+        if (!touching && ActionSay.IsWaiting) return;
         Camera camera = GameCamera.camera;
         if (!camera) return;
         Vector2 point = camera.ScreenToWorldPoint(Input.mousePosition);
@@ -86,7 +88,7 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
             }
             touching = true;
         }
-        // The stand-in has no UI ray casts: no touch is over the UI.
+        // The stand-in has no UI ray casts: no other touch is over the UI.
         if (press) {
             if (session.rule.GetMode() == PlayingMode.Wait) session.rule.Control(down, true, false, point);
         } else {
@@ -164,7 +166,6 @@ public class SessionAssistant : MonoBehaviourAssistant<SessionAssistant> {
         if (win) {
             CurrentUser user = CurrentUser.main;
             user.UpdateLevelStatistic(session.level, s => s.bestScore = Mathf.Max(s.bestScore, session.score));
-            if (user.level <= session.level) user.level = session.level + 1;
             UserUtils.WriteProfileOnDevice(user);
             if (Service()) ALVAVOService.Instance.OnBenefitNoteAboutAtYouWin(session);
         } else if (Service()) ALVAVOService.Instance.OnBenefitNoteAboutAtYouLose(session);

@@ -38,6 +38,8 @@ public class SessionInfo {
         this.design = design;
         foreach (ItemColor color in ItemColorUtils.realColors.Take(design.colors))
             colorMask[color] = color;
+        foreach (ItemID id in design.boosters)
+            mBoostersInTheGame.Add(new Booster { itemID = id });
     }
 
     public int level {

@@ -22,6 +22,11 @@ public class ActionSay : ActionInfo {
     public string character = string.Empty;
     public bool teletype = true;
 
+    /// <summary>A bubble shows and waits for its tap: its click handler lies over the field.</summary>
+    public static bool IsWaiting {
+        get { return active && active.clickHandler.gameObject.activeInHierarchy; }
+    }
+
     /// <summary>Clicks the bubble that shows, if any.</summary>
     public static void ClickOnBubble() {
         if (active && active.gameObject.activeInHierarchy)
