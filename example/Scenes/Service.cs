@@ -19,10 +19,11 @@ namespace Example
     /// </summary>
     public static class ServiceScene
     {
-        /// <summary>The build the program runs as (kept over restarts, as a build is): its partner, tester log, levels played at start.</summary>
+        /// <summary>The build the program runs as (kept over restarts, as a build is): its partner, tester log, levels played at start, expiry date.</summary>
         public static ALVAVOService.Partners Partner = ALVAVOService.Partners.CalreRen;
         public static bool Tester;
         public static int LevelStart = -1;
+        public static int[] Expiry;
 
         static ALVAVOService service;
         static GameObject wheel, background, guide;
@@ -68,8 +69,13 @@ namespace Example
             service.xTestLog = Tester;
             service.xLevelStart = LevelStart;
             service.xTestLogFileNamePrefix = Path.Combine(Environment.GetEnvironmentVariable("PLAYERPREFS_DIR") ?? "", "testlog");
-            // The studio's tester codes are not in the repository; the list holds a placeholder.
-            service.xTesterCodes = new[] { "<TESTER_CODE>" };
+            // The studio's tester codes are not in the repository: the list is empty, as an unset list in the scene.
+            service.xTesterCodes = new string[0];
+            if (Expiry != null)
+            {
+                service.RandomSelected = true;
+                service.RandomRates = Expiry;
+            }
             service.xTesterLogin = KitScene.Make("TesterLogin", null);
             service.xTesterLogin.SetActive(false);
             KitScene.Make("Code", service.xTesterLogin.transform).AddComponent<TMP_InputField>();
@@ -264,12 +270,13 @@ namespace Example
             Host.Frame();
         }
 
-        [Command("expire", "expire: the build gets an expiry date (RandomSelected, RandomRates): today")]
+        [Command("expire", "expire: the build gets an expiry date (RandomSelected, RandomRates), kept over restarts: today")]
         static void ExpireCommand(string[] args)
         {
             DateTime today = DateTime.Now;
+            Expiry = new[] { today.Year, today.Month, today.Day };
             service.RandomSelected = true;
-            service.RandomRates = new[] { today.Year, today.Month, today.Day };
+            service.RandomRates = Expiry;
             Console.WriteLine("Expiry: " + today.ToString("yyyy-MM-dd"));
         }
 

@@ -63,6 +63,7 @@ namespace Game.Tests
             ServiceScene.Partner = ALVAVOService.Partners.CalreRen;
             ServiceScene.Tester = false;
             ServiceScene.LevelStart = -1;
+            ServiceScene.Expiry = null;
             Environment.SetEnvironmentVariable("SIMPLE_EMAIL_SMTP", null);
             base.Dispose();
         }
@@ -133,8 +134,8 @@ namespace Game.Tests
             Assert.Equal(Camera.main.orthographicSize / Service.CustomCursorCameraSize, cursor.transform.localScale.x, 4);
         }
 
-        // Job 4: with the expiry date passed, a playing session is quit after 20 s of play and the
-        // address is opened; with a date to come nothing happens.
+        // Job 4: with the expiry date passed (kept over a restart), a playing session is quit after
+        // 20 s of play and the address is opened; with a date to come nothing happens.
         [Fact]
         public void PastExpiryDateQuitsThePlayingSessionAfter20SecondsAndOpensTheAddress()
         {
@@ -146,6 +147,7 @@ namespace Game.Tests
             Assert.True(Session.isPlaying);
 
             Run("expire");
+            Run("restart"); // the date stays with the build
             Run("level 1");
             Assert.DoesNotContain("OpenURL", Printed(() => Host.Wait(18f)));
             Assert.True(Session.isPlaying);
@@ -155,7 +157,7 @@ namespace Game.Tests
         }
 
         // Job 5: the tester log file gets the system info, errors and session lines; the login
-        // panel shows while no listed code is stored and answers a wrong code "Invalid code!".
+        // panel shows while no listed code is stored (the scene lists none) and answers a wrong code "Invalid code!".
         [Fact]
         public void TesterLogHoldsSystemInfoErrorsAndSessionLinesAndTheLoginRefusesAWrongCode()
         {
@@ -166,6 +168,11 @@ namespace Game.Tests
             Assert.False(login.activeSelf);
             Host.Wait(4.5f);
             Assert.True(login.activeSelf);
+            Run("login 1234"); // the scene holds no code: nothing is stored, and the panel comes back
+            Assert.False(login.activeSelf);
+            Host.Wait(4.5f);
+            Assert.True(login.activeSelf);
+            Service.xTesterCodes = new[] { "4321" };
             Run("login 1234");
             Assert.Equal("Invalid code!", login.GetComponentInChildren<TMP_InputField>().text);
             Assert.True(login.activeSelf);
