@@ -1092,7 +1092,7 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
                 else
                 {
                     xTestLogSendingTimer = 0f;
-                    if (DebugPanel.main.sendLogButton != null)
+                    if (DebugPanel.main != null && DebugPanel.main.sendLogButton != null)
                         DebugPanel.main.sendLogButton.interactable = true;
                 }
             }
@@ -1109,7 +1109,9 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
 		else
 		{
             xTestLogPlayFPSTimer += Time.deltaTime;
-            xTestLogPlayFPSFrameCounter += 1;
+            // Frames of the first seconds are not counted, as their time is not.
+            if (xTestLogPlayFPSTimer > xTestLogPlayFPSTime0)
+                xTestLogPlayFPSFrameCounter += 1;
 
             // The result is logged once per session, after 30 seconds of play. A non-zero result
             // stops further reports until the counters reset.
@@ -1217,9 +1219,15 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
             else
                 writer = xTestLogFile.AppendText();
             writer.AutoFlush = true;
-            writer.Write(text);
-            writer.Flush();
-            writer.Close();
+            try
+            {
+                writer.Write(text);
+                writer.Flush();
+            }
+            finally
+            {
+                writer.Close();
+            }
         }
     }
 
@@ -1233,7 +1241,7 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
         if (isForced == false && xTestLogSendingTimer > 0f)
             return;
         xTestLogSendingTimer = xTestLogSendingTime;
-        if (DebugPanel.main.sendLogButton != null)
+        if (DebugPanel.main != null && DebugPanel.main.sendLogButton != null)
         DebugPanel.main.sendLogButton.interactable = false;
         // Logging is switched off while the file is compressed so that no flush writes to the file
         // being read. It is switched back on after the try, even when compression fails.
@@ -1241,9 +1249,9 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
         try
         {
 
-            FileStream readStream = File.OpenRead(xTestLogFile.FullName);
+            using FileStream readStream = File.OpenRead(xTestLogFile.FullName);
             FileInfo zipFile = new FileInfo(xTestLogFile.FullName + ".zip");
-            GZipStream zipStream =
+            using GZipStream zipStream =
                 new GZipStream(zipFile.Create(), CompressionMode.Compress);
             while (true)
             {

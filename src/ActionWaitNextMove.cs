@@ -28,7 +28,7 @@ public class ActionWaitNextMove : ActionInfo {
 					break;
 				// The rule is re-read each poll because the session's rule may be replaced or
 				// destroyed meanwhile.
-				rule = (MatchPairEvolveRule) SessionInfo.current.rule;
+				rule = SessionInfo.current.rule as MatchPairEvolveRule;
 				if (!rule)
 					break;
 				if (TC != rule.GetTargetCounter() || cc != rule.GetCoinCounter())

@@ -29,7 +29,7 @@ public class ClickableGreySimpleBomb : IChip, IBomb, IClickableChip, IDestroyabl
 		for (int y = -HitRange; y <= HitRange; y++) {
 			for (int x = -HitRange; x <= HitRange; x++) {
 				int2 check = position + new int2(x, y);
-				if (Slot.allActive.ContainsKey(check)) hitGroup.Add(Slot.allActive[check]);
+				if ((x != 0 || y != 0) && Slot.allActive.ContainsKey(check)) hitGroup.Add(Slot.allActive[check]);
 			}
 		}
 
@@ -53,7 +53,7 @@ public class ClickableGreySimpleBomb : IChip, IBomb, IClickableChip, IDestroyabl
 		for (int y = -HitRange; y <= HitRange; y++) {
 			for (int x = -HitRange; x <= HitRange; x++) {
 				int2 check = position + new int2(x, y);
-				if (Slot.allActive.ContainsKey(check)) hitGroup.Add(check);
+				if ((x != 0 || y != 0) && Slot.allActive.ContainsKey(check)) hitGroup.Add(check);
 			}
 		}
 		

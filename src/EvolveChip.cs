@@ -763,7 +763,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 		if (Place == null)
 			return false;
 
-		if (Place.Pos == iconPos && Place.Rotation == iconRotation && iconScale == Vector3.one && IconContainer.transform.parent == Place.transform && iconStep == Step && iconHalfSide == HalfSide)
+		if (Place.Pos == iconPos && Place.Rotation == iconRotation && iconOrder == Place.Order && iconScale == Vector3.one && IconContainer.transform.parent == Place.transform && iconStep == Step && iconHalfSide == HalfSide)
 			return false;
 
 		iconPos = Place.Pos;
@@ -889,8 +889,8 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 		// sprite only starts fading once progress passes the cap.
 		if(nextTransparencyMax < 1)
 		{
-			// When progress is 1 this gives 0, and the Max keeps the value from going negative.
-			currentTransparency = Mathf.Max(0, (1 - nextTransparency) / (1 - nextTransparencyMax));
+			// When progress is 1 this gives 0, and the clamp keeps the value between 0 and 1.
+			currentTransparency = Mathf.Clamp01((1 - nextTransparency) / (1 - nextTransparencyMax));
 			nextTransparencyCurrent = Mathf.Min(1, nextTransparency / nextTransparencyMax);
 			// The incoming shadow appears only as the current sprite fades, so two full shadows
 			// never overlap at full strength.

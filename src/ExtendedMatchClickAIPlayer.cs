@@ -178,9 +178,9 @@ public class ExtendedMatchClickAIPlayer : AIPlayer {
         while (true) {
             if (session.IsFinished) break;
 
-            // Plays at most one move per pass, and only while an autoplay mode for measuring or a
-            // full game is on.
-            while ((UIAutoplayer.IsAutoplayingForBenefitMeasuring || UIAutoplayer.IsAutoplayingForFullGame)) {
+            // Plays at most one move per pass, while an autoplay mode for measuring or a full game
+            // is on, or without the autoplayer, whose player chose the selection above.
+            while ((!UIAutoplayer.IsAutoplayingOn || UIAutoplayer.IsAutoplayingForBenefitMeasuring || UIAutoplayer.IsAutoplayingForFullGame)) {
                 if (Dialogue.IsShowing && ALVAVODialogue.IsShadedForAutoplayer) 
                     break;
            

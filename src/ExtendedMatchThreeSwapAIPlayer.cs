@@ -150,7 +150,8 @@ public class ExtendedMatchThreeSwapAIPlayer : AIPlayer {
         while (true) {
             if (session.IsFinished) break;
 
-            while ((UIAutoplayer.IsAutoplayingForBenefitMeasuring || UIAutoplayer.IsAutoplayingForFullGame)) {
+            // Without the autoplayer the player chose the selection above, so the AI moves then too.
+            while ((!UIAutoplayer.IsAutoplayingOn || UIAutoplayer.IsAutoplayingForBenefitMeasuring || UIAutoplayer.IsAutoplayingForFullGame)) {
                 if (Dialogue.IsShowing && ALVAVODialogue.IsShadedForAutoplayer) 
                     break;
            

@@ -19,10 +19,11 @@ public class FilteredStore : MonoBehaviour {
     public string storeGroupContent = string.Empty;
 
     public void Start() {
-        // Lower-cased and trimmed once. The exact item match further down uses ==, which is
-        // case-sensitive.
+        // Lower-cased and trimmed once, then the store is filled again (OnEnable filled it first).
+        // The exact item match further down uses ==, which is case-sensitive.
         for (int k = 0; k < GroupFilters.Length; k++) GroupFilters[k] = GroupFilters[k].ToLower().Trim();
         for (int k = 0; k < ItemFilters.Length; k++) ItemFilters[k] = ItemFilters[k].ToLower().Trim();
+        FillTheStore();
         MonoBehaviourAssistant<BerryStore>.main.InitializePurchasing();
     }
 

@@ -151,9 +151,9 @@ public class HalloLevelButton : HorizontalLevelButton, IMapLighting
                 }
             }
 
-            // SparklingDistanceMin is larger than SparklingDistanceMax by default (0.75 vs 0.5),
-            // so Mathf.Clamp gets min > max and the ratio is normalised over a negative span;
-            // equal values would divide by zero.
+            // SparklingDistanceMin is below SparklingDistanceMax by default (0.5 vs 0.75), so the
+            // ratio runs from 0 at the near end to 1 at the far end; equal values would divide by
+            // zero.
             float ratio = (Mathf.Clamp(distRatio, this.SparklingDistanceMin, this.SparklingDistanceMax) - this.SparklingDistanceMin) / (this.SparklingDistanceMax - this.SparklingDistanceMin);
 
             // Maps the ratio back to an emission rate: 0 gives SparklingEmitMax (250), 1 gives
@@ -183,8 +183,8 @@ public class HalloLevelButton : HorizontalLevelButton, IMapLighting
 
     public float SparklingEmitMax = 250;
     public float SparklingEmitMin = 10;
-    public float SparklingDistanceMin = 0.75f;
-    public float SparklingDistanceMax = 0.5f;
+    public float SparklingDistanceMin = 0.5f;
+    public float SparklingDistanceMax = 0.75f;
 
     private AnySprite root = null;
     private AnySprite face = null;

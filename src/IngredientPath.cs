@@ -51,9 +51,9 @@ public class IngredientPath : ISlotModifier, INeedToBeSetup {
     void Rebuild() {
         EmitRenderer();
 
-        // Rebuild then replaces that outline with the positions of live, not-destroying Ice.
+        // Rebuild then replaces that outline with the positions of live, not-destroying path slots.
         renderer.Rebuild(
-            ILiveContent.GetAll<Ice>()
+            ILiveContent.GetAll<IngredientPath>()
             .Where(x => x != null && !x.destroying)
             .Select(x => x.slot.position)
             .ToList()

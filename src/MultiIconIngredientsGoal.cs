@@ -66,10 +66,10 @@ public class MultiIconIngredientsGoal : IngredientsGoal {
             IngredientPath nextPath = (IngredientPath)next.GetModifier(x => x is IngredientPath);
 
             if (nextPath == null)
-                if (!slot.CheckModifier(x => x is IngredientHolder)) continue;
+                if (!next.CheckModifier(x => x is IngredientHolder)) continue;
 
             foreach (var side in Utils.straightSides) {
-                Slot s = slot[side];
+                Slot s = next[side];
                 if (s == null) continue;
 
                 if (nextPath == null) {

@@ -9,6 +9,7 @@ public class QuestionByExit: Question {
 	public GameObject answerHorizontal;
 
 	public UnityEngine.UI.Button[] answerButtonsHorizontal;
+	private UnityEngine.UI.Button[] answerButtonsVertical;
 	
 	private int exitResult = -1;
 	public static QuestionByExit mainByExit { get { return (QuestionByExit) main; } }
@@ -22,6 +23,9 @@ public class QuestionByExit: Question {
 	
 	public void Ask(string title, string question, int exitResult, params string[] answers) {
 		
+		// The scene's own answer buttons are the vertical ones; they are kept before the first swap.
+		if (answerButtonsVertical == null)
+			answerButtonsVertical = this.answerButtons;
 		// The side-by-side layout is used only for exactly two answers and exactly two horizontal
 		// buttons; any other case shows the vertical layout.
 		if (this.answerHorizontal != null && answers.Length == 2 && answerButtonsHorizontal.Length == 2) {
@@ -42,6 +46,8 @@ public class QuestionByExit: Question {
 			if (answerHorizontal != null) {
 				answerHorizontal.gameObject.SetActive(false);
 			}
+
+			this.answerButtons = answerButtonsVertical;
 		}
 		base.Ask(title, question, answers);
 		// Stored after base.Ask; a negative value hides the exit button and makes OnExit do

@@ -31,6 +31,9 @@ public class RandomObject : MonoBehaviour {
 					Objects[ii] = Toolkit.Destroy(Objects[ii]);
 				}
 			}
+			// Only the chosen object is left to pick from when enabled again.
+			if (IsDestroyingOthers)
+				Objects = new GameObject[] { Objects[n] };
 		}
 	}
 }

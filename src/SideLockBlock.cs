@@ -98,6 +98,7 @@ public class SideLockBlock : IBlock, ILayered, ISounded, IDestroyable, INeedToBe
 	{
 		yield return base.GetSoundNames();
 		yield return "StackChanged";
+		yield return "Destroying";
 	}
 
 	public void OnSetupByContentInfo(Slot slot, SlotContent info)

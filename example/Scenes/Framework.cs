@@ -49,7 +49,8 @@ namespace Example
             scene.GeneralRandomList = new RandomList();
             scene.TransitionToRules = "RulesMenu";
             scene.xIsConsolLogOnActions = true;
-            KitScene.Make("Session", sceneObject.transform).AddComponent<Union.Session.Session>();
+            // The scene holds its session as a source and plays a copy of it.
+            KitScene.Make("Session", sceneObject.transform).AddComponent<Union.Session.Session>().IsPrefabOrSource = true;
 
             var menuObject = KitScene.Make("GameMenu", sceneObject.transform);
             var menu = menuObject.AddComponent<TbGameMenu>();

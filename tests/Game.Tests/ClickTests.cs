@@ -70,7 +70,8 @@ namespace Game.Tests
             Assert.Equal(8, Left(ItemColor.Red));
         }
 
-        // Job 2: the extended click AI plays alone with the autoplayer; the plain one asks first.
+        // Job 2: the extended click AI plays alone with the autoplayer, else as answered; the plain
+        // one asks first.
         [Fact]
         public void ClickAIsPlayTheirClickLevelsToTheEnd()
         {
@@ -83,6 +84,12 @@ namespace Game.Tests
             Assert.True(Session.GetMovesCount() <= 13 && (Session.isWin || Session.GetMovesCount() == 0));
 
             Run("autoplayer off");
+            Run("level 3");
+            Run("ai");
+            Host.Wait(3.5f);
+            Run("answer 1");
+            Until(() => Session.GetMovesCount() < 15, 5f);
+
             Run("level 4");
             Assert.IsType<MatchClickRule>(Session.rule);
             Run("ai");
@@ -103,7 +110,7 @@ namespace Game.Tests
             var bomb = Content<ClickableGreySimpleBomb>(1, 1);
             var block = Content<SideLockBlock>(2, 2);
             var square = Slot.all.Values.Where(s => Math.Abs(s.position.x - 1) <= 1 && Math.Abs(s.position.y - 1) <= 1).ToList();
-            Assert.Equal(square.Select(s => s.position).OrderBy(p => p.x * 10 + p.y), bomb.GetExplodingSlots().Distinct().OrderBy(p => p.x * 10 + p.y));
+            Assert.Equal(square.Select(s => s.position).OrderBy(p => p.x * 10 + p.y), bomb.GetExplodingSlots().OrderBy(p => p.x * 10 + p.y));
             Assert.Contains(((MatchThreeSwapRule) Session.rule).FindMoves(true), m => m.from == m.to && m.from == bomb.slot.position && m.solution.potential == 9);
             var hit = square.Select(s => s.GetCurrentContent()).ToList();
             Tap(1, 1);

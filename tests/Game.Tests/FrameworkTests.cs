@@ -150,7 +150,7 @@ namespace Game.Tests
             Assert.Equal("de", TbGlobals.PersistenceGlobals.LanguageCode);
         }
 
-        // Issue 3, job 6.
+        // Issue 3, job 6: the scene plays a copy of its source session.
         [Fact]
         public void TheSceneStartsItsSessionsAndFollowsItsMenu()
         {
@@ -159,7 +159,7 @@ namespace Game.Tests
             Assert.Equal(SessionScene.Actions.Iddle, scene.CurrentAction);
             Assert.True(scene.Fader.IsFadedOut);
             Assert.Equal(60, Application.targetFrameRate); // battery saving started and paused
-            Assert.Equal(Union.Session.Session.States.Running, scene.GetComponentInChildren<Session>().State);
+            Assert.Equal(new[] { Union.Session.Session.States.Inactive, Union.Session.Session.States.Running }, scene.GetComponentsInChildren<Session>().Select(s => s.State));
 
             Host.Run("menu RulesMenu");
             Assert.False(scene.Menu.IsEnabled);
@@ -254,6 +254,8 @@ namespace Game.Tests
             angle.SetAngle(10f);
             var overshoot = new FollowerValueByOvershoot { OvershootBase = 2f, OvershootRatio = 0.5f, TimeReference = 2f, TimeMin = 1f };
             overshoot.SetLimitsOvershooted(0f, 10f, 1f);
+            Assert.Equal(new[] { -4.5f, 14.5f }, new[] { overshoot.LimitMin, overshoot.LimitMax }); // widened by 2 + 0.5 * half the span
+            Assert.Equal(5f, new FollowerValueByOvershoot { NextValue = 5f }.NextValue); // no limits set
             overshoot.ResetValue(0f);
             overshoot.SetValue(10f);
 

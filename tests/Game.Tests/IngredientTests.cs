@@ -104,6 +104,7 @@ namespace Game.Tests
             Run("level 7");
             var path = new[] { new int2(3, 1), new int2(3, 2), new int2(3, 3), new int2(2, 3), new int2(1, 3), new int2(1, 4), new int2(1, 5), new int2(1, 6) };
             Assert.Equal(Enumerable.Range(1, 8), path.Select(p => ((IngredientPath) Slot.HasSlot(p).GetModifier(m => m is IngredientPath)).DistanceToHolder));
+            Assert.Equal(100 - 5 * 3, Goal.GetAssess(At(1, 0))); // up from (1, 0), (1, 3) scores first, 3 rows up: its neighbour (1, 4) leads to the ingredient at (1, 5)
 
             var ingredient = AddIngredients(1, 3)[0];
             Paint("3 3 Y, 4 4 Y"); // `drag 4 4 4 3` lines up Y Y Y at (2..4, 3)

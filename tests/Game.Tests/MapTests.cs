@@ -136,7 +136,7 @@ namespace Game.Tests
         }
 
         // Job 4: elements and buttons are lit from the light above the camera's centre, by distance
-        // and side; sparkles are strong near the light; each button keeps the face its level picks.
+        // and side; sparkles grow toward the light; each button keeps the face its level picks.
         [Fact]
         public void MapIsLitFromAboveTheCameraAndButtonsShowTheirFaces()
         {
@@ -156,7 +156,7 @@ namespace Game.Tests
             var one = Button(1);
             Assert.True(CameraX < one.transform.position.x); // the light is left of the button
             Assert.True(Part<AnySprite>(one, "light-left").LocalTransparency > Part<AnySprite>(one, "light-right").LocalTransparency);
-            Assert.Equal(250f, one.SparklingPx.emission.rateOverTime.constant);
+            Assert.InRange(one.SparklingPx.emission.rateOverTime.constant, 11f, 249f); // between the far rate and the near one
             Assert.Equal(10f, Button(3).SparklingPx.emission.rateOverTime.constant);
             for (int level = 1; level <= 5; level++)
             {

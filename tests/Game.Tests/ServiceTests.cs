@@ -452,8 +452,9 @@ namespace Game.Tests
             Until(() => !Dialogue.IsShowing, 60f);
         }
 
-        // Job 13: the spin wheel's light program, one background variant, the desktop placement, the
-        // hidden guide; the exit button quits.
+        // Job 13: the spin wheel's light program, one background variant (the same one when shown
+        // again after the others are destroyed), the desktop placement, the hidden guide; the exit
+        // button quits.
         [Fact]
         public void WheelRunsItsLightProgramHelpersPlaceShowAndHideTheirObjectsAndExitQuits()
         {
@@ -467,7 +468,15 @@ namespace Game.Tests
             Assert.Contains(false, dots.Select(d => d.LitSprite.activeSelf));
             Assert.Contains(true, dots.Select(d => d.LitSprite.activeSelf));
 
-            Assert.Single(Named("Backdrop").transform.Cast<Transform>(), t => t.gameObject.activeSelf);
+            var backdrop = Named("Backdrop");
+            Assert.Single(backdrop.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
+            backdrop.GetComponent<RandomObject>().IsDestroyingOthers = true;
+            for (int i = 0; i < 10; i++)
+            {
+                backdrop.SetActive(false);
+                backdrop.SetActive(true);
+            }
+            Assert.Single(backdrop.transform.Cast<Transform>(), t => t.gameObject.activeSelf);
             Assert.True(Named("Logo").transform.localPosition == Named("LogoDesktop").transform.localPosition);
             Assert.True(Named("Logo").transform.localScale == Named("LogoDesktop").transform.localScale);
             Assert.False(Named("Guide").activeSelf);

@@ -77,8 +77,8 @@ namespace Game.Tests
             Assert.True(moves.Count >= 2);
         }
 
-        // Job 3: without the autoplayer the extended AI asks first; with it on and started it
-        // plays level 1 to its end by itself, a move a second at most.
+        // Job 3: without the autoplayer the extended AI asks first, then plays as answered; with it
+        // on and started it plays level 1 to its end by itself, a move a second at most.
         [Fact]
         public void ExtendedSwapAIAsksWithoutTheAutoplayerAndPlaysAloneWithIt()
         {
@@ -88,6 +88,7 @@ namespace Game.Tests
             Host.Wait(3.5f);
             Assert.True(Question.main.Wait());
             Run("answer 0");
+            Until(() => Session.GetMovesCount() < 20, 5f);
 
             Run("level 1");
             Run("autoplayer on");

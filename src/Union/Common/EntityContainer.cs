@@ -96,8 +96,11 @@ public class EntityContainer : LoadableComponent
 
       if (e.IsContained)
       {
-         // Detach from the old container first so the entity arrives here unowned.
+         // Detach from the old container first so the entity arrives here unowned. A processing
+         // container only marks it for removal, so it is not added while still owned.
          e.Container.RemoveEntity(e);
+         if (e.IsContained)
+            return;
       }
 
 

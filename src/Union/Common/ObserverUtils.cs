@@ -124,9 +124,8 @@ public class FollowerAngle
       // Takes the shortest way round: going from 350 to 10 moves by +20, not -340.
       float offsetAngle = Toolkit.GetAngle180(mNextAngle-mCurrentAngle);
       mCurrentAngle = Toolkit.GetAngle360(mCurrentAngle + offsetAngle * ratio);
-      // This snap compares raw 0-360 values, so near the wrap a step like 359.95 to 0 is not
-      // snapped.
-      if (Mathf.Abs(mNextAngle-mCurrentAngle) <= FollowerMinDistance)
+      // The snap measures the shortest way round too, so 359.95 to 0 is snapped.
+      if (Mathf.Abs(Toolkit.GetAngle180(mNextAngle-mCurrentAngle)) <= FollowerMinDistance)
          mCurrentAngle = mNextAngle;
    }
 }
@@ -150,8 +149,8 @@ public class FollowerValueByOvershoot
 
    public float FollowerMinDistance = 0.1f;
 
-   public float LimitMin = -1.0f;
-   public float LimitMax = -1.0f;
+   public float LimitMin = float.MinValue;
+   public float LimitMax = float.MaxValue;
 
    // Returns the current value.
 
@@ -162,8 +161,8 @@ public class FollowerValueByOvershoot
          // Start with the last unit value.
          float res = unit.CurrentValue;
          // Compute value from the first unit.
-         if (unit.Prev != null)
-            res += unit.Prev.CurrentValue - unit.Prev.NextValue;
+         for (FollowerValueByOvershootUnit prev = unit.Prev; prev != null; prev = prev.Prev)
+            res += prev.CurrentValue - prev.NextValue;
          // Value result.
          return res;
       }
@@ -189,8 +188,8 @@ public class FollowerValueByOvershoot
    {
       if (change < 0.0f)
          change = (max - min) / 2.0f;
-      LimitMin = min - ratio * (OvershootBase + OvershootRatio * min);
-      LimitMax = max + ratio * (OvershootBase + OvershootRatio * max);
+      LimitMin = min - ratio * (OvershootBase + OvershootRatio * change);
+      LimitMax = max + ratio * (OvershootBase + OvershootRatio * change);
    }
 
 // Immediately replaces the current value with the new one.

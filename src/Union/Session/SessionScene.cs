@@ -466,6 +466,7 @@ namespace Union.Session
                 sessionToLoad.IsPrefabOrSource = false;
                 sessionToLoad.SwitchScene();
                 sessionToLoad.OnSessionIsInstantiatedFrom(session);
+                session = sessionToLoad;
             }
             session.SetState(Session.States.Loading);
             return session;

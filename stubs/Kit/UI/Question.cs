@@ -23,7 +23,6 @@ public class Question : MonoBehaviour {
     public Text question;
     public Button[] answerButtons = new Button[0];
 
-    Button[] ownButtons;
     HashSet<Button> wired = new HashSet<Button>();
     bool waiting = false;
     int result = -1;
@@ -32,10 +31,8 @@ public class Question : MonoBehaviour {
         _main = this;
     }
 
-    /// <summary>Keeps the buttons the scene gave it and hides until asked.</summary>
+    /// <summary>Hides until asked.</summary>
     protected void Start() {
-        if (ownButtons == null)
-            ownButtons = answerButtons;
         if (!waiting)
             gameObject.SetActive(false);
     }
@@ -81,9 +78,6 @@ public class Question : MonoBehaviour {
     public void SetResult(int result) {
         this.result = result;
         waiting = false;
-        // A subclass may have swapped the buttons for this question; the dialog's own come back.
-        if (ownButtons != null)
-            answerButtons = ownButtons;
         gameObject.SetActive(false);
     }
 }
