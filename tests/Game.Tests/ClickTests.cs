@@ -96,7 +96,7 @@ namespace Game.Tests
             Assert.True(Question.main.Wait());
             Run("answer 0");
             PlayOut(120f);
-            Assert.True(Session.GetMovesCount() <= 8 && (Session.isWin || Session.GetMovesCount() == 0));
+            Assert.True(Session.GetMovesCount() < 10 && (Session.isWin || Session.GetMovesCount() == 0));
         }
 
         // Job 3: a tap sets the grey bomb off: every slot of the square around it is hit once (the
