@@ -1099,8 +1099,8 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
         }
 
 		// FPS is measured per play session. All counters reset whenever no session is playing.
-		bool isSessionPlayed = ((SessionInfo.current != null) && (SessionInfo.current.isPlaying));
-		if (isSessionPlayed == false)
+		bool isSessionPlaying = ((SessionInfo.current != null) && (SessionInfo.current.isPlaying));
+		if (isSessionPlaying == false)
         {
             xTestLogPlayFPSTimer = 0f;
             xTestLogPlayFPSFrameCounter = 0f;
@@ -1665,12 +1665,12 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
         CurrentUser.main.isSkipCoinLog = false;
         if (sessionInfo.rule is MatchPairEvolveRule)
             return;
-        int LastBenefit = this.Benefit;
+        int lastBenefit = this.Benefit;
         ModifyBenefitByLose(sessionInfo);
         int benefitByLose = this.Benefit;
         int movesUsed = GetMovesUsed(sessionInfo, true);
         ModifyBenefitByMovesUsed(sessionInfo, movesUsed);
-        ALVAVOService.xTest("Benefit at YOU LOSE the level:" + sessionInfo.level + ", new benefit: " + Benefit + ", last benefit:" + LastBenefit + ", benefit by lose:" + benefitByLose + ", moves used:" + movesUsed + ", start:" + sessionInfo.GetMovesCountAtStart() + ", count:" + sessionInfo.GetMovesCount() + ", added:" + sessionInfo.GetMovesCountAdded());
+        ALVAVOService.xTest("Benefit at YOU LOSE the level:" + sessionInfo.level + ", new benefit: " + Benefit + ", last benefit:" + lastBenefit + ", benefit by lose:" + benefitByLose + ", moves used:" + movesUsed + ", start:" + sessionInfo.GetMovesCountAtStart() + ", count:" + sessionInfo.GetMovesCount() + ", added:" + sessionInfo.GetMovesCountAdded());
     }
 
     /// <summary>
@@ -1877,21 +1877,21 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
         // The upper bound widens to the smaller of original plus offset and original times ratio,
         // but never below the design max. Example: original 20, offset 15 and ratio 1.25 give
         // candidates 35 and 25, so max becomes at least 25.
-        int movesRangeMax1 = movesMax;
+        int movesMaxByOffset = movesMax;
         if (BenefitMoveRangeMaxOffset > 0)
-            movesRangeMax1 = BenefitMovesCountAtStartOriginal + BenefitMoveRangeMaxOffset;
-        int movesRangeMax2 = movesMax;
+            movesMaxByOffset = BenefitMovesCountAtStartOriginal + BenefitMoveRangeMaxOffset;
+        int movesMaxByRatio = movesMax;
         if (BenefitMoveRangeMaxRatio > 0f)
-            movesRangeMax2 = (int)(BenefitMovesCountAtStartOriginal * BenefitMoveRangeMaxRatio);
-        if (movesRangeMax1 < movesRangeMax2)
+            movesMaxByRatio = (int)(BenefitMovesCountAtStartOriginal * BenefitMoveRangeMaxRatio);
+        if (movesMaxByOffset < movesMaxByRatio)
         {
-            if (movesRangeMax1 > movesMax)
-                movesMax = movesRangeMax1;
+            if (movesMaxByOffset > movesMax)
+                movesMax = movesMaxByOffset;
         }
         else
         {
-            if (movesRangeMax2 > movesMax)
-                movesMax = movesRangeMax2;
+            if (movesMaxByRatio > movesMax)
+                movesMax = movesMaxByRatio;
         }
         // The range always contains the original and is at least one move wide, so the divisions
         // in the mappings cannot be by zero.

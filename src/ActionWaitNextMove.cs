@@ -21,8 +21,8 @@ public class ActionWaitNextMove : ActionInfo {
 		if (SessionInfo.current.rule is MatchPairEvolveRule) {
 			var rule = (MatchPairEvolveRule) SessionInfo.current.rule;
 			// A change in either counter is taken as the player's move having landed.
-			int TC = rule.GetTargetCounter();
-			int cc = rule.GetCoinCounter();
+			int targetCount = rule.GetTargetCounter();
+			int coinCount = rule.GetCoinCounter();
 			while (true) {
 				if (IsSkipped())
 					break;
@@ -31,13 +31,13 @@ public class ActionWaitNextMove : ActionInfo {
 				rule = SessionInfo.current.rule as MatchPairEvolveRule;
 				if (!rule)
 					break;
-				if (TC != rule.GetTargetCounter() || cc != rule.GetCoinCounter())
+				if (targetCount != rule.GetTargetCounter() || coinCount != rule.GetCoinCounter())
 					break;
 				yield return new WaitForSeconds(0.5f);
 			}
 		} else {
-			int MC = SessionInfo.current.GetMovesCount();
-			while (MC == SessionInfo.current.GetMovesCount()) {
+			int movesCount = SessionInfo.current.GetMovesCount();
+			while (movesCount == SessionInfo.current.GetMovesCount()) {
 				if (IsSkipped())
 					break;
 				yield return 0;

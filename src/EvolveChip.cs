@@ -263,7 +263,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 		ProcessAction(Actions.CoinCollecting);
 	}
 
-	private bool DegradeActionTransfomations(float time)
+	private bool DegradeActionTransformations(float time)
 	{
 		// Returns false when the action transforms are already at rest, which callers use to tell
 		// that nothing changed. Values within 0.01 of rest are snapped to it so the lerp reaches
@@ -290,7 +290,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 		return true;
 	}
 
-	private bool DegradeHighlightTransfomations(float time)
+	private bool DegradeHighlightTransformations(float time)
 	{
 		if (highlightOffset == Vector2.zero && highlightScale == 1 && highlightRotation == 0)
 			return false;
@@ -376,7 +376,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 			}
 			
 			if (Action != Actions.OnPlace)
-				DegradeHighlightTransfomations(time);
+				DegradeHighlightTransformations(time);
 
 			switch (Action)
 			{
@@ -406,7 +406,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 					// Any active highlight counts as a change so that RefreshIcon keeps running
 					// while the highlight animates.
 					bool isStepChanged = SetIconByPlace();
-					isStepChanged |= DegradeActionTransfomations(time);
+					isStepChanged |= DegradeActionTransformations(time);
 
 					if (highlightOffset != Vector2.zero)
 						isStepChanged = true;
@@ -516,7 +516,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 						}
 					}
 
-					DegradeActionTransfomations(time);
+					DegradeActionTransformations(time);
 
 					// The move to the target takes 0.3 seconds and is eased by GetSmoothRatio. The
 					// same 0.3 is checked below before handing off to Evolving, so the two must
@@ -676,7 +676,7 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 						ScoreEffect.ShowScore(Place.transform.position, Step.Score, ItemColor.Purple, 1, null);
 					}
 
-					DegradeActionTransfomations(time);
+					DegradeActionTransformations(time);
 
 					// The coin fade lasts a full second, compared with 0.25 seconds for the other
 					// fades.

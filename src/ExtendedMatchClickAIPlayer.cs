@@ -113,9 +113,9 @@ public class ExtendedMatchClickAIPlayer : AIPlayer {
         
         MatchClickRule rule = session.rule as MatchClickRule;
 
-        int selected_optin;
+        int selectedOption;
         if (UIAutoplayer.IsAutoplayingOn)
-            selected_optin = 0;
+            selectedOption = 0;
         else {
             Question.main.Ask(
                 "AI", "How to select the move?",
@@ -123,11 +123,11 @@ public class ExtendedMatchClickAIPlayer : AIPlayer {
             );
             while (Question.main.Wait())
                 yield return 0;
-            selected_optin = Question.main.GetResult();
+            selectedOption = Question.main.GetResult();
         }
 
         System.Func<List<List<Slot>>, List<Slot>> selector = null;
-        switch (selected_optin) {
+        switch (selectedOption) {
             case 0:
                 selector = (moves) => {
                     // When only some slots are interactive, a group is kept only if every one of

@@ -102,9 +102,9 @@ public class ExtendedMatchThreeSwapAIPlayer : AIPlayer {
         
         ExtendedMatchThreeSwapRule rule = session.rule as ExtendedMatchThreeSwapRule;
 
-        int selected_optin;
+        int selectedOption;
         if (UIAutoplayer.IsAutoplayingOn)
-            selected_optin = 0;
+            selectedOption = 0;
         else {
             Question.main.Ask(
                 "AI", "How to select the move?",
@@ -112,11 +112,11 @@ public class ExtendedMatchThreeSwapAIPlayer : AIPlayer {
             );
             while (Question.main.Wait())
                 yield return 0;
-            selected_optin = Question.main.GetResult();
+            selectedOption = Question.main.GetResult();
         }
         
         System.Func<List<MatchThreeSwapRule.Move>, MatchThreeSwapRule.Move> selector = null;
-        switch (selected_optin) {
+        switch (selectedOption) {
             case 0:
                 // Potentials are added on top of the values FindMoves already gave, and scoring
                 // uses the rule's own Move objects.

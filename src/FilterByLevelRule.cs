@@ -40,7 +40,7 @@ public class FilterByLevelRule : MonoBehaviour {
                 break;
             if (!(lr is ILevelRuleFiltering))
                 break;
-            if (!(lr as ILevelRuleFiltering).ChecFilter(Filter))
+            if (!(lr as ILevelRuleFiltering).CheckFilter(Filter))
                 break;
            
             act = Action;

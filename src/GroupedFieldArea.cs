@@ -17,7 +17,7 @@ public class GroupedFieldArea : FieldArea
   public GameObject MatchPairBG;
   public GameObject EvolveBG;
   public GameObject StoryBG;
-  private float lastCameraOrtoSize = 0;
+  private float lastCameraOrthoSize = 0;
   private Vector3 lastCameraPos = Vector3.zero;
 
 
@@ -26,7 +26,7 @@ public class GroupedFieldArea : FieldArea
 
   private void SetDirty()
   {
-    this.lastCameraOrtoSize = -1; //As SetFieldBG() is called before enabling camera can be already has a size
+    this.lastCameraOrthoSize = -1; //As SetFieldBG() is called before enabling camera can be already has a size
   }
   private void UpdateFieldByCamera()
   {
@@ -37,14 +37,14 @@ public class GroupedFieldArea : FieldArea
     float cameraOrthoSize = GameCamera.camera.orthographicSize;
     Vector3 cameraPos = GameCamera.camera.transform.position;
     // Moves and scales only when the camera changed since the last frame.
-    if((cameraOrthoSize != this.lastCameraOrtoSize)||(cameraPos != this.lastCameraPos))
+    if((cameraOrthoSize != this.lastCameraOrthoSize)||(cameraPos != this.lastCameraPos))
     {
-      this.lastCameraOrtoSize = cameraOrthoSize;
+      this.lastCameraOrthoSize = cameraOrthoSize;
       this.lastCameraPos = cameraPos;
       this.FieldBGContainer.transform.position = cameraPos + this.FieldBGOffset;
       // The scale makes FieldBGHeight units fill the view height. Ortho size 6 gives 12 world
       // units, and 12 / 1200 is a scale of 0.01.
-      this.FieldBGContainer.transform.localScale = Vector3.one * (this.lastCameraOrtoSize * 2 / this.FieldBGHeight);
+      this.FieldBGContainer.transform.localScale = Vector3.one * (this.lastCameraOrthoSize * 2 / this.FieldBGHeight);
     }
   }
   /// <summary>
@@ -170,14 +170,14 @@ public class GroupedFieldArea : FieldArea
         }
         for(int i = 0; i < fieldAreaBGVariations.Length; i++)
         {
-          GroupedFieldAreaBGVariation fieldAreaBGVariation2 = fieldAreaBGVariations[i];
-          if(targetFieldAreaBGVariation == fieldAreaBGVariation2)
+          GroupedFieldAreaBGVariation fieldAreaBGVariation = fieldAreaBGVariations[i];
+          if(targetFieldAreaBGVariation == fieldAreaBGVariation)
           {
-            fieldAreaBGVariation2.gameObject.SetActive(true);
+            fieldAreaBGVariation.gameObject.SetActive(true);
             continue;
           }
           // Every variation except the chosen one is destroyed.
-          fieldAreaBGVariations[i] = fieldAreaBGVariation2.Destroy();
+          fieldAreaBGVariations[i] = fieldAreaBGVariation.Destroy();
         }
       }
     }

@@ -37,7 +37,7 @@ public class GroupedFieldRoot : MonoBehaviour
         if (SessionInfo.current != null && SessionInfo.current.isPlaying && !Dialogue.IsShowing && SessionInfo.current.rule is ILevelRuleFiltering)
         {
             ILevelRuleFiltering levelRuleFiltered = (ILevelRuleFiltering)SessionInfo.current.rule;
-            var ret = levelRuleFiltered.ChecFilter(BarFilterForStory);
+            var ret = levelRuleFiltered.CheckFilter(BarFilterForStory);
 
             isStory = ret;
         }
@@ -81,10 +81,10 @@ public class GroupedFieldRoot : MonoBehaviour
             if (rule is ILevelRuleFiltering)
             {
                 ILevelRuleFiltering levelRuleFiltered = (ILevelRuleFiltering)rule;
-                var isStoryRule = levelRuleFiltered.ChecFilter(BarFilterForStory);
+                var isStoryRule = levelRuleFiltered.CheckFilter(BarFilterForStory);
                 // Story overrides evolve: when both filters match, the normal and evolve bars are
                 // all hidden.
-                var isEvolveRule = levelRuleFiltered.ChecFilter(BarFilterForEvolve);
+                var isEvolveRule = levelRuleFiltered.CheckFilter(BarFilterForEvolve);
                 if (TopBarNormal != null)
                 {
                     TopBarNormal.gameObject.SetActive(!isEvolveRule && !isStoryRule);
@@ -102,7 +102,7 @@ public class GroupedFieldRoot : MonoBehaviour
                 }
 
                 //底部
-                var hasNoBoosters = levelRuleFiltered.ChecFilter(BottomBarFilterForNoBoosters);
+                var hasNoBoosters = levelRuleFiltered.CheckFilter(BottomBarFilterForNoBoosters);
                 if (BottomBarEvolve != null)
                 {
                     BottomBarEvolve.gameObject.SetActive(isEvolveRule && !isStoryRule);

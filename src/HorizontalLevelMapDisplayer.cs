@@ -230,10 +230,10 @@ public class HorizontalLevelMapDisplayer : LevelMapDisplayer, IAutoplayerButton
 		
 	void ShowDialogueAndThePanel(int levelIndex)
 	{
-		StartCoroutine(ShopMapDialogOnLevel(levelIndex));
+		StartCoroutine(ShowMapDialogOnLevel(levelIndex));
 	}
 
-	IEnumerator ShopMapDialogOnLevel(int levelIndex)
+	IEnumerator ShowMapDialogOnLevel(int levelIndex)
 	{
 		if (UIPanel != null)
 			UIPanel.SetVisible(false, true);

@@ -3,5 +3,5 @@
 /// </summary>
 public interface ILevelRuleFiltering
 {
-    bool ChecFilter(string filter);
+    bool CheckFilter(string filter);
 }

@@ -1073,7 +1073,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
 
         int movesLimit = SessionInfo.current.GetMovesCount();
         int order = OrderStep * 4;
-        int orderG = order;
+        int startOrder = order;
         float z = ZStep * 4f;
 
         ItemColor[] pairColors = null;
@@ -1081,7 +1081,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
         var noHalvesPairs = new List<int>();
         var halvesPairs = new List<int>();
         var dealtPairColors = new List<int>();
-        bool isHalvesShufflled = false;
+        bool isHalvesShuffled = false;
         // Dealing is capped at 1000 passes so a pool that never empties cannot hang level
         // creation. It also ends once the moves limit is spent or no color can form a full match.
         for (int i = 0; i < 1000; i++) {
@@ -1166,10 +1166,10 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
                     if (halvesPairs.Count <= 0) {
                         // In halves mode the shuffled key list is filled only once. When it runs
                         // out, dealing stops instead of repeating halves.
-                        if (IsMatchingHalves && isHalvesShufflled)
+                        if (IsMatchingHalves && isHalvesShuffled)
                             break;
 
-                        isHalvesShufflled = true;
+                        isHalvesShuffled = true;
 
                         foreach (int pair in noHalvesPairs)
                             halvesPairs.Add(pair);
@@ -1221,19 +1221,19 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
                 dealtPairColors.Add(stepAndColorKey);
             }
 
-            EvolveChip[] chipsToDealt = null;
+            EvolveChip[] chipsToDeal = null;
             if (IsEvolving)
-                chipsToDealt = new EvolveChip[1];
+                chipsToDeal = new EvolveChip[1];
             else
-                chipsToDealt = new EvolveChip[MatchNumber];
+                chipsToDeal = new EvolveChip[MatchNumber];
 
-            for (int j = 0; j < chipsToDealt.Length; j++) {
+            for (int j = 0; j < chipsToDeal.Length; j++) {
                 int index = colorChips.Count - 1;
-                chipsToDealt[j] = colorChips[index];
+                chipsToDeal[j] = colorChips[index];
                 colorChips.RemoveAt(index);
             }
 
-            DealMatchingChips(chipsToDealt, stepIndex, order, z);
+            DealMatchingChips(chipsToDeal, stepIndex, order, z);
 
             order += OrderStep;
             z += ZStep;
@@ -1262,7 +1262,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
         // place above step 0.
         if (IsEvolving) {
             List<EvolveChipPlace> chipPlaceCache = new List<EvolveChipPlace>();
-            bool tryInnonedattyPlace = true;
+            bool tryTopStepPlaces = true;
             for (int i = 0; i < 1000; i++) {
                 if (pChips.Count <= 0)
                     break;
@@ -1270,12 +1270,12 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
                     break;
 
                 chipPlaceCache.Clear();
-                if (tryInnonedattyPlace) {
+                if (tryTopStepPlaces) {
                     chipPlaceCache = GetPlaces(GetPlacesFilters.Chip | GetPlacesFilters.StepTop, chipPlaceCache);
                     if (chipPlaceCache.Count <= 0)
-                        tryInnonedattyPlace = false;
+                        tryTopStepPlaces = false;
                 }
-                if (!tryInnonedattyPlace) {
+                if (!tryTopStepPlaces) {
                     chipPlaceCache = GetPlaces(GetPlacesFilters.Chip | GetPlacesFilters.StepNot0, chipPlaceCache);
                 }
 
@@ -1294,18 +1294,18 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
                     continue;
                 }
 
-                EvolveChip[] chipsToDealt = new EvolveChip[MatchNumber];
-                chipsToDealt[0] = nPlace.Chip;
+                EvolveChip[] chipsToDeal = new EvolveChip[MatchNumber];
+                chipsToDeal[0] = nPlace.Chip;
                 for (int j = 1; j < MatchNumber; j++) {
                     int index = pair.Count - 1;
-                    chipsToDealt[j] = pair[index];
+                    chipsToDeal[j] = pair[index];
                     pair.RemoveAt(index);
                 }
 
                 // nPlace.Chip is passed as the first chip, and DealMatchingChips takes it off
                 // nPlace. Its host place stays as the empty parent that the children evolve back
                 // into.
-                DealMatchingChips(chipsToDealt, nPlace.StepIndex - 1, order, z, nPlace);
+                DealMatchingChips(chipsToDeal, nPlace.StepIndex - 1, order, z, nPlace);
 
                 order += OrderStep;
                 z += ZStep;
@@ -1320,7 +1320,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
         // Coins may only go under the older half of the dealt places, counted by order. Each coin
         // sits half an order step below its host and half a ZStep behind it, so it is covered
         // until pieces are cleared.
-        int coinsOrderMax = orderG + (order - orderG) / 2;
+        int coinsOrderMax = startOrder + (order - startOrder) / 2;
 
         List<EvolveChipPlace> coinsChipPlaces = new List<EvolveChipPlace>();
         foreach (EvolveChipPlace chipPlace in chipPlaces)
@@ -1747,7 +1747,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
     }
 
     [HideInPropertyEditor]
-    public bool ChecFilter(string filter) {
+    public bool CheckFilter(string filter) {
         switch (filter) {
             case "NoBoosters":
                 return true;

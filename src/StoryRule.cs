@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections;
 
 /// <summary>
-/// Applied while a story level is running. ChecFilter accepts only the exact, case-sensitive tag
+/// Applied while a story level is running. CheckFilter accepts only the exact, case-sensitive tag
 /// "Story".
 /// </summary>
 [GloballyAccessable]
@@ -71,7 +71,7 @@ public class StoryRule : LevelRule, ILevelRuleFiltering, ISounded {
         return false;
     }
 
-    public bool ChecFilter(string filter) {
+    public bool CheckFilter(string filter) {
         if (filter == "Story")
             return true;
         return false;

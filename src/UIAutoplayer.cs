@@ -70,8 +70,8 @@ public class UIAutoplayer : MonoBehaviour {
 			Pages = transform.parent;
 		}
 
-		for (int ii = Pages.transform.childCount, n = 0; n < ii; n++) {
-			var tfChild = Pages.transform.GetChild(n);
+		for (int count = Pages.transform.childCount, i = 0; i < count; i++) {
+			var tfChild = Pages.transform.GetChild(i);
 			var page = tfChild.GetComponent<UIAutoplayerPage>();
 			if (page == null) {
 				continue;

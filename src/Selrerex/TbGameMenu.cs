@@ -37,12 +37,12 @@ namespace Selrerex
         public void RestartLevel()
         {
             // The cast throws if GameScene is not a TbGameScene.
-            TbGameScene ogs = (TbGameScene)GameScene;
+            TbGameScene gameScene = (TbGameScene)GameScene;
         }
 
         public void RefreshMenu()
         {
-            TbGameScene ogs = (TbGameScene)GameScene;
+            TbGameScene gameScene = (TbGameScene)GameScene;
         }
 
         protected override void OnControlIsEnabled()

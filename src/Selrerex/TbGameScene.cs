@@ -206,7 +206,7 @@ namespace Selrerex {
         /// Overwrite!
         /// </summary>
         /// <param name="interactor"></param>
-        public virtual void OnButtonIsTbterOverChecking(TbInteractor interactor)
+        public virtual void OnButtonIsAfterOverChecking(TbInteractor interactor)
         {
 
         }

@@ -30,7 +30,7 @@ namespace Selrerex
         /// </summary>
         public TbInteractor.Functions Function = TbInteractor.Functions.None;
 
-        private TbGameScene tpGameScene;
+        private TbGameScene gameScene;
 
         public TbInteractor()
             : base()
@@ -46,11 +46,11 @@ namespace Selrerex
         {
             get
             {
-                if (this.tpGameScene == null)
+                if (this.gameScene == null)
                 {
-                    this.tpGameScene = this.GetComponentInParent<TbGameScene>();
+                    this.gameScene = this.GetComponentInParent<TbGameScene>();
                 }
-                return this.tpGameScene;
+                return this.gameScene;
             }
         }
 
@@ -106,7 +106,7 @@ namespace Selrerex
         {
             if (this.Scene != null)
             {
-                this.Scene.OnButtonIsTbterOverChecking(this);
+                this.Scene.OnButtonIsAfterOverChecking(this);
             }
             base.OnColliderInteractorIsAfterOverChecking();
             return;

@@ -255,7 +255,7 @@ public class FollowerValueByOvershoot
       unit.LoopRatio = 0.0f;
       // Get overshoot (minimum, maximum) value range.
       float overshootMinRange, overshootMaxRange;
-      GetOverhootRange(unit, out overshootMinRange, out overshootMaxRange);
+      GetOvershootRange(unit, out overshootMinRange, out overshootMaxRange);
 
    // Make the overshoot value which is an offset of the next one.
 
@@ -354,7 +354,7 @@ Debug.Log("OVERSHOOT: current:"+unit.CurrentValue+", next:"+unit.NextValue+", ov
       current.CurrentValue = overshootValue - Mathf.Cos(current.LoopRatio * 2.0f * Mathf.PI) * overshootOffset;
    }
 
-   private void GetOverhootRange(FollowerValueByOvershootUnit current, out float min, out float max)
+   private void GetOvershootRange(FollowerValueByOvershootUnit current, out float min, out float max)
    {
       // Skip if unit is not following.
       if (!current.IsFollowing)
@@ -397,19 +397,19 @@ Debug.Log("OVERSHOOT: current:"+unit.CurrentValue+", next:"+unit.NextValue+", ov
    }
    
    // Get the overshoot value and offset from the current unit.
-   private void GetOvershootValueAndOffset(FollowerValueByOvershootUnit current, out float overshootValue, out float overshootSize)
+   private void GetOvershootValueAndOffset(FollowerValueByOvershootUnit current, out float overshootValue, out float overshootOffset)
    {
-      float timeRef = GetTimeRatio(current);
-      if (timeRef < 0.0f)
+      float timeRatio = GetTimeRatio(current);
+      if (timeRatio < 0.0f)
       {
          overshootValue = current.CurrentValue;
-         overshootSize = 0.0f;
+         overshootOffset = 0.0f;
       }
       else
       {
          // Both the centre and the amplitude fade linearly toward NextValue over the unit's time.
-         overshootValue = current.NextValue - (current.NextValue - current.OvershootValue) * (1.0f-timeRef);
-         overshootSize = 0.0f - (0.0f - current.OvershootOffset) * (1.0f-timeRef);
+         overshootValue = current.NextValue - (current.NextValue - current.OvershootValue) * (1.0f-timeRatio);
+         overshootOffset = 0.0f - (0.0f - current.OvershootOffset) * (1.0f-timeRatio);
       }
    }
 
