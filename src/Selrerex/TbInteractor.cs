@@ -35,7 +35,6 @@ namespace Selrerex
         public TbInteractor()
             : base()
         {
-            return;
         }
 
         /// <summary>
@@ -99,7 +98,6 @@ namespace Selrerex
             // The scene is notified before the base hook, the same order as in the after-checking
             // and cancel handlers.
             base.OnColliderInteractorIsBeforeOverChecking();
-            return;
         }
 
         public override void OnColliderInteractorIsAfterOverChecking()
@@ -109,7 +107,6 @@ namespace Selrerex
                 this.Scene.OnButtonIsAfterOverChecking(this);
             }
             base.OnColliderInteractorIsAfterOverChecking();
-            return;
         }
 
         /// <summary>
@@ -134,7 +131,6 @@ namespace Selrerex
                 this.Scene.OnButtonIsCancelledOn(this);
             }
             base.OnColliderInteractorIsCancelledOn();
-            return;
         }
     }
 }

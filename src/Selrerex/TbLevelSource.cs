@@ -15,7 +15,6 @@ namespace Selrerex
         public TbLevelSource()
             : base()
         {
-            return;
         }
     }
 }

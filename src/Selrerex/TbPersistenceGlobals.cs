@@ -22,7 +22,6 @@ namespace Selrerex
         public TbPersistenceGlobals()
             : base()
         {
-            return;
         }
 
         /// <summary>
@@ -130,7 +129,6 @@ namespace Selrerex
         public TbPersistencePrefs()
             : base()
         {
-            return;
         }
 
         public new TbPersistenceUserPrefs DefaultUser
@@ -181,7 +179,6 @@ namespace Selrerex
         protected override void OnNewUserPrefs(int newLength)
         {
             this.TbUsersPrefs = new TbPersistenceUserPrefs[newLength];
-            return;
         }
 
         protected override PersistenceUserPrefs[] OnGettingUsers()
@@ -196,7 +193,6 @@ namespace Selrerex
         protected override void OnNewLevelPrefs(int newLength)
         {
             this.TbLevelsPrefs = new TbPersistenceLevelPrefs[newLength];
-            return;
         }
 
         protected override PersistenceLevelPrefs OnNewLevelPrefs()
@@ -216,13 +212,11 @@ namespace Selrerex
         public override void OnPrefsIsSaving(string prefix)
         {
             base.OnPrefsIsSaving(prefix);
-            return;
         }
 
         public override void OnPrefsIsLoading(string prefix)
         {
             base.OnPrefsIsLoading(prefix);
-            return;
         }
     }
 
@@ -232,25 +226,21 @@ namespace Selrerex
         public TbPersistenceLevelPrefs()
             : base()
         {
-            return;
         }
 
         public override void OnPrefsIsSaving(string prefix)
         {
             base.OnPrefsIsSaving(prefix);
-            return;
         }
 
         public override void OnPrefsIsLoading(string prefix)
         {
             base.OnPrefsIsLoading(prefix);
-            return;
         }
 
         public override void OnLevelIsClearing()
         {
             base.OnLevelIsClearing();
-            return;
         }
     }
 
@@ -292,7 +282,6 @@ namespace Selrerex
         public TbPersistenceUserPrefs()
             : base()
         {
-            return;
         }
 
         /// <summary>
@@ -541,7 +530,6 @@ namespace Selrerex
             this.FreeCoinsNumber += TbGlobals.Current.FreeCoinsForFBLogin;
             this.IsEarnedFB = true;
             TbGlobals.Prefs.SaveForced();
-            return;
         }
 
         /// <summary>
@@ -606,7 +594,6 @@ namespace Selrerex
         protected override void OnNewLevelPrefs(int newLength)
         {
             this.PeLevelsPrefs = new TbPersistenceUserLevelPrefs[newLength];
-            return;
         }
 
         protected override PersistenceUserLevelPrefs OnNewLevelPrefs()
@@ -707,7 +694,6 @@ namespace Selrerex
         public TbPersistenceUserLevelPrefs()
             : base()
         {
-            return;
         }
 
         public override void OnPrefsIsSaving(string prefix)
@@ -724,7 +710,6 @@ namespace Selrerex
             this.SaveInt(prefix + "EarnedCoinsOnLevel", this.EarnedCoinsOnLevel);
             this.SaveInt(prefix + "ChapterIndex", this.ChapterIndex);
             this.SaveFloat(prefix + "ChapterPoints", this.ChapterPoints);
-            return;
         }
 
         public override void OnPrefsIsLoading(string prefix)
@@ -741,13 +726,11 @@ namespace Selrerex
             this.EarnedCoinsOnLevel = this.LoadInt(prefix + "EarnedCoinsOnLevel", this.EarnedCoinsOnLevel);
             this.ChapterIndex = this.LoadInt(prefix + "ChapterIndex", this.ChapterIndex);
             this.ChapterPoints = this.LoadFloat(prefix + "ChapterPoints", this.ChapterPoints);
-            return;
         }
 
         public override void OnLevelIsClearing()
         {
             base.OnLevelIsClearing();
-            return;
         }
     }
 }
