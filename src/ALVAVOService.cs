@@ -557,7 +557,7 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
 
         // Wraps the value in the toolkit language tag and lets FormatWithTags resolve it. Null or
         // empty input gives an empty string without a lookup.
-        return (string.Empty + Toolkit.SplitCharBegin + Toolkit.TagPrefix_Language + value + Toolkit.SplitCharEnd).FormatWithTags();
+        return (Toolkit.SplitCharBegin + Toolkit.TagPrefix_Language + value + Toolkit.SplitCharEnd).FormatWithTags();
     }
 
 	/*
@@ -786,7 +786,7 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
             return text;
         // With no itemText, the {id} tag is replaced by the counter number itself.
         if (string.IsNullOrEmpty(itemText))
-            itemText = string.Empty + itemCounter;
+            itemText = itemCounter.ToString();
 
         bool found = true;
         FormatTextByCounterTypes formatType = FormatTextByCounterTypes.Value;
@@ -1035,8 +1035,8 @@ public class ALVAVOService : MonoBehaviourAssistant<ALVAVOService>
         // negative.
         if (xTesterCurrentSessionID < 0)
             xTesterCurrentSessionID = ALVAVOService.RandomRange(8999) + 1000;
-        if (string.IsNullOrEmpty(xTestLogFileNamePrefix) == false && string.IsNullOrEmpty(xTestLogFileNamePrefix) == false)
-            xTestLogFile = new FileInfo(xTestLogFileNamePrefix + System.DateTime.Now.ToString(string.Empty + ALVAVOService.xTesterCurrentSessionID + "-yyMMdd-hhmmss") + ".log");
+        if (string.IsNullOrEmpty(xTestLogFileNamePrefix) == false)
+            xTestLogFile = new FileInfo(xTestLogFileNamePrefix + System.DateTime.Now.ToString(ALVAVOService.xTesterCurrentSessionID + "-yyMMdd-hhmmss") + ".log");
         xTestLogBuilder.Length = 0;
         xTestLogSendingTimer = 0f;
         xTestLogErrorCounter = 0;

@@ -7,7 +7,6 @@ using Yurowm.GameCore;
 using Union.Common;
 using Union.Visuals;
 
-using Object = System.Object;
 using System.Xml.Linq;
 
 using UnityEngine;
@@ -522,9 +521,8 @@ public class EvolveChip : IChip, IColored, IDestroyable, IDefaultSlotContent, IN
 					// same 0.3 is checked below before handing off to Evolving, so the two must
 					// change together.
 					float ratio = (actionTimer / 0.3f).GetSmoothRatio();
-					Vector3 targetPos = actionTargetPos;
 					
-					iconPos = Vector3.Lerp(actionStartPos, targetPos, ratio);
+					iconPos = Vector3.Lerp(actionStartPos, actionTargetPos, ratio);
 					// While the rule is evolving the rotation is left as it is, and the place
 					// rotation is not overwritten when the move ends.
 					if (!Rule.IsEvolving)

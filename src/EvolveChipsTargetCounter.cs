@@ -13,7 +13,7 @@ public class EvolveChipsTargetCounter : DinaTargetCounter
 
 				int counter = rule.GetTargetCounter();
 				if (counter > 0)
-					value = string.Empty + counter;
+					value = counter.ToString();
 				
 				// The target node stays hidden whenever the evolve rule is active.
 				if (nodeTarget != null)

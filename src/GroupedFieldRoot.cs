@@ -37,9 +37,7 @@ public class GroupedFieldRoot : MonoBehaviour
         if (SessionInfo.current != null && SessionInfo.current.isPlaying && !Dialogue.IsShowing && SessionInfo.current.rule is ILevelRuleFiltering)
         {
             ILevelRuleFiltering levelRuleFiltered = (ILevelRuleFiltering)SessionInfo.current.rule;
-            var ret = levelRuleFiltered.CheckFilter(BarFilterForStory);
-
-            isStory = ret;
+            isStory = levelRuleFiltered.CheckFilter(BarFilterForStory);
         }
 
         if (TopBarStory != null)

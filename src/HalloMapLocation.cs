@@ -30,7 +30,7 @@ public class HalloMapLocation : HorizontalMapLocation
 
         if (this.lightingElements.Length <= 0)
         {
-            // GetComponentsInChildren includes inactive-free children only, so elements activated
+            // GetComponentsInChildren returns active children only, so elements activated
             // later need SetLightingDirty(true).
             this.lightingElements = this.transform.GetComponentsInChildren<IMapLighting>();
         }

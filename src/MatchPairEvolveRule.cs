@@ -379,7 +379,6 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
             // A group is ranked by the order of its MatchNumber-th highest piece. The hint
             // therefore picks the group whose full match lies closest to the top of the stack.
             var ordered = matchingChipPlaces.OrderByDescending(r => r.Order).ToArray();
-            int maxOrder = ordered[0].Order;
             int minOrder = ordered[MatchNumber - 1].Order;
 
             if (resOrder < 0 || minOrder > resOrder) {
@@ -1055,7 +1054,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
                 continue;
             // Uncolored and universal chips are never dealt, and they are later killed together
             // with the other undealt chips.
-            if (chipPlace.Chip.color == ItemColor.Uncolored || chipPlace.Chip.color == ItemColor.Uncolored || chipPlace.Chip.color == ItemColor.Universal)
+            if (chipPlace.Chip.color == ItemColor.Uncolored || chipPlace.Chip.color == ItemColor.Universal)
                 continue;
             if (chipPlace.Chip.IsCoin) {
                 coins.Add(chipPlace.Chip);
@@ -1113,7 +1112,7 @@ public class MatchPairEvolveRule : LevelRule, ILevelRuleFiltering, ISounded {
                     continue;
                 }
 
-                // Last step if nesesare.
+                // Last step if necessary.
 
                 EvolveChip chip = colorChips[0];
 

@@ -70,8 +70,8 @@ public class UIAutoplayer : MonoBehaviour {
 			Pages = transform.parent;
 		}
 
-		for (int count = Pages.transform.childCount, i = 0; i < count; i++) {
-			var tfChild = Pages.transform.GetChild(i);
+		for (int count = Pages.childCount, i = 0; i < count; i++) {
+			var tfChild = Pages.GetChild(i);
 			var page = tfChild.GetComponent<UIAutoplayerPage>();
 			if (page == null) {
 				continue;
@@ -86,12 +86,11 @@ public class UIAutoplayer : MonoBehaviour {
 	}
 
 	public void StartAutoplaying() {
-		bool start = true;
 			if (!IsOn) {
 			return;
 		}
-		// XOR with true flips IsStarted, so each call toggles autoplay on or off.
-		IsStarted ^= start;
+		// Each call toggles autoplay on or off.
+		IsStarted = !IsStarted;
 	}
 
 	private void UpdateIt() {
@@ -235,8 +234,7 @@ public class UIAutoplayer : MonoBehaviour {
 				}
 				else if (chosenButton.Slider != null) {
 					// A slider gets a random value between its minimum and maximum.
-					float weightPointSlider = ALVAVOService.RandomRange(chosenButton.Slider.minValue, chosenButton.Slider.maxValue);
-					chosenButton.Slider.value = weightPointSlider;
+					chosenButton.Slider.value = ALVAVOService.RandomRange(chosenButton.Slider.minValue, chosenButton.Slider.maxValue);
 				}
 				else if (chosenButton.IButton != null) {
 					chosenButton.IButton.ClickByAutoplayer();

@@ -21,8 +21,7 @@ public class UIAutoplayerButton {
 				return null;
 			}
 			// Looked up on each read; null when the object has no IAutoplayerButton component.
-			var r =  IButtonObject.GetComponent(typeof(IAutoplayerButton)) as IAutoplayerButton;
-			return r;
+			return IButtonObject.GetComponent(typeof(IAutoplayerButton)) as IAutoplayerButton;
 		}
 	}
 }

@@ -157,7 +157,7 @@ public class EntityCore : LoadableComponent
          return;
       LastAction = mAction;
       mAction = action;
-      // Rest timer.
+      // Reset timer.
       ActionTimer = 0.0f;
       // Refresh ID and action events.
       RefreshID();

@@ -288,7 +288,7 @@ public class FollowerValueByOvershoot
    // Update the time of the unit.
 
       // Define time ratio from overshoot value.
-      float timeRef = (OvershootReference > 0.0f ? Mathf.Clamp((float)overshootOffset / OvershootReference, 0.0f, 1.0f) : 1.0f);
+      float timeRef = (OvershootReference > 0.0f ? Mathf.Clamp(overshootOffset / OvershootReference, 0.0f, 1.0f) : 1.0f);
       // Larger overshoots take longer, scaled linearly from TimeMin up to TimeReference once the
       // offset reaches OvershootReference.
       unit.Time = timeRef * (TimeReference - TimeMin) + TimeMin;
@@ -345,7 +345,7 @@ Debug.Log("OVERSHOOT: current:"+unit.CurrentValue+", next:"+unit.NextValue+", ov
       // Compute the looping ratio.
       // -> Get looping time according to the time ratio (from 0.0f, and 1.0f).
       // -> Define time ratio from overshoot value.
-      float timeRef = (OvershootReference > 0.0f ? Mathf.Clamp((float)Mathf.Abs(overshootOffset) / OvershootReference, 0.0f, 1.0f) : 1.0f);
+      float timeRef = (OvershootReference > 0.0f ? Mathf.Clamp(Mathf.Abs(overshootOffset) / OvershootReference, 0.0f, 1.0f) : 1.0f);
       float loopTime = timeRef * (LoopTimeReference - LoopTimeMin) + LoopTimeMin;
       // The phase wraps in 0..1, and the cosine starts at overshootValue minus the offset, which
       // is the start value.
@@ -391,7 +391,7 @@ Debug.Log("OVERSHOOT: current:"+unit.CurrentValue+", next:"+unit.NextValue+", ov
          return -1.0f;
       // Check time range.
       if (current.Time > 0.0f)
-         return (float)current.Timer / current.Time;
+         return current.Timer / current.Time;
       // Return max range (does not happen).
       return 1.0f;
    }

@@ -352,8 +352,7 @@ namespace Union.Session
             }
             if(this.xIsConsolLogOnActions && (Globals.PersistenceGlobals.GetCurrentMusicAudio() != null) && Globals.PersistenceGlobals.IsMusicPlaying(true) && !Globals.PersistenceGlobals.GetCurrentMusicAudio().isPlaying)
             {
-                string testMessage;
-                testMessage = "MUSIC: PlayNextGameMusicIfCurrentIsFinished(): Still playing the music:"+Globals.PersistenceGlobals.CurrentMusic;
+                string testMessage = "MUSIC: PlayNextGameMusicIfCurrentIsFinished(): Still playing the music:"+Globals.PersistenceGlobals.CurrentMusic;
                 testMessage += ", audio playing:"+Globals.PersistenceGlobals.GetCurrentMusicAudio().isPlaying;
                 testMessage += ", clip length:"+Globals.PersistenceGlobals.GetCurrentMusicAudio().clip.length;
                 testMessage += ", play time:"+Globals.PersistenceGlobals.GetMusicPlayTime();
